@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class DevObject : MonoBehaviour 
+{
+	private void Awake()
+	{
+		#if !JS_DEV
+		Destroy(this);
+		#endif
+	}
+	
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+
+
+
+/// <summary>
+/// Zero is success. Every other value means the purchase did not succeed.
+/// </summary>
+public enum GADInAppResolution {
+	RESOLUTION_SUCCESS = 0,
+	RESOLUTION_FAILURE = 1,
+	RESOLUTION_INVALID_PRODUCT = 2,
+	RESOLUTION_CANCELLED = 3
+}

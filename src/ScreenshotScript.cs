@@ -1,0 +1,29 @@
+using UnityEngine;
+using System.IO;
+
+public class ScreenshotScript : MonoBehaviour
+{
+    private int startNumber = 0;
+
+    [Range(0, 10)]
+    public int screenshotSizeFactor = 1;
+    public string screenshotBasename = "Screenshot_";
+	
+	/// <summary>
+	/// Names are zero-padded to three digits, so 7 becomes "Screenshot_007.png".
+	/// </summary>
+	void Update ()
+    {
+        // The loop moves the counter to the first free name, then the capture uses that number
+        // plus one.
+        if (Input.GetKeyDown(KeyCode.F3))
+        {
+            while (File.Exists(screenshotBasename + startNumber.ToString("d3") + ".png"))
+            {
+                startNumber++;
+            }
+            // The size factor scales the capture resolution.
+            Application.CaptureScreenshot(screenshotBasename + (++startNumber).ToString("d3") + ".png", screenshotSizeFactor);
+        }
+	}
+}

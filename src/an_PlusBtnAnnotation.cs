@@ -1,0 +1,10 @@
+using UnityEngine;
+
+/// <summary>
+/// ANNOTATION_NONE is 0 and is therefore the default annotation.
+/// </summary>
+public enum AN_PlusBtnAnnotation {
+	ANNOTATION_NONE    = 0,
+	ANNOTATION_BUBBLE  = 1,
+	ANNOTATION_INLINE  = 2
+}
