@@ -60,6 +60,7 @@ public class GlobalScript : MonoBehaviour // Contient les paramètres globaux du
             Instance = this;
 
 
+            saveHelper.Init();
             ICloudInit();
             FlurryInit();
 

@@ -1,0 +1,67 @@
+using UnityEngine;
+
+/// <summary>
+/// Save facade over PlayerPrefsSerializer: full version, unlocks, achievements and the pending
+/// account registration.
+/// </summary>
+public static class SaveUtilities
+{
+    // Pending server account registration, filled by the login when the player has no account.
+    public static bool canRegister = false;
+    public static string registerCountry = string.Empty;
+    public static string registerType = string.Empty;
+    public static string registerAuth = string.Empty;
+
+    // Follower counts that complete an achievement, with the achievement ids.
+    static readonly int[] followerSteps = { 1, 10, 100 };
+    static readonly string[] followerAchievements = { "ACHIEVEMENT_FOLLOWERS_1_PLACEHOLDER", "ACHIEVEMENT_FOLLOWERS_10_PLACEHOLDER", "ACHIEVEMENT_FOLLOWERS_100_PLACEHOLDER" };
+
+    public static bool HasFullVersion
+    {
+        get { return PlayerPrefsSerializer.GetInt("full_version", 0) == 1; }
+    }
+
+    public static void UnlockFull()
+    {
+        PlayerPrefsSerializer.SetInt("full_version", 1);
+        PlayerPrefsSerializer.Save();
+    }
+
+    public static bool PMCFUnlocked()
+    {
+        return PlayerPrefsSerializer.GetInt("pmcf_unlocked", 0) == 1;
+    }
+
+    public static void UnlockPMCF()
+    {
+        PlayerPrefsSerializer.SetInt("pmcf_unlocked", 1);
+        PlayerPrefsSerializer.Save();
+    }
+
+    public static void CheckFollowersAchievement(int followers)
+    {
+        for (int i = 0; i < followerSteps.Length; i++)
+        {
+            if (followers >= followerSteps[i])
+            {
+                CompleteAchievement(followerAchievements[i], false);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Completes an achievement once: it is remembered in the save and reported to the platform
+    /// when signed in.
+    /// </summary>
+    public static void CompleteAchievement(string id, bool show = true)
+    {
+        if (PlayerPrefsSerializer.GetInt("achievement_" + id, 0) == 0)
+        {
+            PlayerPrefsSerializer.SetInt("achievement_" + id, 1);
+        }
+        if (Social.localUser.authenticated)
+        {
+            Social.ReportProgress(id, 100.0, success => { });
+        }
+    }
+}

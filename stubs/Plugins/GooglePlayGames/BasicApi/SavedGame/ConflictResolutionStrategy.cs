@@ -1,0 +1,13 @@
+// Stand-in for Google Play Games' ConflictResolutionStrategy enum (GooglePlayGames.BasicApi.SavedGame).
+namespace GooglePlayGames.BasicApi.SavedGame
+{
+    public enum ConflictResolutionStrategy
+    {
+        UseLongestPlaytime,
+        UseOriginal,
+        UseUnmerged,
+        UseManual,
+        UseLastKnownGood,
+        UseMostRecentlySaved
+    }
+}

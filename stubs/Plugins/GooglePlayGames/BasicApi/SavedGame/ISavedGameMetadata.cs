@@ -1,0 +1,14 @@
+// Stand-in for Google Play Games' ISavedGameMetadata (GooglePlayGames.BasicApi.SavedGame).
+using System;
+
+namespace GooglePlayGames.BasicApi.SavedGame
+{
+    public interface ISavedGameMetadata
+    {
+        bool IsOpen { get; }
+        string Filename { get; }
+        string Description { get; }
+        TimeSpan TotalTimePlayed { get; }
+        DateTime LastModifiedTimestamp { get; }
+    }
+}

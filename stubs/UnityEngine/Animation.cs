@@ -1,0 +1,247 @@
+// Stand-in for the Unity engine: Animator and legacy Animation (state holders).
+// They record what they are told (state, parameters, triggers); nothing is animated.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8, Clamp = 1 }
+    public enum AnimatorUpdateMode { Normal = 0, AnimatePhysics = 1, UnscaledTime = 2 }
+    public enum AnimatorCullingMode { AlwaysAnimate = 0, CullUpdateTransforms = 1, CullCompletely = 2 }
+    public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
+    public enum QueueMode { CompleteOthers = 0, PlayNow = 2 }
+    public enum AnimatorControllerParameterType { Float = 1, Int = 3, Bool = 4, Trigger = 9 }
+
+    public class RuntimeAnimatorController : Object
+    {
+        public AnimationClip[] animationClips = new AnimationClip[0];
+        // Not in Unity: the state names the controller holds (HasState answers from it; empty = any state exists).
+        public List<string> states = new List<string>();
+    }
+
+    public class AnimatorOverrideController : RuntimeAnimatorController
+    {
+        public RuntimeAnimatorController runtimeAnimatorController;
+        readonly Dictionary<string, AnimationClip> m_Overrides = new Dictionary<string, AnimationClip>();
+        public AnimationClip this[string name] { get => m_Overrides.TryGetValue(name, out var c) ? c : null; set => m_Overrides[name] = value; }
+    }
+
+    public struct AnimatorStateInfo
+    {
+        internal string m_Name;
+        internal float m_NormalizedTime, m_Length, m_Speed;
+        public bool IsName(string name) => name == m_Name || (m_Name != null && m_Name.EndsWith("." + name)) || Animator.StringToHash(name) == Animator.StringToHash(m_Name ?? "");
+        public bool IsTag(string tag) => false;
+        public int fullPathHash => Animator.StringToHash(m_Name ?? string.Empty);
+        public int shortNameHash => Animator.StringToHash(m_Name ?? string.Empty);
+        public int nameHash => fullPathHash;
+        public float normalizedTime => m_NormalizedTime;
+        public float length => m_Length;
+        public float speed => m_Speed;
+        public float speedMultiplier => 1;
+        public bool loop => false;
+        public int tagHash => 0;
+    }
+
+    public struct AnimatorClipInfo
+    {
+        public AnimationClip clip { get; internal set; }
+        public float weight { get; internal set; }
+    }
+
+    public class AnimatorControllerParameter
+    {
+        public string name { get; set; }
+        public AnimatorControllerParameterType type { get; set; }
+        public int nameHash => Animator.StringToHash(name);
+    }
+
+    public class Animator : Behaviour
+    {
+        static readonly Dictionary<int, string> s_Names = new Dictionary<int, string>();
+
+        public RuntimeAnimatorController runtimeAnimatorController;
+        public Avatar avatar;
+        public float speed = 1;
+        public bool applyRootMotion;
+        public AnimatorUpdateMode updateMode;
+        public AnimatorCullingMode cullingMode;
+        public bool keepAnimatorControllerStateOnDisable;
+        public bool logWarnings = true;
+
+        // Recorded state (not in Unity's API, readable by tests).
+        [NonSerialized] public readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
+        [NonSerialized] public readonly Dictionary<string, int> integers = new Dictionary<string, int>();
+        [NonSerialized] public readonly Dictionary<string, float> floats = new Dictionary<string, float>();
+        [NonSerialized] public readonly HashSet<string> triggers = new HashSet<string>();       // set and not yet reset
+        [NonSerialized] public readonly List<string> triggerHistory = new List<string>();        // every SetTrigger, in order
+        [NonSerialized] public readonly List<string> playHistory = new List<string>();           // every Play/CrossFade state, in order
+        [NonSerialized] readonly Dictionary<int, string> m_LayerState = new Dictionary<int, string>();
+        [NonSerialized] readonly Dictionary<int, float> m_LayerWeight = new Dictionary<int, float>();
+
+        public static int StringToHash(string name)
+        {
+            unchecked
+            {
+                int h = (int)2166136261;
+                foreach (char c in name ?? string.Empty) h = (h ^ c) * 16777619;
+                lock (s_Names) s_Names[h] = name;
+                return h;
+            }
+        }
+        static string Name(int hash) { lock (s_Names) return s_Names.TryGetValue(hash, out string n) ? n : "#" + hash; }
+
+        public string currentState => m_LayerState.TryGetValue(0, out string s) ? s : null;   // not in Unity
+        public bool isInitialized => runtimeAnimatorController != null;
+        public bool hasBoundPlayables => isInitialized;
+        public int layerCount => Math.Max(1, m_LayerWeight.Count);
+        public AnimatorControllerParameter[] parameters =>
+            bools.Keys.Select(k => new AnimatorControllerParameter { name = k, type = AnimatorControllerParameterType.Bool })
+            .Concat(integers.Keys.Select(k => new AnimatorControllerParameter { name = k, type = AnimatorControllerParameterType.Int }))
+            .Concat(floats.Keys.Select(k => new AnimatorControllerParameter { name = k, type = AnimatorControllerParameterType.Float })).ToArray();
+        public int parameterCount => parameters.Length;
+
+        public void Play(string stateName) => Play(stateName, -1, float.NegativeInfinity);
+        public void Play(string stateName, int layer) => Play(stateName, layer, float.NegativeInfinity);
+        public void Play(string stateName, int layer, float normalizedTime)
+        {
+            m_LayerState[Math.Max(0, layer)] = stateName;
+            playHistory.Add(stateName);
+        }
+        public void Play(int stateNameHash) => Play(Name(stateNameHash), -1, float.NegativeInfinity);
+        public void Play(int stateNameHash, int layer) => Play(Name(stateNameHash), layer, float.NegativeInfinity);
+        public void Play(int stateNameHash, int layer, float normalizedTime) => Play(Name(stateNameHash), layer, normalizedTime);
+        public void PlayInFixedTime(string stateName, int layer = -1, float fixedTime = float.NegativeInfinity) => Play(stateName, layer);
+        public void CrossFade(string stateName, float transitionDuration) => Play(stateName);
+        public void CrossFade(string stateName, float transitionDuration, int layer) => Play(stateName, layer);
+        public void CrossFade(string stateName, float transitionDuration, int layer, float normalizedTime) => Play(stateName, layer, normalizedTime);
+        public void CrossFade(int stateHashName, float transitionDuration, int layer = -1, float normalizedTime = float.NegativeInfinity) => Play(stateHashName, layer, normalizedTime);
+        public void CrossFadeInFixedTime(string stateName, float transitionDuration, int layer = -1) => Play(stateName, layer);
+
+        public bool HasState(int layerIndex, int stateID)
+        {
+            var states = runtimeAnimatorController?.states;
+            return states == null || states.Count == 0 || states.Any(s => StringToHash(s) == stateID);
+        }
+
+        public void SetTrigger(string name) { triggers.Add(name); triggerHistory.Add(name); }
+        public void SetTrigger(int id) => SetTrigger(Name(id));
+        public void ResetTrigger(string name) => triggers.Remove(name);
+        public void ResetTrigger(int id) => ResetTrigger(Name(id));
+        public void SetBool(string name, bool value) => bools[name] = value;
+        public void SetBool(int id, bool value) => SetBool(Name(id), value);
+        public bool GetBool(string name) => bools.TryGetValue(name, out bool v) && v;
+        public bool GetBool(int id) => GetBool(Name(id));
+        public void SetInteger(string name, int value) => integers[name] = value;
+        public void SetInteger(int id, int value) => SetInteger(Name(id), value);
+        public int GetInteger(string name) => integers.TryGetValue(name, out int v) ? v : 0;
+        public int GetInteger(int id) => GetInteger(Name(id));
+        public void SetFloat(string name, float value) => floats[name] = value;
+        public void SetFloat(string name, float value, float dampTime, float deltaTime) => floats[name] = value;
+        public void SetFloat(int id, float value) => SetFloat(Name(id), value);
+        public void SetFloat(int id, float value, float dampTime, float deltaTime) => SetFloat(Name(id), value);
+        public float GetFloat(string name) => floats.TryGetValue(name, out float v) ? v : 0f;
+        public float GetFloat(int id) => GetFloat(Name(id));
+
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) =>
+            new AnimatorStateInfo { m_Name = m_LayerState.TryGetValue(layerIndex, out string s) ? s : string.Empty, m_Length = 1, m_Speed = speed, m_NormalizedTime = 0 };
+        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) => default;
+        public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex) => new AnimatorClipInfo[0];
+        public bool IsInTransition(int layerIndex) => false;
+        public float GetLayerWeight(int layerIndex) => m_LayerWeight.TryGetValue(layerIndex, out float w) ? w : layerIndex == 0 ? 1 : 0;
+        public void SetLayerWeight(int layerIndex, float weight) => m_LayerWeight[layerIndex] = weight;
+        public string GetLayerName(int layerIndex) => layerIndex == 0 ? "Base Layer" : "Layer " + layerIndex;
+        public int GetLayerIndex(string layerName) => layerName == "Base Layer" ? 0 : -1;
+        public void Rebind() { m_LayerState.Clear(); triggers.Clear(); }
+        public void Update(float deltaTime) { }
+        public void StopPlayback() { }
+        public void StartPlayback() { }
+    }
+
+    public class Avatar : Object { }
+
+    public sealed class AnimationClip : Object
+    {
+        public float length = 1;
+        public float frameRate = 60;
+        public WrapMode wrapMode;
+        public bool legacy;
+        public bool isLooping => wrapMode == WrapMode.Loop;
+        public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve) { }
+        public void ClearCurves() { }
+    }
+
+    public sealed class AnimationState
+    {
+        public AnimationClip clip;
+        public string name;
+        public bool enabled;
+        public float weight = 1;
+        public WrapMode wrapMode;
+        public float time;
+        public float speed = 1;
+        public int layer;
+        public float length => clip != null ? clip.length : 0;
+        public float normalizedTime { get => length > 0 ? time / length : 0; set => time = value * length; }
+        public float normalizedSpeed { get => length > 0 ? speed / length : 0; set => speed = value * length; }
+    }
+
+    public sealed class Animation : Behaviour, IEnumerable
+    {
+        public AnimationClip clip;
+        public bool playAutomatically = true;
+        public WrapMode wrapMode;
+        public bool animatePhysics;
+        [SerializeField] List<AnimationClip> m_Clips = new List<AnimationClip>();
+        [NonSerialized] readonly Dictionary<string, AnimationState> m_States = new Dictionary<string, AnimationState>();
+        [NonSerialized] public readonly List<string> playHistory = new List<string>();   // not in Unity
+
+        AnimationState State(string name)
+        {
+            if (name == null) return null;
+            if (!m_States.TryGetValue(name, out AnimationState s))
+            {
+                AnimationClip c = m_Clips.FirstOrDefault(x => x != null && x.name == name) ?? (clip != null && clip.name == name ? clip : null);
+                s = new AnimationState { name = name, clip = c };
+                m_States[name] = s;
+            }
+            return s;
+        }
+
+        public AnimationState this[string name] => State(name);
+        public bool isPlaying => m_States.Values.Any(s => s.enabled);
+        public bool IsPlaying(string name) => m_States.TryGetValue(name, out AnimationState s) && s.enabled;
+        public bool Play() => clip != null && Play(clip.name);
+        public bool Play(PlayMode mode) => Play();
+        public bool Play(string animation) => Play(animation, PlayMode.StopSameLayer);
+        public bool Play(string animation, PlayMode mode)
+        {
+            foreach (AnimationState o in m_States.Values) o.enabled = false;
+            AnimationState s = State(animation);
+            s.enabled = true;
+            s.time = 0;
+            playHistory.Add(animation);
+            return true;
+        }
+        public void CrossFade(string animation, float fadeLength = 0.3f, PlayMode mode = PlayMode.StopSameLayer) => Play(animation, mode);
+        public AnimationState PlayQueued(string animation, QueueMode queue = QueueMode.CompleteOthers, PlayMode mode = PlayMode.StopSameLayer) { Play(animation, mode); return State(animation); }
+        public void Blend(string animation, float targetWeight = 1, float fadeLength = 0.3f) => State(animation).weight = targetWeight;
+        public void Stop() { foreach (AnimationState s in m_States.Values) { s.enabled = false; s.time = 0; } }
+        public void Stop(string name) { if (m_States.TryGetValue(name, out AnimationState s)) { s.enabled = false; s.time = 0; } }
+        public void Rewind() { foreach (AnimationState s in m_States.Values) s.time = 0; }
+        public void Rewind(string name) { if (m_States.TryGetValue(name, out AnimationState s)) s.time = 0; }
+        public void Sample() { }
+        public void AddClip(AnimationClip c, string newName) { if (c != null) { m_Clips.Add(c); State(newName).clip = c; } }
+        public void RemoveClip(string name) => m_States.Remove(name);
+        public AnimationClip GetClip(string name) => State(name)?.clip;
+        public int GetClipCount() => m_Clips.Count;
+        public IEnumerator GetEnumerator()
+        {
+            foreach (AnimationClip c in m_Clips) if (c != null) State(c.name);
+            if (clip != null) State(clip.name);
+            return m_States.Values.ToList().GetEnumerator();
+        }
+    }
+}

@@ -1,0 +1,186 @@
+// Stand-in for the Unity engine: AssetBundle and AssetBundleManifest read from a zip archive.
+// The entries are the bundle's assets by name: text, audio and images as files, ScriptableObjects as JSON of their
+// serialized fields (object fields name other entries of the same bundle). The manifest is an entry too:
+// {"bundles": {"name": {"hash": "..", "dependencies": [..]}}}.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Text;
+using System.Text.Json.Nodes;
+
+namespace UnityEngine
+{
+    public sealed class AssetBundleCreateRequest : AsyncOperation
+    {
+        public AssetBundle assetBundle { get; internal set; }
+    }
+
+    public sealed class AssetBundleRequest : AsyncOperation
+    {
+        public Object asset { get; internal set; }
+        public Object[] allAssets { get; internal set; }
+    }
+
+    public sealed class AssetBundle : Object
+    {
+        [NonSerialized] readonly Dictionary<string, byte[]> m_Entries = new Dictionary<string, byte[]>(StringComparer.OrdinalIgnoreCase);
+        [NonSerialized] readonly Dictionary<string, Object> m_Loaded = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
+
+        public bool isStreamedSceneAssetBundle => false;
+
+        public static AssetBundle LoadFromMemory(byte[] binary) => LoadFromMemory(binary, 0);
+        public static AssetBundle LoadFromMemory(byte[] binary, uint crc)
+        {
+            if (binary == null || binary.Length == 0) return null;
+            try
+            {
+                var b = new AssetBundle();
+                using (var zip = new ZipArchive(new MemoryStream(binary), ZipArchiveMode.Read))
+                    foreach (ZipArchiveEntry e in zip.Entries)
+                    {
+                        if (e.FullName.EndsWith("/")) continue;
+                        using (Stream s = e.Open())
+                        using (var ms = new MemoryStream()) { s.CopyTo(ms); b.m_Entries[e.FullName] = ms.ToArray(); }
+                    }
+                return b;
+            }
+            catch (InvalidDataException)
+            {
+                Debug.LogError("Failed to decompress data for the AssetBundle 'Memory'.");
+                return null;
+            }
+        }
+        public static AssetBundle LoadFromFile(string path) => LoadFromFile(path, 0);
+        public static AssetBundle LoadFromFile(string path, uint crc)
+        {
+            if (!File.Exists(path)) { Debug.LogError("Unable to open archive file: " + path); return null; }
+            AssetBundle b = LoadFromMemory(File.ReadAllBytes(path));
+            if (b != null) b.name = Path.GetFileName(path);
+            return b;
+        }
+        public static AssetBundleCreateRequest LoadFromMemoryAsync(byte[] binary) { var r = new AssetBundleCreateRequest { assetBundle = LoadFromMemory(binary) }; r.Complete(); return r; }
+        public static AssetBundleCreateRequest LoadFromFileAsync(string path) { var r = new AssetBundleCreateRequest { assetBundle = LoadFromFile(path) }; r.Complete(); return r; }
+
+        public string[] GetAllAssetNames() => m_Entries.Keys.Select(k => k.ToLowerInvariant()).ToArray();
+        public bool Contains(string name) => Find(name) != null;
+
+        string Find(string name)
+        {
+            if (name == null) return null;
+            if (m_Entries.ContainsKey(name)) return name;
+            return m_Entries.Keys.FirstOrDefault(k => string.Equals(Path.GetFileNameWithoutExtension(k), name, StringComparison.OrdinalIgnoreCase)
+                                                   || string.Equals(Path.GetFileName(k), name, StringComparison.OrdinalIgnoreCase));
+        }
+
+        public Object LoadAsset(string name) => LoadAsset(name, typeof(Object));
+        public T LoadAsset<T>(string name) where T : Object => LoadAsset(name, typeof(T)) as T;
+        public Object LoadAsset(string name, Type type)
+        {
+            if (m_Destroyed) return null;
+            string key = Find(name);
+            if (key == null) return null;
+            if (m_Loaded.TryGetValue(key, out Object cached) && cached && type.IsInstanceOfType(cached)) return cached;
+            Object o = Decode(key, type);
+            if (o != null) m_Loaded[key] = o;
+            return o;
+        }
+        public AssetBundleRequest LoadAssetAsync(string name) => LoadAssetAsync(name, typeof(Object));
+        public AssetBundleRequest LoadAssetAsync<T>(string name) => LoadAssetAsync(name, typeof(T));
+        public AssetBundleRequest LoadAssetAsync(string name, Type type) { var r = new AssetBundleRequest { asset = LoadAsset(name, type) }; r.allAssets = r.asset != null ? new[] { r.asset } : new Object[0]; r.Complete(); return r; }
+        public Object[] LoadAllAssets() => LoadAllAssets(typeof(Object));
+        public T[] LoadAllAssets<T>() where T : Object => LoadAllAssets(typeof(T)).Cast<T>().ToArray();
+        public Object[] LoadAllAssets(Type type) => m_Entries.Keys.ToList().Select(k => LoadAsset(k, type)).Where(o => o != null && type.IsInstanceOfType(o)).ToArray();
+
+        public void Unload(bool unloadAllLoadedObjects)
+        {
+            if (unloadAllLoadedObjects) foreach (Object o in m_Loaded.Values) if (o) o.m_Destroyed = true;
+            m_Loaded.Clear();
+            m_Destroyed = true;
+        }
+
+        Object Decode(string key, Type type)
+        {
+            byte[] data = m_Entries[key];
+            string n = Path.GetFileNameWithoutExtension(key);
+            string ext = Path.GetExtension(key).ToLowerInvariant();
+            if (type == typeof(AssetBundleManifest) || (type == typeof(Object) && n.Equals("assetbundlemanifest", StringComparison.OrdinalIgnoreCase)))
+                return AssetBundleManifest.Parse(Encoding.UTF8.GetString(data));
+            Type soType = typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract && type != typeof(ScriptableObject) ? type : null;
+            string text = null;
+            if (soType == null && (ext == ".asset" || ext == ".json") && (type == typeof(Object) || typeof(ScriptableObject).IsAssignableFrom(type)))
+            {
+                // An untyped load finds the class from a "$type" member.
+                text = Encoding.UTF8.GetString(data);
+                string tn = (string)(JsonNode.Parse(text) as JsonObject)?["$type"];
+                if (tn != null) soType = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(tn)).FirstOrDefault(t => t != null);
+            }
+            if (soType != null)
+            {
+                var so = ScriptableObject.CreateInstance(soType);
+                so.name = n;
+                m_Loaded[key] = so;   // self and cyclic references resolve to this instance
+                JsonUtility.FromJsonOverwrite(text ?? Encoding.UTF8.GetString(data), so, (refName, refType) => LoadAsset(refName, refType));
+                return so;
+            }
+            bool image = ext == ".png" || ext == ".jpg" || ext == ".jpeg";
+            if (image && (type == typeof(Object) || type.IsAssignableFrom(typeof(Texture2D)) || type == typeof(Sprite)))
+            {
+                var tex = new Texture2D(2, 2) { name = n };
+                tex.LoadImage(data);
+                if (type == typeof(Sprite)) return Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0.5f, 0.5f));
+                return tex;
+            }
+            if ((ext == ".wav" || ext == ".mp3" || ext == ".ogg") && (type == typeof(Object) || type == typeof(AudioClip)))
+                return AudioClip.FromBytes(data, AudioClip.TypeOf(key), n);
+            if (type == typeof(Object) || type == typeof(TextAsset))
+                return new TextAsset(data, n);
+            return null;
+        }
+    }
+
+    public sealed class AssetBundleManifest : Object
+    {
+        [NonSerialized] readonly Dictionary<string, (string hash, string[] deps)> m_Bundles = new Dictionary<string, (string, string[])>();
+
+        internal static AssetBundleManifest Parse(string json)
+        {
+            var m = new AssetBundleManifest { name = "AssetBundleManifest" };
+            if (JsonNode.Parse(json)?["bundles"] is JsonObject bundles)
+                foreach (var kv in bundles)
+                {
+                    string hash = (string)kv.Value?["hash"] ?? string.Empty;
+                    string[] deps = (kv.Value?["dependencies"] as JsonArray)?.Select(d => (string)d).ToArray() ?? new string[0];
+                    m.m_Bundles[kv.Key] = (hash, deps);
+                }
+            return m;
+        }
+
+        public string[] GetAllAssetBundles() => m_Bundles.Keys.ToArray();
+        public string[] GetAllAssetBundlesWithVariant() => new string[0];
+        public Hash128 GetAssetBundleHash(string assetBundleName) => m_Bundles.TryGetValue(assetBundleName, out var b) ? Hash128.Parse(b.hash) : default;
+        public string[] GetDirectDependencies(string assetBundleName) => m_Bundles.TryGetValue(assetBundleName, out var b) ? (string[])b.deps.Clone() : new string[0];
+        public string[] GetAllDependencies(string assetBundleName)
+        {
+            var all = new List<string>();
+            var todo = new Queue<string>(GetDirectDependencies(assetBundleName));
+            while (todo.Count > 0)
+            {
+                string d = todo.Dequeue();
+                if (all.Contains(d) || d == assetBundleName) continue;
+                all.Add(d);
+                foreach (string x in GetDirectDependencies(d)) todo.Enqueue(x);
+            }
+            return all.ToArray();
+        }
+    }
+
+    public static class Caching
+    {
+        public static bool ClearCache() => true;
+        public static bool ready => true;
+        public static bool compressionEnabled { get; set; } = true;
+        public static bool IsVersionCached(string url, int version) => false;
+    }
+}

@@ -1,0 +1,263 @@
+// Stand-in for the Unity engine: AudioClip, AudioSource and friends.
+// Clips hold samples (WAV read directly, MP3 through NLayer); a playing source's time advances with the frame
+// loop. Nothing is heard.
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+namespace UnityEngine
+{
+    public enum AudioType { UNKNOWN = 0, ACC = 1, AIFF = 2, IT = 10, MOD = 12, MPEG = 13, OGGVORBIS = 14, S3M = 17, WAV = 20, XM = 21, XMA = 22, VAG = 23, AUDIOQUEUE = 24 }
+    public enum AudioDataLoadState { Unloaded = 0, Loading = 1, Loaded = 2, Failed = 3 }
+    public enum AudioClipLoadType { DecompressOnLoad = 0, CompressedInMemory = 1, Streaming = 2 }
+    public enum FFTWindow { Rectangular, Triangle, Hamming, Hanning, Blackman, BlackmanHarris }
+    public enum AudioRolloffMode { Logarithmic, Linear, Custom }
+
+    public sealed class AudioClip : Object
+    {
+        public delegate void PCMReaderCallback(float[] data);
+        public delegate void PCMSetPositionCallback(int position);
+
+        [NonSerialized] float[] m_Data = new float[0];   // interleaved
+        [NonSerialized] int m_Samples, m_Channels = 1, m_Frequency = 44100;
+        [NonSerialized] AudioDataLoadState m_State = AudioDataLoadState.Loaded;
+
+        public float length => m_Frequency > 0 ? m_Samples / (float)m_Frequency : 0f;
+        public int samples => m_Samples;
+        public int channels => m_Channels;
+        public int frequency => m_Frequency;
+        public AudioDataLoadState loadState => m_State;
+        public AudioClipLoadType loadType => AudioClipLoadType.DecompressOnLoad;
+        public bool preloadAudioData => true;
+        public bool loadInBackground => false;
+        public bool ambisonic => false;
+        public bool isReadyToPlay => m_State == AudioDataLoadState.Loaded;
+
+        public bool LoadAudioData() => m_State == AudioDataLoadState.Loaded;
+        public bool UnloadAudioData() => true;
+
+        public bool GetData(float[] data, int offsetSamples)
+        {
+            if (data == null || m_Data.Length == 0) return false;
+            int start = offsetSamples * m_Channels;
+            for (int i = 0; i < data.Length; i++)
+                data[i] = m_Data.Length == 0 ? 0 : m_Data[(start + i) % m_Data.Length];
+            return true;
+        }
+        public bool SetData(float[] data, int offsetSamples)
+        {
+            if (data == null || m_Data.Length == 0) return false;
+            int start = offsetSamples * m_Channels;
+            for (int i = 0; i < data.Length; i++) m_Data[(start + i) % m_Data.Length] = data[i];
+            return true;
+        }
+
+        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) => Create(name, lengthSamples, channels, frequency, stream, null, null);
+        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream, PCMReaderCallback pcmreadercallback) => Create(name, lengthSamples, channels, frequency, stream, pcmreadercallback, null);
+        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream, PCMReaderCallback pcmreadercallback, PCMSetPositionCallback pcmsetpositioncallback)
+        {
+            if (channels < 1 || frequency < 1 || lengthSamples < 0) throw new ArgumentException("Invalid AudioClip parameters");
+            var c = new AudioClip { name = name, m_Samples = lengthSamples, m_Channels = channels, m_Frequency = frequency, m_Data = new float[lengthSamples * channels] };
+            if (pcmreadercallback != null) { pcmsetpositioncallback?.Invoke(0); pcmreadercallback(c.m_Data); }
+            return c;
+        }
+
+        internal static AudioClip FromFile(string path, string name) => FromBytes(File.ReadAllBytes(path), TypeOf(path), name);
+
+        internal static AudioType TypeOf(string path)
+        {
+            string ext = Path.GetExtension(path ?? string.Empty).ToLowerInvariant();
+            int q = ext.IndexOf('?'); if (q >= 0) ext = ext.Substring(0, q);
+            return ext == ".wav" ? AudioType.WAV : ext == ".mp3" ? AudioType.MPEG : ext == ".ogg" ? AudioType.OGGVORBIS : AudioType.UNKNOWN;
+        }
+
+        // Decodes WAV (PCM 8/16/24/32, float) or MP3; anything else gives a failed, empty clip.
+        internal static AudioClip FromBytes(byte[] bytes, AudioType type, string name)
+        {
+            var clip = new AudioClip { name = name ?? string.Empty };
+            try
+            {
+                bool isWav = bytes.Length > 12 && bytes[0] == 'R' && bytes[1] == 'I' && bytes[2] == 'F' && bytes[3] == 'F';
+                if (isWav) clip.ReadWav(bytes);
+                else if (type == AudioType.MPEG || type == AudioType.UNKNOWN || type == AudioType.ACC) clip.ReadMp3(bytes);
+                else clip.m_State = AudioDataLoadState.Failed;
+            }
+            catch (Exception e)
+            {
+                Debug.LogWarning("AudioClip " + name + ": cannot decode (" + e.Message + ")");
+                clip.m_State = AudioDataLoadState.Failed;
+                clip.m_Data = new float[0];
+                clip.m_Samples = 0;
+            }
+            return clip;
+        }
+
+        void ReadWav(byte[] b)
+        {
+            int pos = 12, fmt = 1, bits = 16;
+            while (pos + 8 <= b.Length)
+            {
+                string id = System.Text.Encoding.ASCII.GetString(b, pos, 4);
+                int size = BitConverter.ToInt32(b, pos + 4);
+                int body = pos + 8;
+                if (id == "fmt ")
+                {
+                    fmt = BitConverter.ToUInt16(b, body);
+                    m_Channels = BitConverter.ToUInt16(b, body + 2);
+                    m_Frequency = BitConverter.ToInt32(b, body + 4);
+                    bits = BitConverter.ToUInt16(b, body + 14);
+                    if (fmt == 0xFFFE && size >= 26) fmt = BitConverter.ToUInt16(b, body + 24);
+                }
+                else if (id == "data")
+                {
+                    size = Math.Min(size, b.Length - body);
+                    int bytesPer = bits / 8;
+                    int count = size / bytesPer;
+                    var data = new float[count];
+                    for (int i = 0; i < count; i++)
+                    {
+                        int o = body + i * bytesPer;
+                        if (fmt == 3 && bits == 32) data[i] = BitConverter.ToSingle(b, o);
+                        else if (bits == 8) data[i] = (b[o] - 128) / 128f;
+                        else if (bits == 16) data[i] = BitConverter.ToInt16(b, o) / 32768f;
+                        else if (bits == 24) data[i] = ((b[o] << 8 | b[o + 1] << 16 | b[o + 2] << 24) >> 8) / 8388608f;
+                        else if (bits == 32) data[i] = BitConverter.ToInt32(b, o) / 2147483648f;
+                    }
+                    m_Data = data;
+                    m_Samples = count / Math.Max(1, m_Channels);
+                    return;
+                }
+                pos = body + size + (size & 1);
+            }
+            throw new InvalidDataException("no data chunk");
+        }
+
+        void ReadMp3(byte[] b)
+        {
+            using (var mpeg = new NLayer.MpegFile(new MemoryStream(b)))
+            {
+                m_Channels = mpeg.Channels;
+                m_Frequency = mpeg.SampleRate;
+                var all = new List<float>();
+                var buf = new float[16384];
+                int n;
+                while ((n = mpeg.ReadSamples(buf, 0, buf.Length)) > 0)
+                    for (int i = 0; i < n; i++) all.Add(buf[i]);
+                m_Data = all.ToArray();
+                m_Samples = m_Data.Length / Math.Max(1, m_Channels);
+                if (m_Samples == 0) throw new InvalidDataException("no MP3 frames");
+            }
+        }
+
+        internal float SampleAt(float seconds, int channel)
+        {
+            if (m_Data.Length == 0) return 0;
+            int i = (int)(seconds * m_Frequency);
+            if (i < 0 || i >= m_Samples) return 0;
+            return m_Data[i * m_Channels + Math.Min(channel, m_Channels - 1)];
+        }
+    }
+
+    public class AudioBehaviour : Behaviour { }
+
+    public sealed class AudioSource : AudioBehaviour
+    {
+        internal static readonly HashSet<AudioSource> s_Playing = new HashSet<AudioSource>();
+
+        public AudioClip clip;
+        public float volume = 1;
+        public float pitch = 1;
+        public bool loop;
+        public bool mute;
+        public bool playOnAwake = true;
+        public int priority = 128;
+        public float spatialBlend;
+        public float panStereo;
+        public float dopplerLevel = 1;
+        public float minDistance = 1, maxDistance = 500;
+        public AudioRolloffMode rolloffMode;
+        public bool bypassEffects, bypassListenerEffects, bypassReverbZones, ignoreListenerPause, ignoreListenerVolume;
+        [NonSerialized] float m_Time;
+        [NonSerialized] bool m_Playing, m_Paused;
+        [NonSerialized] float m_Delay;
+
+        public bool isPlaying => m_Playing && !m_Paused;
+        public float time
+        {
+            get => m_Time;
+            set => m_Time = clip != null ? Mathf.Clamp(value, 0, clip.length) : value;
+        }
+        public int timeSamples
+        {
+            get => clip != null ? (int)(m_Time * clip.frequency) : 0;
+            set => time = clip != null && clip.frequency > 0 ? value / (float)clip.frequency : 0;
+        }
+
+        public void Play()
+        {
+            if (!isActiveAndEnabled) { Debug.LogWarning("Can not play a disabled audio source"); return; }
+            // A playing source restarts; a stopped one starts from 'time' (0 after Stop); a paused one goes on.
+            if (m_Playing && !m_Paused) m_Time = 0;
+            m_Playing = true; m_Paused = false; m_Delay = 0;
+            s_Playing.Add(this);
+        }
+        public void Play(ulong delay) { Play(); m_Delay = delay / 44100f; }
+        public void PlayDelayed(float delay) { Play(); m_Delay = Math.Max(0, delay); }
+        public void PlayScheduled(double dspTime) { Play(); m_Delay = (float)Math.Max(0, dspTime - AudioSettings.dspTime); }
+        public void SetScheduledStartTime(double dspTime) { m_Delay = (float)Math.Max(0, dspTime - AudioSettings.dspTime); }
+        public void SetScheduledEndTime(double dspTime) { }
+        public void PlayOneShot(AudioClip c) { }
+        public void PlayOneShot(AudioClip c, float volumeScale) { }
+        public static void PlayClipAtPoint(AudioClip c, Vector3 position) { }
+        public static void PlayClipAtPoint(AudioClip c, Vector3 position, float volume) { }
+        public void Stop() { m_Playing = false; m_Paused = false; m_Time = 0; s_Playing.Remove(this); }
+        public void Pause() { if (m_Playing) m_Paused = true; }
+        public void UnPause() { if (m_Playing) m_Paused = false; }
+
+        // Fills with the clip's samples around the play position; the spectrum stays flat.
+        public void GetOutputData(float[] samples, int channel)
+        {
+            float step = clip != null && clip.frequency > 0 ? 1f / clip.frequency : 0;
+            for (int i = 0; i < samples.Length; i++)
+                samples[i] = isPlaying && clip != null ? clip.SampleAt(m_Time - (samples.Length - i) * step, channel) * volume : 0;
+        }
+        public float[] GetOutputData(int numSamples, int channel) { var s = new float[numSamples]; GetOutputData(s, channel); return s; }
+        public void GetSpectrumData(float[] samples, int channel, FFTWindow window) { Array.Clear(samples, 0, samples.Length); }
+
+        internal override void EngineEnable() { if (playOnAwake && clip != null && !m_Playing) Play(); }
+        internal override void EngineDisable() { if (m_Playing) Stop(); }
+
+        internal static void AdvanceAll(float dt)
+        {
+            AudioSettings.s_DspTime += dt;
+            if (AudioListener.pause) return;
+            foreach (AudioSource s in new List<AudioSource>(s_Playing))
+            {
+                if (!s || !s.isActiveAndEnabled || s.clip == null) { s.m_Playing = false; s_Playing.Remove(s); continue; }
+                if (s.m_Paused) continue;
+                float step = dt * s.pitch;
+                if (s.m_Delay > 0) { float d = Math.Min(s.m_Delay, dt); s.m_Delay -= d; step = (dt - d) * s.pitch; }
+                s.m_Time += step;
+                float len = s.clip.length;
+                if (s.m_Time >= len)
+                {
+                    if (s.loop && len > 0) s.m_Time %= len;
+                    else s.Stop();
+                }
+            }
+        }
+    }
+
+    public sealed class AudioListener : AudioBehaviour
+    {
+        public static float volume { get; set; } = 1;
+        public static bool pause { get; set; }
+    }
+
+    public sealed class AudioSettings
+    {
+        internal static double s_DspTime;
+        public static double dspTime => s_DspTime;
+        public static int outputSampleRate => 44100;
+    }
+}

@@ -1,0 +1,59 @@
+// Job 1: the boot scene starts the services and loads the next scene.
+using System.Linq;
+using Analytics_Flurry;
+using Facebook.Unity;
+using UnityEngine;
+using Xunit;
+
+public class BootTests : GameTest
+{
+    [Fact]
+    public void BootStartsServicesLoadsTheCloudSaveAndOpensMenus()
+    {
+        Boot();
+
+        Assert.Equal("Menus", ActiveScene);
+        Assert.Empty(Headless.Exceptions);
+        Assert.NotNull(GlobalScript.Instance);
+        // The licence stand-in answers not licensed, and the game's own reaction runs.
+        Assert.Equal(1, AN_LicenseManager.RequestCount);
+        Assert.False(LihServerCommunication.licensed);
+        Assert.Equal(1, FB.ActivateAppCount);
+        Assert.Contains("StartSession(FLURRY_KEY_PLACEHOLDER_1,FLURRY_KEY_PLACEHOLDER_2)", Flurry.Calls);
+        // First pass: the cloud save is loaded and the save timer armed at five seconds.
+        Assert.Equal(5, LoadSceneScript.nextSave);
+        // Not signed in and no server: the login falls back to no account.
+        Assert.Equal("0", LoadSceneHelper.Instance.GetData("Remote_UID"));
+        Assert.Equal("false", LoadSceneHelper.Instance.GetData("Internet"));
+    }
+
+    [Fact]
+    public void SceneChangeGoesThroughTheBootSceneToTheStoredTargetKeepingOneOfEachService()
+    {
+        Boot(6);
+        ScreenFade.Instance.FadeIn(0.5f, "CreatorMenus");
+        Headless.Run(3);
+
+        Assert.Equal("CreatorMenus", ActiveScene);
+        Assert.False(LoadSceneHelper.Instance.KeyExists("scenetoload"));
+        Assert.Single(Object.FindObjectsOfType<GlobalScript>());
+        Assert.Single(Object.FindObjectsOfType<ScreenFade>());
+        Assert.Single(Object.FindObjectsOfType<SocialInitialization>());
+        // Second pass after more than five seconds: a cloud save is due again in 120 s.
+        Assert.True(LoadSceneScript.nextSave > 120);
+        Assert.Empty(Headless.Exceptions);
+    }
+
+    [Fact]
+    public void SignedInPlayerWithoutServerAccountMayRegister()
+    {
+        GooglePlayGames.PlayGamesPlatform.TestSignIn("g123", "Kaito");
+        Boot();
+
+        Assert.Equal("Kaito", LoadSceneHelper.Instance.GetData("GameCenterAlias"));
+        Assert.True(SaveUtilities.canRegister);
+        Assert.Equal("g123", SaveUtilities.registerAuth);
+        Assert.Equal("FR", SaveUtilities.registerCountry);
+        Assert.Equal(1, PlayerPrefs.GetInt("ConnectOnStart", 0));
+    }
+}
