@@ -1,31 +1,18 @@
-// Stand-in for the Unity engine: Animator and legacy Animation (state holders).
-// They record what they are told (state, parameters, triggers); nothing is animated.
+// Stand-in for the Unity engine: Animator as a state holder.
+// It records what it is told (states played, parameters, triggers); nothing is animated.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine
 {
-    public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8, Clamp = 1 }
     public enum AnimatorUpdateMode { Normal = 0, AnimatePhysics = 1, UnscaledTime = 2 }
     public enum AnimatorCullingMode { AlwaysAnimate = 0, CullUpdateTransforms = 1, CullCompletely = 2 }
-    public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
-    public enum QueueMode { CompleteOthers = 0, PlayNow = 2 }
-    public enum AnimatorControllerParameterType { Float = 1, Int = 3, Bool = 4, Trigger = 9 }
 
     public class RuntimeAnimatorController : Object
     {
-        public AnimationClip[] animationClips = new AnimationClip[0];
         // Not in Unity: the state names the controller holds (HasState answers from it; empty = any state exists).
         public List<string> states = new List<string>();
-    }
-
-    public class AnimatorOverrideController : RuntimeAnimatorController
-    {
-        public RuntimeAnimatorController runtimeAnimatorController;
-        readonly Dictionary<string, AnimationClip> m_Overrides = new Dictionary<string, AnimationClip>();
-        public AnimationClip this[string name] { get => m_Overrides.TryGetValue(name, out var c) ? c : null; set => m_Overrides[name] = value; }
     }
 
     public struct AnimatorStateInfo
@@ -45,25 +32,11 @@ namespace UnityEngine
         public int tagHash => 0;
     }
 
-    public struct AnimatorClipInfo
-    {
-        public AnimationClip clip { get; internal set; }
-        public float weight { get; internal set; }
-    }
-
-    public class AnimatorControllerParameter
-    {
-        public string name { get; set; }
-        public AnimatorControllerParameterType type { get; set; }
-        public int nameHash => Animator.StringToHash(name);
-    }
-
     public class Animator : Behaviour
     {
         static readonly Dictionary<int, string> s_Names = new Dictionary<int, string>();
 
         public RuntimeAnimatorController runtimeAnimatorController;
-        public Avatar avatar;
         public float speed = 1;
         public bool applyRootMotion;
         public AnimatorUpdateMode updateMode;
@@ -97,11 +70,6 @@ namespace UnityEngine
         public bool isInitialized => runtimeAnimatorController != null;
         public bool hasBoundPlayables => isInitialized;
         public int layerCount => Math.Max(1, m_LayerWeight.Count);
-        public AnimatorControllerParameter[] parameters =>
-            bools.Keys.Select(k => new AnimatorControllerParameter { name = k, type = AnimatorControllerParameterType.Bool })
-            .Concat(integers.Keys.Select(k => new AnimatorControllerParameter { name = k, type = AnimatorControllerParameterType.Int }))
-            .Concat(floats.Keys.Select(k => new AnimatorControllerParameter { name = k, type = AnimatorControllerParameterType.Float })).ToArray();
-        public int parameterCount => parameters.Length;
 
         public void Play(string stateName) => Play(stateName, -1, float.NegativeInfinity);
         public void Play(string stateName, int layer) => Play(stateName, layer, float.NegativeInfinity);
@@ -148,7 +116,6 @@ namespace UnityEngine
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) =>
             new AnimatorStateInfo { m_Name = m_LayerState.TryGetValue(layerIndex, out string s) ? s : string.Empty, m_Length = 1, m_Speed = speed, m_NormalizedTime = 0 };
         public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) => default;
-        public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex) => new AnimatorClipInfo[0];
         public bool IsInTransition(int layerIndex) => false;
         public float GetLayerWeight(int layerIndex) => m_LayerWeight.TryGetValue(layerIndex, out float w) ? w : layerIndex == 0 ? 1 : 0;
         public void SetLayerWeight(int layerIndex, float weight) => m_LayerWeight[layerIndex] = weight;
@@ -158,90 +125,5 @@ namespace UnityEngine
         public void Update(float deltaTime) { }
         public void StopPlayback() { }
         public void StartPlayback() { }
-    }
-
-    public class Avatar : Object { }
-
-    public sealed class AnimationClip : Object
-    {
-        public float length = 1;
-        public float frameRate = 60;
-        public WrapMode wrapMode;
-        public bool legacy;
-        public bool isLooping => wrapMode == WrapMode.Loop;
-        public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve) { }
-        public void ClearCurves() { }
-    }
-
-    public sealed class AnimationState
-    {
-        public AnimationClip clip;
-        public string name;
-        public bool enabled;
-        public float weight = 1;
-        public WrapMode wrapMode;
-        public float time;
-        public float speed = 1;
-        public int layer;
-        public float length => clip != null ? clip.length : 0;
-        public float normalizedTime { get => length > 0 ? time / length : 0; set => time = value * length; }
-        public float normalizedSpeed { get => length > 0 ? speed / length : 0; set => speed = value * length; }
-    }
-
-    public sealed class Animation : Behaviour, IEnumerable
-    {
-        public AnimationClip clip;
-        public bool playAutomatically = true;
-        public WrapMode wrapMode;
-        public bool animatePhysics;
-        [SerializeField] List<AnimationClip> m_Clips = new List<AnimationClip>();
-        [NonSerialized] readonly Dictionary<string, AnimationState> m_States = new Dictionary<string, AnimationState>();
-        [NonSerialized] public readonly List<string> playHistory = new List<string>();   // not in Unity
-
-        AnimationState State(string name)
-        {
-            if (name == null) return null;
-            if (!m_States.TryGetValue(name, out AnimationState s))
-            {
-                AnimationClip c = m_Clips.FirstOrDefault(x => x != null && x.name == name) ?? (clip != null && clip.name == name ? clip : null);
-                s = new AnimationState { name = name, clip = c };
-                m_States[name] = s;
-            }
-            return s;
-        }
-
-        public AnimationState this[string name] => State(name);
-        public bool isPlaying => m_States.Values.Any(s => s.enabled);
-        public bool IsPlaying(string name) => m_States.TryGetValue(name, out AnimationState s) && s.enabled;
-        public bool Play() => clip != null && Play(clip.name);
-        public bool Play(PlayMode mode) => Play();
-        public bool Play(string animation) => Play(animation, PlayMode.StopSameLayer);
-        public bool Play(string animation, PlayMode mode)
-        {
-            foreach (AnimationState o in m_States.Values) o.enabled = false;
-            AnimationState s = State(animation);
-            s.enabled = true;
-            s.time = 0;
-            playHistory.Add(animation);
-            return true;
-        }
-        public void CrossFade(string animation, float fadeLength = 0.3f, PlayMode mode = PlayMode.StopSameLayer) => Play(animation, mode);
-        public AnimationState PlayQueued(string animation, QueueMode queue = QueueMode.CompleteOthers, PlayMode mode = PlayMode.StopSameLayer) { Play(animation, mode); return State(animation); }
-        public void Blend(string animation, float targetWeight = 1, float fadeLength = 0.3f) => State(animation).weight = targetWeight;
-        public void Stop() { foreach (AnimationState s in m_States.Values) { s.enabled = false; s.time = 0; } }
-        public void Stop(string name) { if (m_States.TryGetValue(name, out AnimationState s)) { s.enabled = false; s.time = 0; } }
-        public void Rewind() { foreach (AnimationState s in m_States.Values) s.time = 0; }
-        public void Rewind(string name) { if (m_States.TryGetValue(name, out AnimationState s)) s.time = 0; }
-        public void Sample() { }
-        public void AddClip(AnimationClip c, string newName) { if (c != null) { m_Clips.Add(c); State(newName).clip = c; } }
-        public void RemoveClip(string name) => m_States.Remove(name);
-        public AnimationClip GetClip(string name) => State(name)?.clip;
-        public int GetClipCount() => m_Clips.Count;
-        public IEnumerator GetEnumerator()
-        {
-            foreach (AnimationClip c in m_Clips) if (c != null) State(c.name);
-            if (clip != null) State(clip.name);
-            return m_States.Values.ToList().GetEnumerator();
-        }
     }
 }

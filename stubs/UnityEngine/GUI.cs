@@ -28,19 +28,4 @@ namespace UnityEngine
         public static bool Toggle(Rect position, bool value, string text) => value;
         public static float HorizontalSlider(Rect position, float value, float leftValue, float rightValue) => value;
     }
-
-    public static class GUILayout
-    {
-        public static bool Button(string text, params GUILayoutOption[] options) => false;
-        public static void Label(string text, params GUILayoutOption[] options) { }
-        public static void Space(float pixels) { }
-        public static void BeginHorizontal(params GUILayoutOption[] options) { }
-        public static void EndHorizontal() { }
-        public static void BeginVertical(params GUILayoutOption[] options) { }
-        public static void EndVertical() { }
-        public static GUILayoutOption Width(float width) => new GUILayoutOption();
-        public static GUILayoutOption Height(float height) => new GUILayoutOption();
-    }
-
-    public sealed class GUILayoutOption { }
 }

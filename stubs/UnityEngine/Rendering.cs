@@ -8,7 +8,6 @@ namespace UnityEngine
 {
     public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
     public enum FogMode { Linear = 1, Exponential = 2, ExponentialSquared = 3 }
-    public enum LightType { Spot = 0, Directional = 1, Point = 2, Area = 3 }
     public enum ShadowCastingMode { Off = 0, On = 1, TwoSided = 2, ShadowsOnly = 3 }
 
     public sealed class Shader : Object
@@ -108,7 +107,6 @@ namespace UnityEngine
     }
 
     public class MeshRenderer : Renderer { }
-    public class SkinnedMeshRenderer : Renderer { public Mesh sharedMesh; }
     public class SpriteRenderer : Renderer
     {
         public Sprite sprite;
@@ -116,18 +114,6 @@ namespace UnityEngine
         public bool flipX, flipY;
         public Vector2 size = Vector2.one;
     }
-    public class LineRenderer : Renderer
-    {
-        [NonSerialized] Vector3[] m_Positions = new Vector3[0];
-        public float startWidth = 1, endWidth = 1;
-        public Color startColor = Color.white, endColor = Color.white;
-        public bool useWorldSpace = true;
-        public int positionCount { get => m_Positions.Length; set => Array.Resize(ref m_Positions, value); }
-        public void SetPosition(int index, Vector3 p) => m_Positions[index] = p;
-        public Vector3 GetPosition(int index) => m_Positions[index];
-        public void SetPositions(Vector3[] p) { m_Positions = (Vector3[])p.Clone(); }
-    }
-    public class TrailRenderer : Renderer { public float time = 5; public void Clear() { } }
 
     public enum MeshTopology { Triangles = 0, Quads = 2, Lines = 3, LineStrip = 4, Points = 5 }
 
@@ -183,15 +169,6 @@ namespace UnityEngine
             }
             set { sharedMesh = value; m_Instanced = true; }
         }
-    }
-
-    public sealed class Light : Behaviour
-    {
-        public LightType type = LightType.Directional;
-        public Color color = Color.white;
-        public float intensity = 1;
-        public float range = 10;
-        public float spotAngle = 30;
     }
 
     public static class RenderSettings
@@ -387,52 +364,5 @@ namespace UnityEngine
         public ParticleSystemRenderMode renderMode;
         public float lengthScale = 2, velocityScale, cameraVelocityScale, maxParticleSize = 0.5f;
         public Mesh mesh;
-    }
-
-    [Serializable]
-    public struct Keyframe
-    {
-        public float time, value, inTangent, outTangent;
-        public Keyframe(float time, float value) { this.time = time; this.value = value; inTangent = outTangent = 0; }
-        public Keyframe(float time, float value, float inTangent, float outTangent) { this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent; }
-    }
-
-    // Evaluated piecewise-linearly between keys (Unity uses Hermite tangents).
-    [Serializable]
-    public class AnimationCurve
-    {
-        public Keyframe[] keys;
-        public AnimationCurve(params Keyframe[] keys) { this.keys = keys ?? new Keyframe[0]; Array.Sort(this.keys, (a, b) => a.time.CompareTo(b.time)); }
-        public AnimationCurve() : this(new Keyframe[0]) { }
-        public int length => keys.Length;
-        public Keyframe this[int index] => keys[index];
-        public int AddKey(float time, float value) { var l = new List<Keyframe>(keys) { new Keyframe(time, value) }; l.Sort((a, b) => a.time.CompareTo(b.time)); keys = l.ToArray(); return l.FindIndex(k => k.time == time); }
-        public float Evaluate(float time)
-        {
-            if (keys.Length == 0) return 0;
-            if (time <= keys[0].time) return keys[0].value;
-            for (int i = 1; i < keys.Length; i++)
-                if (time <= keys[i].time)
-                {
-                    float span = keys[i].time - keys[i - 1].time;
-                    return span <= 0 ? keys[i].value : Mathf.LerpUnclamped(keys[i - 1].value, keys[i].value, (time - keys[i - 1].time) / span);
-                }
-            return keys[keys.Length - 1].value;
-        }
-        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd) => new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd) => Linear(timeStart, valueStart, timeEnd, valueEnd);
-        public static AnimationCurve Constant(float timeStart, float timeEnd, float value) => Linear(timeStart, value, timeEnd, value);
-    }
-
-    [Serializable]
-    public struct LayerMask
-    {
-        int m_Mask;
-        public int value { get => m_Mask; set => m_Mask = value; }
-        public static implicit operator int(LayerMask mask) => mask.m_Mask;
-        public static implicit operator LayerMask(int intVal) => new LayerMask { m_Mask = intVal };
-        public static int NameToLayer(string layerName) => layerName == "Default" ? 0 : layerName == "UI" ? 5 : -1;
-        public static string LayerToName(int layer) => layer == 0 ? "Default" : layer == 5 ? "UI" : string.Empty;
-        public static int GetMask(params string[] layerNames) { int m = 0; foreach (string n in layerNames) { int l = NameToLayer(n); if (l >= 0) m |= 1 << l; } return m; }
     }
 }

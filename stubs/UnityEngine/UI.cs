@@ -56,35 +56,10 @@ namespace UnityEngine
         public void SetColor(Color c) => m_Color = c;
         public bool cull { get; set; }
     }
-
-    public static class RectTransformUtility
-    {
-        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint) => RectangleContainsScreenPoint(rect, screenPoint, null);
-        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
-        {
-            var c = new Vector3[4];
-            rect.GetWorldCorners(c);
-            return screenPoint.x >= c[0].x && screenPoint.x <= c[2].x && screenPoint.y >= c[0].y && screenPoint.y <= c[2].y;
-        }
-        public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
-        {
-            localPoint = rect.InverseTransformPoint(screenPoint);
-            return true;
-        }
-        public static bool ScreenPointToWorldPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector3 worldPoint)
-        {
-            worldPoint = screenPoint;
-            return true;
-        }
-        public static Vector2 WorldToScreenPoint(Camera cam, Vector3 worldPoint) => cam != null ? (Vector2)cam.WorldToScreenPoint(worldPoint) : (Vector2)worldPoint;
-    }
 }
 
 namespace UnityEngine.EventSystems
 {
-    public enum PointerEventDataInputButton { Left = 0, Right = 1, Middle = 2 }
-    public enum MoveDirection { Left = 0, Up = 1, Right = 2, Down = 3, None = 4 }
-
     public abstract class UIBehaviour : MonoBehaviour
     {
         public virtual bool IsActive() => isActiveAndEnabled;
@@ -104,7 +79,6 @@ namespace UnityEngine.EventSystems
         public void SetSelectedGameObject(GameObject selected, BaseEventData pointer) => currentSelectedGameObject = selected;
         public bool IsPointerOverGameObject() => false;
         public bool IsPointerOverGameObject(int pointerId) => false;
-        public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults) => raycastResults.Clear();
     }
 
     public abstract class AbstractEventData
@@ -122,16 +96,6 @@ namespace UnityEngine.EventSystems
         public GameObject selectedObject { get; set; }
     }
 
-    public struct RaycastResult
-    {
-        public GameObject gameObject { get; set; }
-        public float distance;
-        public int depth;
-        public Vector3 worldPosition;
-        public Vector2 screenPosition;
-        public bool isValid => gameObject != null;
-    }
-
     public class PointerEventData : BaseEventData
     {
         public enum InputButton { Left = 0, Right = 1, Middle = 2 }
@@ -142,8 +106,6 @@ namespace UnityEngine.EventSystems
         public GameObject rawPointerPress { get; set; }
         public GameObject pointerDrag { get; set; }
         public GameObject lastPress { get; }
-        public RaycastResult pointerCurrentRaycast { get; set; }
-        public RaycastResult pointerPressRaycast { get; set; }
         public List<GameObject> hovered = new List<GameObject>();
         public bool eligibleForClick { get; set; }
         public int pointerId { get; set; }
@@ -182,45 +144,6 @@ namespace UnityEngine.EventSystems
     public interface IUpdateSelectedHandler : IEventSystemHandler { void OnUpdateSelected(BaseEventData eventData); }
 
     // Delivers an event to the handlers on one object, as the event system would for a hit.
-    public static class ExecuteEvents
-    {
-        public delegate void EventFunction<T1>(T1 handler, BaseEventData eventData);
-        public static EventFunction<IPointerClickHandler> pointerClickHandler => (h, e) => h.OnPointerClick((PointerEventData)e);
-        public static EventFunction<IPointerDownHandler> pointerDownHandler => (h, e) => h.OnPointerDown((PointerEventData)e);
-        public static EventFunction<IPointerUpHandler> pointerUpHandler => (h, e) => h.OnPointerUp((PointerEventData)e);
-        public static EventFunction<IPointerEnterHandler> pointerEnterHandler => (h, e) => h.OnPointerEnter((PointerEventData)e);
-        public static EventFunction<IPointerExitHandler> pointerExitHandler => (h, e) => h.OnPointerExit((PointerEventData)e);
-        public static EventFunction<IBeginDragHandler> beginDragHandler => (h, e) => h.OnBeginDrag((PointerEventData)e);
-        public static EventFunction<IDragHandler> dragHandler => (h, e) => h.OnDrag((PointerEventData)e);
-        public static EventFunction<IEndDragHandler> endDragHandler => (h, e) => h.OnEndDrag((PointerEventData)e);
-        public static EventFunction<ISubmitHandler> submitHandler => (h, e) => h.OnSubmit(e);
-        public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler
-        {
-            if (target == null || !target.activeInHierarchy) return false;
-            bool any = false;
-            foreach (T h in target.GetComponents<T>())
-            {
-                if (h is Behaviour b && !b.isActiveAndEnabled) continue;
-                any = true;
-                functor(h, eventData);
-            }
-            return any;
-        }
-        public static GameObject ExecuteHierarchy<T>(GameObject root, BaseEventData eventData, EventFunction<T> callbackFunction) where T : IEventSystemHandler
-        {
-            for (Transform t = root != null ? root.transform : null; t != null; t = t.parent)
-                if (Execute(t.gameObject, eventData, callbackFunction)) return t.gameObject;
-            return null;
-        }
-    }
-
-    public class EventTrigger : MonoBehaviour
-    {
-        [Serializable] public class TriggerEvent : UnityEvent<BaseEventData> { }
-        [Serializable] public class Entry { public EventTriggerType eventID = EventTriggerType.PointerClick; public TriggerEvent callback = new TriggerEvent(); }
-        public List<Entry> triggers = new List<Entry>();
-    }
-    public enum EventTriggerType { PointerEnter = 0, PointerExit = 1, PointerDown = 2, PointerUp = 3, PointerClick = 4, Drag = 5, Drop = 6, Scroll = 7, UpdateSelected = 8, Select = 9, Deselect = 10, Move = 11, InitializePotentialDrag = 12, BeginDrag = 13, EndDrag = 14, Submit = 15, Cancel = 16 }
 }
 
 namespace UnityEngine.UI
@@ -578,132 +501,15 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Dropdown : Selectable
-    {
-        [Serializable]
-        public class OptionData
-        {
-            public string text;
-            public Sprite image;
-            public OptionData() { }
-            public OptionData(string text) { this.text = text; }
-            public OptionData(Sprite image) { this.image = image; }
-            public OptionData(string text, Sprite image) { this.text = text; this.image = image; }
-        }
-        [Serializable] public class DropdownEvent : UnityEvent<int> { }
-        [SerializeField] int m_Value;
-        public Text captionText;
-        public Image captionImage;
-        public List<OptionData> options = new List<OptionData>();
-        public DropdownEvent onValueChanged = new DropdownEvent();
-        public int value
-        {
-            get => m_Value;
-            set
-            {
-                int v = Mathf.Clamp(value, 0, Math.Max(0, options.Count - 1));
-                if (v == m_Value) return;
-                m_Value = v; RefreshShownValue(); onValueChanged.Invoke(v);
-            }
-        }
-        public void SetValueWithoutNotify(int input) { m_Value = Mathf.Clamp(input, 0, Math.Max(0, options.Count - 1)); RefreshShownValue(); }
-        public void AddOptions(List<OptionData> o) { options.AddRange(o); RefreshShownValue(); }
-        public void AddOptions(List<string> o) { options.AddRange(o.Select(s => new OptionData(s))); RefreshShownValue(); }
-        public void AddOptions(List<Sprite> o) { options.AddRange(o.Select(s => new OptionData(s))); RefreshShownValue(); }
-        public void ClearOptions() { options.Clear(); m_Value = 0; RefreshShownValue(); }
-        public void RefreshShownValue()
-        {
-            if (captionText != null) captionText.text = options.Count > 0 && m_Value < options.Count ? options[m_Value].text ?? string.Empty : string.Empty;
-        }
-        public void Show() { }
-        public void Hide() { }
-    }
-
-    public class Mask : UIBehaviour { public bool showMaskGraphic = true; }
-    public class RectMask2D : UIBehaviour { }
-    public class GraphicRaycaster : UIBehaviour { public bool ignoreReversedGraphics = true; }
-
-    public class CanvasScaler : UIBehaviour
-    {
-        public enum ScaleMode { ConstantPixelSize = 0, ScaleWithScreenSize = 1, ConstantPhysicalSize = 2 }
-        public enum ScreenMatchMode { MatchWidthOrHeight = 0, Expand = 1, Shrink = 2 }
-        public ScaleMode uiScaleMode;
-        public Vector2 referenceResolution = new Vector2(800, 600);
-        public ScreenMatchMode screenMatchMode;
-        public float matchWidthOrHeight;
-        public float scaleFactor = 1;
-        public float referencePixelsPerUnit = 100;
-    }
-
-    public class BaseMeshEffect : UIBehaviour { }
-    public class Shadow : BaseMeshEffect
-    {
-        public Color effectColor = new Color(0, 0, 0, 0.5f);
-        public Vector2 effectDistance = new Vector2(1, -1);
-        public bool useGraphicAlpha = true;
-    }
-    public class Outline : Shadow { }
-
-    public interface ILayoutElement { }
-    public class LayoutElement : UIBehaviour, ILayoutElement
+    public class LayoutElement : UIBehaviour
     {
         public bool ignoreLayout;
         public float minWidth = -1, minHeight = -1, preferredWidth = -1, preferredHeight = -1, flexibleWidth = -1, flexibleHeight = -1;
         public int layoutPriority = 1;
     }
-    public abstract class LayoutGroup : UIBehaviour
-    {
-        public RectOffset padding = new RectOffset();
-        public TextAnchor childAlignment;
-        public virtual void CalculateLayoutInputHorizontal() { }
-        public virtual void CalculateLayoutInputVertical() { }
-        public virtual void SetLayoutHorizontal() { }
-        public virtual void SetLayoutVertical() { }
-    }
-    public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
-    {
-        public float spacing;
-        public bool childForceExpandWidth = true, childForceExpandHeight = true, childControlWidth = true, childControlHeight = true;
-    }
-    public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
-    public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
-    public class GridLayoutGroup : LayoutGroup
-    {
-        public enum Corner { UpperLeft = 0, UpperRight = 1, LowerLeft = 2, LowerRight = 3 }
-        public enum Axis { Horizontal = 0, Vertical = 1 }
-        public enum Constraint { Flexible = 0, FixedColumnCount = 1, FixedRowCount = 2 }
-        public Vector2 cellSize = new Vector2(100, 100);
-        public Vector2 spacing;
-        public Corner startCorner;
-        public Axis startAxis;
-        public Constraint constraint;
-        public int constraintCount = 2;
-    }
-    public class ContentSizeFitter : UIBehaviour
-    {
-        public enum FitMode { Unconstrained = 0, MinSize = 1, PreferredSize = 2 }
-        public FitMode horizontalFit, verticalFit;
-        public void SetLayoutHorizontal() { }
-        public void SetLayoutVertical() { }
-    }
-    public static class LayoutRebuilder
-    {
-        public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot) { }
-        public static void MarkLayoutForRebuild(RectTransform rect) { }
-    }
 }
 
 namespace UnityEngine
 {
-    [Serializable]
-    public class RectOffset
-    {
-        public int left, right, top, bottom;
-        public RectOffset() { }
-        public RectOffset(int left, int right, int top, int bottom) { this.left = left; this.right = right; this.top = top; this.bottom = bottom; }
-        public int horizontal => left + right;
-        public int vertical => top + bottom;
-    }
-
     public enum TouchScreenKeyboardType { Default = 0, ASCIICapable = 1, NumbersAndPunctuation = 2, URL = 3, NumberPad = 4, PhonePad = 5, NamePhonePad = 6, EmailAddress = 7 }
 }
