@@ -56,4 +56,25 @@ public class BootTests : GameTest
         Assert.Equal("FR", SaveUtilities.registerCountry);
         Assert.Equal(1, PlayerPrefs.GetInt("ConnectOnStart", 0));
     }
+
+    [Fact]
+    public void PlayerWithAnAccountLogsInToTheGameServer()
+    {
+        using (StandInServer server = new StandInServer(System.IO.Path.Combine(DataFolder, "server")))
+        {
+            System.IO.File.WriteAllText(System.IO.Path.Combine(server.Folder, "players.json"),
+                "{\"GooglePlay:g123\": {\"uid\": \"77\", \"userName\": \"kaito\", \"nbFollowers\": \"12\"}}");
+            LihServerCommunication.lihServerMain = server.Url + "/lih";
+            GooglePlayGames.PlayGamesPlatform.TestSignIn("g123", "Kaito");
+            Boot();
+
+            Assert.Equal("77", LoadSceneHelper.Instance.GetData("Remote_UID"));
+            Assert.Equal("kaito", LoadSceneHelper.Instance.GetData("Remote_Name"));
+            Assert.Equal(true, LoadSceneHelper.Instance.GetData("Internet"));
+            Assert.False(SaveUtilities.canRegister);
+            // Twelve followers complete the first two follower achievements.
+            Assert.Equal(2, GooglePlayGames.PlayGamesPlatform.ReportedProgress.Count);
+            Assert.Contains(server.Requests, q => q.StartsWith("POST /lih/changeSettings.php"));
+        }
+    }
 }
