@@ -124,4 +124,20 @@ public class SaveTests : GameTest
             Headless.DeviceId = "0123456789abcdef0123456789abcdef";
         }
     }
+
+    [Fact]
+    public void OnIOSTheICloudSaveIsMergedAtBootAndEverySaveIsSentBack()
+    {
+        string cloud = OtherSave(() => PlayerPrefsSerializer.SetInt("level_a_scoreHard", 640));
+        iCloudManager.Instance.SetString("savedata", cloud);
+        Headless.Platform = RuntimePlatform.IPhonePlayer;
+        Boot();
+
+        Assert.Equal("Menus", ActiveScene);
+        Assert.Equal(640, PlayerPrefsSerializer.GetInt("level_a_scoreHard"));
+        PlayerPrefsSerializer.SetInt("level_b_scoreHard", 10);
+        PlayerPrefsSerializer.Save();
+        Assert.Equal(PlayerPrefs.GetString("savedata"), iCloudManager.Instance.Store["savedata"]);
+        Assert.Empty(Headless.Exceptions);
+    }
 }
