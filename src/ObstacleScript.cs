@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using Random = UnityEngine.Random;
 using Kits;
 
-public enum ObstacleType {SQUARE, CIRCLE, TRIANGLE_UP, TRIANGLE_DOWN};
-
 /// <summary>
 /// Pre-instantiates inactive copies of prefab.
 /// </summary>

@@ -730,8 +730,7 @@ internal class SequenceParser
 					if (inObstacle)
 					{
 						// A square obstacle whose block gave no usable Size is stored with size 2.
-						// sizeReaded is a field, so it carries between obstacles and is set back
-						// to false only in the branch at 713.
+						// sizeReaded is set back to false when an obstacle block opens.
 						if (tmpEventGlobal.getObstacleType() == ObstacleType.SQUARE && !sizeReaded)
 						{
 							tmpEventGlobal.setSize(2);
@@ -777,7 +776,6 @@ internal class SequenceParser
 						{
 							obstacleBracePending = false;
 							inObstacle = true;
-							// Only this path resets sizeReaded when an obstacle block opens.
 							sizeReaded = false;
 						}
 					}
@@ -868,6 +866,7 @@ internal class SequenceParser
 					if (lines[i][0] == '{')
 					{
 						inObstacle = true;
+						sizeReaded = false;
 					}
 					else
 					{

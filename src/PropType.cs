@@ -1,0 +1,1 @@
+public enum PropType { PropSmall, PropLarge, PropMoving }
