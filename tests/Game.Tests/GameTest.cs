@@ -42,6 +42,8 @@ public abstract class GameTest : IDisposable
         BelladexServerCommunication.belladexServerMain = NoServer;
         SaveUtilities.canRegister = false;
         Menu.instance = null;
+        SetStatic(typeof(AssetBundleManager), "<Instance>k__BackingField", null);
+        GameUtilities.planeTransform = null;
         LoadingScene.Register();
     }
 

@@ -1,0 +1,4 @@
+public enum RoadPlane
+{
+    Center, Left, Right
+}
