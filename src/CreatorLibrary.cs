@@ -12,6 +12,18 @@ public class CreatorLibrary : MonoBehaviour
     public GameObject noMatchingSongText;
     public GameObject noNotificationText;
     public Text notificationCountText;
+    public GameObject noInternetPopUp;
+    public GameObject errorPopUp;
+    public Text errorCodeText;
+
+    /// <summary>
+    /// Shows the error popup with the code of the step that failed (e.g. "8.1": the catalogue track was not fetched).
+    /// </summary>
+    public void showErrorPopUp(string code)
+    {
+        errorCodeText.text = code;
+        errorPopUp.SetActive(true);
+    }
 
     public void SearchOneTrack(string id)
     {

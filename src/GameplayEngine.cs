@@ -991,7 +991,7 @@ public class GameplayEngine : MonoBehaviour {
 			lastDust = dust.dustTime;
 		} else {
 			// Missed dust is still passed to the score, with no ratio.
-			score.AddDustScore();
+			score.AddDustScore(0);
 		}
 	}
 

@@ -295,8 +295,8 @@ public class IAPManager : MonoBehaviour, IStoreListener
     private string GetHex()
     {
         string s = SystemInfo.deviceUniqueIdentifier;
-        string t = "DEVICE_XOR_KEY_A_PLACEHOLDER";
-        string u = "DEVICE_XOR_KEY_B_PLACEHOLDER";
+        string t = "00112233445566778899aabbccddeeff"; // placeholder keys, in hex as XorWith reads them
+        string u = "ffeeddccbbaa99887766554433221100";
         return Extensions.XorWith(s,Extensions.XorWith(u,t));
     }
     private float restoreEndTime;

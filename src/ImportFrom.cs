@@ -235,7 +235,7 @@ class ImportFrom : MonoBehaviour
                 {
                     Debug.Log("Internet : API Search");
                     // Spaces become '+' in the search term, so "Daft Punk" is sent as "Daft+Punk".
-                    var cleanString     =    "https://itunes.apple.com/search?term=" + WWW.EscapeURL(itunesArtist).Replace(' ', '+') + "+" + WWW.EscapeURL(itunesTitle).Replace(' ', '+');
+                    var cleanString     =    SoundCloudCommunication.At("https://itunes.apple.com/search?term=") + WWW.EscapeURL(itunesArtist).Replace(' ', '+') + "+" + WWW.EscapeURL(itunesTitle).Replace(' ', '+');
                     WWW www = new WWW(cleanString + "&explicit=Yes&country=" + LoadSceneHelper.Instance.GetData("CountryCode") + "&media=music");
                     yield return www;
 

@@ -38,6 +38,47 @@ public static class SaveUtilities
         PlayerPrefsSerializer.Save();
     }
 
+    // Written by the character purchase (CharacterSelection, IAPManager).
+    public static bool AyaUnlocked()
+    {
+        return PlayerPrefsSerializer.GetInt("aya_unlocked", 0) == 1;
+    }
+
+    // True until the first music-catalogue search session (SoundCloudCommunication.Start); reading it records that one was made.
+    public static bool FirstSoundCloudQuery
+    {
+        get
+        {
+            bool first = PlayerPrefsSerializer.GetInt("soundcloud_queried", 0) == 0;
+            PlayerPrefsSerializer.SetInt("soundcloud_queried", 1);
+            return first;
+        }
+    }
+
+    // True while the gameplay achievement is still to be completed.
+    public static bool FirstFall
+    {
+        get { return PlayerPrefsSerializer.GetInt("achievement_first_falling", 0) == 0; }
+    }
+
+    public static bool FirstJumpOrb
+    {
+        get { return PlayerPrefsSerializer.GetInt("achievement_jump_over_orb", 0) == 0; }
+    }
+
+    // Lifetime star counts, added by each level's score.
+    public static int TotalPerfectStarsTapped
+    {
+        get { return PlayerPrefsSerializer.GetInt("total_perfect_stars", 0); }
+        set { PlayerPrefsSerializer.SetInt("total_perfect_stars", value); }
+    }
+
+    public static int TotalStarsTapped
+    {
+        get { return PlayerPrefsSerializer.GetInt("total_stars", 0); }
+        set { PlayerPrefsSerializer.SetInt("total_stars", value); }
+    }
+
     public static void CheckFollowersAchievement(int followers)
     {
         for (int i = 0; i < followerSteps.Length; i++)

@@ -10,6 +10,10 @@ using System.Text;
 class SoundCloudCommunication : MonoBehaviour
 {
   private static string oAuthToken = "client_id=YOUR_SOUNDCLOUD_CLIENT_ID";
+  // Headless setting: a base address (e.g. "http://127.0.0.1:5080") that the catalogue and store addresses are
+  // moved onto, their host kept as the first part of the path; null keeps them as written.
+  public static string serverOverride;
+  public static string At(string url) { return serverOverride == null ? url : serverOverride + "/" + url.Substring(url.IndexOf("//") + 2); }
   private static string authSuffix = string.Empty;
   private static bool hasCustomAuth;
   private static bool alreadySearched = true;
@@ -69,7 +73,7 @@ class SoundCloudCommunication : MonoBehaviour
     {
       // The id goes straight after the base URL. For example, "Track" with 42 gives
       // .../tracks/42.json?client_id=....
-      WWW www = new WWW (SoundCloudCmd[cmd]+arg+ ".json?" + oAuthToken);
+      WWW www = new WWW (At(SoundCloudCmd[cmd])+arg+ ".json?" + oAuthToken);
       yield return www;
       // Callers poll finishedCmd, then read json; neither is cleared before a new command.
       json = JSON.Parse(www.text);
@@ -82,7 +86,7 @@ class SoundCloudCommunication : MonoBehaviour
     try {
       WebClient outConnection = new WebClient();
       // Blocks the caller until the reply arrives; any network or parse failure returns null.
-      return JSON.Parse (outConnection.DownloadString ("http://api.soundcloud.com/tracks.json?q=" + queryString + "&limit=" + limit + "&" + oAuthToken));
+      return JSON.Parse (outConnection.DownloadString (At("http://api.soundcloud.com/tracks.json?q=") + queryString + "&limit=" + limit + "&" + oAuthToken));
     } catch {
       return null;
     }

@@ -961,7 +961,7 @@ public class SpawnSystem : MonoBehaviour
                     os.trackPosition = zone;
                     os.jumpable = false;
                     os.obstacle = true;
-                    os.StartCoroutine(os.CheckCollision(isFixedObstacle: true));
+                    os.StartCoroutine(os.CheckCollision(fadeAfterCollision: true));
 
                     BearAnimator.Instance.Bite(GameUtilities.GetTrackPosition(zone));
                 }
@@ -987,7 +987,7 @@ public class SpawnSystem : MonoBehaviour
                     os.trackPosition = 1.5f;
                     os.jumpable = false;
                     os.obstacle = true;
-                    os.StartCoroutine(os.CheckCollision(isFixedObstacle: true));
+                    os.StartCoroutine(os.CheckCollision(fadeAfterCollision: true));
 
                     BearAnimator.Instance.Strike(true, GameUtilities.GetTrackPosition(1.5f));
                 }
@@ -1013,7 +1013,7 @@ public class SpawnSystem : MonoBehaviour
                     os.trackPosition = 3.5f;
                     os.jumpable = false;
                     os.obstacle = true;
-                    os.StartCoroutine(os.CheckCollision(isFixedObstacle: true));
+                    os.StartCoroutine(os.CheckCollision(fadeAfterCollision: true));
 
                     BearAnimator.Instance.Strike(false, GameUtilities.GetTrackPosition(3.5f));
                 }

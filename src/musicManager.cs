@@ -1,10 +1,17 @@
+#if !UNITY_IPHONE // headless: the native functions are those of its stand-in (stubs/Plugins/IOSNative/MusicLibraryNative.cs)
+#define UNITY_IPHONE
+#define NATIVE_STAND_IN
+#endif
 using UnityEngine;
 using System.Runtime.InteropServices;
+#if NATIVE_STAND_IN
+using static MusicLibraryNative;
+#endif
 
 // Music Methods
 public class musicManager {
 
-	#if UNITY_IPHONE
+	#if UNITY_IPHONE && !NATIVE_STAND_IN
 	// methods imported from the .m file
 	[DllImport("__Internal")]
 	public static extern void _showMusicLibrary();

@@ -21,6 +21,7 @@ public static class Program
         // The game's server addresses stay their defaults in the code; here they point at this machine.
         LihServerCommunication.lihServerMain = server + "/lih";
         BelladexServerCommunication.belladexServerMain = server + "/belladex";
+        SoundCloudCommunication.serverOverride = server;
 
         LoadingScene.Register();
         Headless.LoadScene(LoadingScene.Name);

@@ -15,6 +15,7 @@ public static class PluginStandIns
         GooglePlayManager.TestReset();
         IOSNotificationController.TestReset();
         Everyplay.TestReset();
+        MusicLibraryNative.TestReset();
         AndroidRateUsPopUp.Created.Clear();
         AN_PoupsProxy.OpenedRatePages.Clear();
         AndroidMessage.Shown.Clear();

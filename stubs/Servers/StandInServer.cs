@@ -55,6 +55,7 @@ public class StandInServer : IDisposable
         Url = "http://127.0.0.1:" + port;
         listener.Prefixes.Add(Url + "/");
         GameServer.Register(this);
+        CatalogueServer.Register(this);
         AssetServer.Register(this);
         listener.Start();
         new Thread(Serve) { IsBackground = true }.Start();

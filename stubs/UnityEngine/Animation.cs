@@ -12,7 +12,13 @@ namespace UnityEngine
     public class RuntimeAnimatorController : Object
     {
         // Not in Unity: the state names the controller holds (HasState answers from it; empty = any state exists).
+        // The first is the base layer's entry state.
         public List<string> states = new List<string>();
+
+        // Not in Unity: the base layer's transitions, run as the frame loop advances the animator: from a state (null =
+        // any state) to another on a trigger, or with no trigger after exitTime seconds in the state at speed 1.
+        public class Transition { public string from, to, trigger; public float exitTime; }
+        public List<Transition> transitions = new List<Transition>();
     }
 
     public struct AnimatorStateInfo
@@ -53,6 +59,31 @@ namespace UnityEngine
         [NonSerialized] public readonly List<string> playHistory = new List<string>();           // every Play/CrossFade state, in order
         [NonSerialized] readonly Dictionary<int, string> m_LayerState = new Dictionary<int, string>();
         [NonSerialized] readonly Dictionary<int, float> m_LayerWeight = new Dictionary<int, float>();
+        [NonSerialized] float m_StateTime;
+        internal static readonly HashSet<Animator> s_Active = new HashSet<Animator>();
+
+        internal override void EngineEnable() => s_Active.Add(this);
+        internal override void EngineDisable() => s_Active.Remove(this);
+
+        string State(int layer) => m_LayerState.TryGetValue(layer, out string s) ? s : layer == 0 && runtimeAnimatorController != null && runtimeAnimatorController.states.Count > 0 ? runtimeAnimatorController.states[0] : null;
+
+        // Called by the frame loop after Update: the base layer follows the controller's transitions.
+        internal static void AdvanceAll()
+        {
+            foreach (Animator a in s_Active.ToArray())
+            {
+                var ts = a.runtimeAnimatorController?.transitions;
+                if (ts == null || ts.Count == 0) continue;
+                string s = a.State(0);
+                a.m_StateTime += (a.updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime) * a.speed;
+                foreach (RuntimeAnimatorController.Transition t in ts)
+                    if ((t.from == null || t.from == s) && t.to != s && (t.trigger != null ? a.triggers.Remove(t.trigger) : a.m_StateTime >= t.exitTime))
+                    {
+                        a.Play(t.to, 0);
+                        break;
+                    }
+            }
+        }
 
         public static int StringToHash(string name)
         {
@@ -66,7 +97,7 @@ namespace UnityEngine
         }
         static string Name(int hash) { lock (s_Names) return s_Names.TryGetValue(hash, out string n) ? n : "#" + hash; }
 
-        public string currentState => m_LayerState.TryGetValue(0, out string s) ? s : null;   // not in Unity
+        public string currentState => State(0);   // not in Unity
         public bool isInitialized => runtimeAnimatorController != null;
         public bool hasBoundPlayables => isInitialized;
         public int layerCount => Math.Max(1, m_LayerWeight.Count);
@@ -76,6 +107,7 @@ namespace UnityEngine
         public void Play(string stateName, int layer, float normalizedTime)
         {
             m_LayerState[Math.Max(0, layer)] = stateName;
+            if (layer <= 0) m_StateTime = 0;
             playHistory.Add(stateName);
         }
         public void Play(int stateNameHash) => Play(Name(stateNameHash), -1, float.NegativeInfinity);
@@ -114,7 +146,7 @@ namespace UnityEngine
         public float GetFloat(int id) => GetFloat(Name(id));
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) =>
-            new AnimatorStateInfo { m_Name = m_LayerState.TryGetValue(layerIndex, out string s) ? s : string.Empty, m_Length = 1, m_Speed = speed, m_NormalizedTime = 0 };
+            new AnimatorStateInfo { m_Name = State(layerIndex) ?? string.Empty, m_Length = 1, m_Speed = speed, m_NormalizedTime = 0 };
         public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) => default;
         public bool IsInTransition(int layerIndex) => false;
         public float GetLayerWeight(int layerIndex) => m_LayerWeight.TryGetValue(layerIndex, out float w) ? w : layerIndex == 0 ? 1 : 0;

@@ -75,21 +75,30 @@ namespace UnityEngine
         internal static AudioClip FromBytes(byte[] bytes, AudioType type, string name)
         {
             var clip = new AudioClip { name = name ?? string.Empty };
+            clip.Load(bytes, type);
+            return clip;
+        }
+
+        // A clip whose data is still downloading (WWW.GetAudioClip before the request ends); Load fills it.
+        internal static AudioClip Loading(string name) => new AudioClip { name = name ?? string.Empty, m_State = AudioDataLoadState.Loading };
+
+        internal void Load(byte[] bytes, AudioType type)
+        {
+            m_State = AudioDataLoadState.Loaded;
             try
             {
                 bool isWav = bytes.Length > 12 && bytes[0] == 'R' && bytes[1] == 'I' && bytes[2] == 'F' && bytes[3] == 'F';
-                if (isWav) clip.ReadWav(bytes);
-                else if (type == AudioType.MPEG || type == AudioType.UNKNOWN || type == AudioType.ACC) clip.ReadMp3(bytes);
-                else clip.m_State = AudioDataLoadState.Failed;
+                if (isWav) ReadWav(bytes);
+                else if (type == AudioType.MPEG || type == AudioType.UNKNOWN || type == AudioType.ACC) ReadMp3(bytes);
+                else m_State = AudioDataLoadState.Failed;
             }
             catch (Exception e)
             {
                 Debug.LogWarning("AudioClip " + name + ": cannot decode (" + e.Message + ")");
-                clip.m_State = AudioDataLoadState.Failed;
-                clip.m_Data = new float[0];
-                clip.m_Samples = 0;
+                m_State = AudioDataLoadState.Failed;
+                m_Data = new float[0];
+                m_Samples = 0;
             }
-            return clip;
         }
 
         void ReadWav(byte[] b)
@@ -234,7 +243,7 @@ namespace UnityEngine
             foreach (AudioSource s in new List<AudioSource>(s_Playing))
             {
                 if (!s || !s.isActiveAndEnabled || s.clip == null) { s.m_Playing = false; s_Playing.Remove(s); continue; }
-                if (s.m_Paused) continue;
+                if (s.m_Paused || s.clip.loadState == AudioDataLoadState.Loading) continue;   // a streamed clip starts when its data comes
                 float step = dt * s.pitch;
                 if (s.m_Delay > 0) { float d = Math.Min(s.m_Delay, dt); s.m_Delay -= d; step = (dt - d) * s.pitch; }
                 s.m_Time += step;

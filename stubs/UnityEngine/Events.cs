@@ -42,7 +42,9 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction<T0> call) => AddDelegate(call);
         public void RemoveListener(UnityAction<T0> call) => RemoveDelegate(call);
-        public void Invoke(T0 arg0) { foreach (Delegate d in Snapshot()) ((UnityAction<T0>)d)(arg0); }
+        // Not in Unity's runtime API: a call without the argument, as a persistent call set in the inspector.
+        public void AddPersistentListener(UnityAction call) => AddDelegate(call);
+        public void Invoke(T0 arg0) { foreach (Delegate d in Snapshot()) if (d is UnityAction a) a(); else ((UnityAction<T0>)d)(arg0); }
     }
 
     [Serializable]

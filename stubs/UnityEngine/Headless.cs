@@ -73,6 +73,7 @@ namespace UnityEngine
                 CallAll(m => m.Update);
                 Scheduler.Resume(false);
                 Scheduler.RunInvokes();
+                Animator.AdvanceAll();
                 CallAll(m => m.LateUpdate);
                 AudioSource.AdvanceAll(FrameTime);
                 Scheduler.Resume(true);
@@ -172,6 +173,7 @@ namespace UnityEngine
             Lifecycle.ClearDeferred();
             Resources.ClearCache();
             AudioSource.s_Playing.Clear();
+            Animator.s_Active.Clear();
             WWW.s_Pending.Clear();
             SceneManagement.SceneManager.Reset();
             Time.Reset();

@@ -79,6 +79,80 @@ namespace UnityEngine.EventSystems
         public void SetSelectedGameObject(GameObject selected, BaseEventData pointer) => currentSelectedGameObject = selected;
         public bool IsPointerOverGameObject() => false;
         public bool IsPointerOverGameObject(int pointerId) => false;
+
+        // The input module's part: a touch (or the left mouse button when no finger touches) that begins presses the
+        // topmost raycast target under it; when it ends, the pressed object gets the release, and a click if the
+        // pointer is still over it.
+        readonly Dictionary<int, GameObject> m_Pressed = new Dictionary<int, GameObject>();
+        void Update()
+        {
+            foreach (Touch t in Input.touches)
+                Pointer(t.fingerId, t.position, t.phase == TouchPhase.Began, t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled);
+            if (Input.touchCount == 0) Pointer(-1, Input.mousePosition, Input.GetMouseButtonDown(0), Input.GetMouseButtonUp(0));
+        }
+
+        void Pointer(int id, Vector2 position, bool down, bool up)
+        {
+            var data = new PointerEventData(this) { pointerId = id, position = position, pressPosition = position };
+            if (down)
+            {
+                GameObject hit = Raycast(position);
+                data.pointerPress = m_Pressed[id] = Handler<IPointerDownHandler>(hit) ?? Handler<IPointerClickHandler>(hit);
+                Send<IPointerDownHandler>(m_Pressed[id], h => h.OnPointerDown(data));
+            }
+            if (up && m_Pressed.TryGetValue(id, out GameObject pressed))
+            {
+                m_Pressed.Remove(id);
+                Send<IPointerUpHandler>(pressed, h => h.OnPointerUp(data));
+                if (pressed != null && Handler<IPointerClickHandler>(Raycast(position)) == pressed) Send<IPointerClickHandler>(pressed, h => h.OnPointerClick(data));
+            }
+        }
+
+        // The first object from go up its parents with an enabled handler of the event.
+        static GameObject Handler<T>(GameObject go)
+        {
+            for (Transform t = go != null ? go.transform : null; t != null; t = t.parent)
+                if (t.GetComponents<T>().Any(h => !(h is Behaviour b) || b.isActiveAndEnabled)) return t.gameObject;
+            return null;
+        }
+
+        static void Send<T>(GameObject go, Action<T> call)
+        {
+            if (go == null) return;
+            foreach (T h in go.GetComponents<T>())
+                if (!(h is Behaviour b) || b.isActiveAndEnabled) call(h);
+        }
+
+        // The last graphic drawn under the point (children after parents, later siblings on top) whose canvas groups let rays through.
+        static GameObject Raycast(Vector2 point)
+        {
+            GameObject top = null;
+            foreach (GameObject go in Headless.s_Objects.ToArray())
+                if (go.transform.parent == null) Walk(go.transform, point, ref top);
+            return top;
+        }
+
+        static void Walk(Transform t, Vector2 point, ref GameObject top)
+        {
+            if (!t.gameObject.activeInHierarchy) return;
+            CanvasGroup group = t.GetComponent<CanvasGroup>();
+            if (group != null && group.enabled && !group.blocksRaycasts) return;
+            UI.Graphic g = t.GetComponent<UI.Graphic>();
+            if (g != null && g.enabled && g.raycastTarget && Contains(g.rectTransform, point)) top = t.gameObject;
+            foreach (Transform child in t) Walk(child, point, ref top);
+        }
+
+        // Screen pixels: the root canvas covers the screen around its centre.
+        static bool Contains(RectTransform r, Vector2 point)
+        {
+            Canvas canvas = r != null ? r.GetComponentInParent<Canvas>() : null;
+            if (canvas == null) return false;
+            var c = new Vector3[4];
+            r.GetWorldCorners(c);
+            Vector2 a = canvas.rootCanvas.transform.InverseTransformPoint(c[0]), b = canvas.rootCanvas.transform.InverseTransformPoint(c[2]);
+            Vector2 p = point - new Vector2(Screen.width, Screen.height) / 2;
+            return p.x >= Math.Min(a.x, b.x) && p.x <= Math.Max(a.x, b.x) && p.y >= Math.Min(a.y, b.y) && p.y <= Math.Max(a.y, b.y);
+        }
     }
 
     public abstract class AbstractEventData
@@ -143,7 +217,22 @@ namespace UnityEngine.EventSystems
     public interface ICancelHandler : IEventSystemHandler { void OnCancel(BaseEventData eventData); }
     public interface IUpdateSelectedHandler : IEventSystemHandler { void OnUpdateSelected(BaseEventData eventData); }
 
-    // Delivers an event to the handlers on one object, as the event system would for a hit.
+    public enum EventTriggerType { PointerEnter = 0, PointerExit = 1, PointerDown = 2, PointerUp = 3, PointerClick = 4 }
+
+    // Calls set in the inspector for the pointer events that reach its object.
+    public class EventTrigger : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, IPointerDownHandler, IPointerUpHandler, IPointerClickHandler
+    {
+        [Serializable] public class TriggerEvent : UnityEvent<BaseEventData> { }
+        [Serializable] public class Entry { public EventTriggerType eventID = EventTriggerType.PointerClick; public TriggerEvent callback = new TriggerEvent(); }
+        public List<Entry> triggers = new List<Entry>();
+
+        void Execute(EventTriggerType id, BaseEventData data) { foreach (Entry e in triggers) if (e.eventID == id) e.callback.Invoke(data); }
+        public virtual void OnPointerEnter(PointerEventData eventData) => Execute(EventTriggerType.PointerEnter, eventData);
+        public virtual void OnPointerExit(PointerEventData eventData) => Execute(EventTriggerType.PointerExit, eventData);
+        public virtual void OnPointerDown(PointerEventData eventData) => Execute(EventTriggerType.PointerDown, eventData);
+        public virtual void OnPointerUp(PointerEventData eventData) => Execute(EventTriggerType.PointerUp, eventData);
+        public virtual void OnPointerClick(PointerEventData eventData) => Execute(EventTriggerType.PointerClick, eventData);
+    }
 }
 
 namespace UnityEngine.UI

@@ -30,6 +30,7 @@ namespace UnityEngine
         byte[] m_Bytes = new byte[0];
         string m_Error;
         Dictionary<string, string> m_Headers = new Dictionary<string, string>();
+        readonly List<(AudioClip clip, AudioType type)> m_Clips = new List<(AudioClip, AudioType)>();
 
         public WWW(string url) : this(url, (byte[])null, (Dictionary<string, string>)null) { }
         public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
@@ -103,6 +104,7 @@ namespace UnityEngine
                 if (!w.m_Task.Wait(TimeSpan.FromSeconds(Headless.NetworkTimeout)))
                     w.m_Error = "Request timeout";
                 w.m_Done = true;
+                foreach (var c in w.m_Clips) c.clip.Load(w.m_Error == null ? w.m_Bytes : new byte[0], c.type);
                 lock (s_Pending) s_Pending.Remove(w);
             }
         }
@@ -130,7 +132,12 @@ namespace UnityEngine
         public AudioClip GetAudioClip(bool threeD, bool stream, AudioType audioType)
         {
             if (audioType == AudioType.UNKNOWN) audioType = AudioClip.TypeOf(m_Url);
-            return AudioClip.FromBytes(bytes, audioType, Path.GetFileNameWithoutExtension(m_Url.Split('?')[0]));
+            string name = Path.GetFileNameWithoutExtension(m_Url.Split('?')[0]);
+            if (m_Done) return AudioClip.FromBytes(bytes, audioType, name);
+            // Asked before the request ends: the clip is Loading until the frame that ends the request fills it.
+            AudioClip clip = AudioClip.Loading(name);
+            m_Clips.Add((clip, audioType));
+            return clip;
         }
         public AudioClip GetAudioClipCompressed() => GetAudioClip();
         public AudioClip GetAudioClipCompressed(bool threeD) => GetAudioClip(threeD);

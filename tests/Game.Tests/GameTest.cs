@@ -42,6 +42,9 @@ public abstract class GameTest : IDisposable
         BelladexServerCommunication.belladexServerMain = NoServer;
         SaveUtilities.canRegister = false;
         Menu.instance = null;
+        SoundCloudSelect.scc = null;
+        SoundCloudCommunication.serverOverride = NoServer;
+        MenuSounds.Instance = null;
         SetStatic(typeof(AssetBundleManager), "<Instance>k__BackingField", null);
         GameUtilities.planeTransform = null;
         LoadingScene.Register();

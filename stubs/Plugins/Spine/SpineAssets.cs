@@ -4,10 +4,23 @@ using UnityEngine;
 
 public class AtlasAsset : ScriptableObject
 {
+    public TextAsset atlasFile;
+    public Material[] materials = new Material[0];
+
+    public Spine.Atlas GetAtlas()
+    {
+        return new Spine.Atlas(atlasFile != null ? atlasFile.text : null);
+    }
 }
 
 public class SkeletonDataAsset : ScriptableObject
 {
+    public TextAsset skeletonJSON;
+
+    public Spine.SkeletonData GetSkeletonData(bool quiet)
+    {
+        return new Spine.SkeletonData(skeletonJSON != null ? skeletonJSON.text : null);
+    }
 }
 
 public class SpineSlot : PropertyAttribute
@@ -25,5 +38,9 @@ public class SpineAttachment : PropertyAttribute
 }
 
 public class SpineAtlasRegion : PropertyAttribute
+{
+}
+
+public class SpineAnimation : PropertyAttribute
 {
 }

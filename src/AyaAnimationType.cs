@@ -1,0 +1,1 @@
+public enum AyaAnimationType { Idle, Star, Obstacle, Dust }

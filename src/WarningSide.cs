@@ -1,0 +1,1 @@
+public enum WarningSide { Back, Left, Right, Front }

@@ -1,0 +1,12 @@
+// Stand-in for the Standard Assets image effect BlurOptimized: its settings only; nothing is drawn.
+using UnityEngine;
+
+namespace UnityStandardAssets.ImageEffects
+{
+    public class BlurOptimized : MonoBehaviour
+    {
+        [Range(0, 2)] public int downsample = 1;
+        [Range(0f, 10f)] public float blurSize = 3f;
+        [Range(1, 4)] public int blurIterations = 2;
+    }
+}
