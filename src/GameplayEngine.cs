@@ -811,16 +811,17 @@ public class GameplayEngine : MonoBehaviour {
 		LoadSceneHelper.Instance.Remove("musicoffset");
 		GameUtilities.stopped = false;
 		PlayerMove.Instance.LockMovement = false;
-		GameUtilities.audioObject.Stop();
 		// The current audio time is passed on so the editor can open at the same point in the
 		// track.
 		LoadSceneHelper.Instance.Add("EditOffset", GameUtilities.GetCurrentAudioTime());
+		GameUtilities.audioObject.Stop();
 		ScreenFade.Instance.FadeIn(0.5f, "Creator", EmptyAll, false);
 		SpawnSystem.Instance.end = true;
 	}
 
+	public string localLevelServer = @"http://203.0.113.3/leveldata/";
 	public void Upload(bool local) {
-		string dateServ = local ? @"http://203.0.113.3/leveldata/" : @"http://www.levels.example/leveldata/";
+		string dateServ = local ? localLevelServer : @"http://www.levels.example/leveldata/";
 		StartCoroutine(SeqUpload.UploadLevel(GameUtilities.lastSeq, GameUtilities.lastSeb, dateServ));
 	}
 

@@ -6,16 +6,15 @@ using UnityEngine;
 /// </summary>
 public class LevelUnlockManager : MonoBehaviour
 {
-    // One per story level: whether all its stars were won in normal and in hard.
+    // One per story level, numbered from 1: whether all its stars were won in normal and in hard, kept in the save.
     [Serializable]
     public class Level
     {
-        public bool starsCompleteNormal, starsCompleteHard;
+        public int number;
 
         public void SetStarsComplete(bool normal)
         {
-            if (normal) starsCompleteNormal = true;
-            else starsCompleteHard = true;
+            PlayerPrefsSerializer.SetInt("story_level_" + number + (normal ? "_starsnormal" : "_starshard"), 1);
         }
     }
 

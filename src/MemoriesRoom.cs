@@ -278,7 +278,7 @@ public class MemoriesRoom : MonoBehaviour
 
 	public void PlayAnimation( string animation )
 	{
-		ZensavikRoomAnim.Instance.SetAnimation( ZensavikRoomAnim.AnimationTrack.MainAnimation , animation );
+		ZensavikRoomAnim.Instance.SetAnimation( ZensavikRoomAnim.AnimationTrack.MainAnimation , animation , false );
 	}
 
 	public void EndEllypsis()

@@ -25,6 +25,11 @@ public class Menu : MonoBehaviour
         instance = this;
     }
 
+    void Start()
+    {
+        StartCoroutine(RefreshNotificationCount());
+    }
+
     void OnDestroy()
     {
         if (instance == this)
@@ -43,12 +48,31 @@ public class Menu : MonoBehaviour
         ScreenFade.Instance.FadeIn(2, "KaitoAdventure");
     }
 
+    // The game-service buttons: sign in, and once signed in the achievements and leaderboards.
+    public void ConnectGooglePlay()
+    {
+        SocialInitialization.ConnectToGplay();
+    }
+
+    public void ShowAchievements()
+    {
+        GlobalScript.Instance.ShowAchievements();
+    }
+
+    public void ShowLeaderBoards()
+    {
+        GlobalScript.Instance.ShowLeaderBoards();
+    }
+
     /// <summary>
+    /// Shows the game-service buttons for the sign-in state (the login ends here, signed in or not).
     /// Refreshes the notification cache from the server when it is stale, then shows how many
     /// notifications it holds.
     /// </summary>
     public IEnumerator RefreshNotificationCount()
     {
+        googleServiceButtons[0].SetActive(!Social.localUser.authenticated);
+        googleServiceButtons[1].SetActive(Social.localUser.authenticated);
         string path = Application.temporaryCachePath + "/notifications.cache";
         string uid = (string)LoadSceneHelper.Instance.GetData("Remote_UID", "0");
         if (uid != "0" && SocialInitialization.isInternet() && LibraryCache.isCacheNeedUpdate(path))

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Menu audio singleton: the buttons' validate and cancel sounds.
+/// Menu audio singleton: the buttons' validate and cancel sounds, the menus' music and the banks of its sound effects.
 /// </summary>
 public class MenuSounds : MonoBehaviour
 {
@@ -12,6 +12,7 @@ public class MenuSounds : MonoBehaviour
 	public AudioClip cancelClip;
 	// The menus' music, faded out when a level starts.
 	public AudioSource music;
+	public SoundEffects sfx;
 
 	void Awake()
 	{
@@ -26,6 +27,12 @@ public class MenuSounds : MonoBehaviour
 	public void CancelSound()
 	{
 		source.PlayOneShot(cancelClip);
+	}
+
+	// Plays a bank of sfx: fades in over fade seconds; id picks the bank's clip from 1, 0 a random one.
+	public void PlaySfx(string bank, float fade = 0, int id = 0)
+	{
+		sfx.PlaySound(bank, fade, id);
 	}
 
 	public void MainMusicStop(float fade)

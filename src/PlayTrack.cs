@@ -439,6 +439,7 @@ class Playtrack : MonoBehaviour
     /// </summary>
     public void downloaded()
     {
+        trackDownloaded = true;
         download.gameObject.SetActive(false);
         play.gameObject.SetActive(true);
         edit.gameObject.SetActive(false);

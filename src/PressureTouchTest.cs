@@ -48,7 +48,7 @@ public class PressureTouchTest : MonoBehaviour {
 
         foreach (Touch touch in Input.touches)
         {
-            Vector2 pos = touch.position;
+            Vector2 pos = new Vector2(touch.position.x / Screen.width, touch.position.y / Screen.height);
             if (pos.y > minAnchor.y && pos.y < maxAnchor.y && pos.x > minAnchor.x && pos.x < maxAnchor.x)
             {
                 Debug.Log("¤Pressure:" + touch.pressure);

@@ -44,6 +44,32 @@ public static class SaveUtilities
         return PlayerPrefsSerializer.GetInt("aya_unlocked", 0) == 1;
     }
 
+    public static LevelSaveData GetSaveData(string uid)
+    {
+        return new LevelSaveData(uid);
+    }
+
+    // Story levels open in order: the first one without a saved score is the last unlocked.
+    public static int LastUnlockedLevel
+    {
+        get
+        {
+            int level = 1;
+            while (GetSaveData("zensavikL" + level).scoreNormal > 0 || GetSaveData("zensavikL" + level).scoreHard > 0)
+            {
+                level++;
+            }
+            return level;
+        }
+    }
+
+    // The last phone story read in the memories room, counted from 1.
+    public static int LastStorySeen
+    {
+        get { return PlayerPrefsSerializer.GetInt("story_last_seen", 0); }
+        set { PlayerPrefsSerializer.SetInt("story_last_seen", value); }
+    }
+
     // True until the first music-catalogue search session (SoundCloudCommunication.Start); reading it records that one was made.
     public static bool FirstSoundCloudQuery
     {

@@ -352,7 +352,7 @@ class TrackDownload : MonoBehaviour
     {
         // Spaces become "+" before escaping, so they reach the store search as an escaped plus
         // sign.
-        string cleanString = "https://itunes.apple.com/search?term=" + WWW.EscapeURL(iTunesTrackTitle.Replace(' ', '+'));
+        string cleanString = SoundCloudCommunication.At("https://itunes.apple.com/search?term=") + WWW.EscapeURL(iTunesTrackTitle.Replace(' ', '+'));
         WWW www = new WWW(cleanString + "&explicit=Yes&country=" + LoadSceneHelper.Instance.GetData("CountryCode", null) + "&media=music");
         yield return www;
         JSONNode node = JSON.Parse(www.text);

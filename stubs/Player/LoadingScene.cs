@@ -6,6 +6,8 @@ using UnityEngine.UI;
 public static class LoadingScene
 {
     public const string Name = "LoadingScene";
+    // The story levels (the game logs levels 1 to 13).
+    const int StoryLevels = 13;
 
     // The products the store lists; custo products unlock the save key named by custoName.
     static readonly IAPManager.InAppProduct[] products =
@@ -36,6 +38,8 @@ public static class LoadingScene
         script.saveHelper = global.AddComponent<SaveHelperScript>();
         script.saveHelper.mergePrefs = new PlayerPrefsSerializer.MergePrefsArray[0];
         script.levelUnlock = global.AddComponent<LevelUnlockManager>();
+        script.levelUnlock.levels = new LevelUnlockManager.Level[StoryLevels];
+        for (int i = 0; i < StoryLevels; i++) script.levelUnlock.levels[i] = new LevelUnlockManager.Level { number = i + 1 };
         script.iCloudSync = global.AddComponent<ICloudSync>();
         script.notificationScheduler = global.AddComponent<NotificationScheduler>();
         script.backButton = global.AddComponent<BackButton>();

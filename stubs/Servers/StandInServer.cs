@@ -57,6 +57,7 @@ public class StandInServer : IDisposable
         GameServer.Register(this);
         CatalogueServer.Register(this);
         AssetServer.Register(this);
+        LevelServer.Register(this);
         listener.Start();
         new Thread(Serve) { IsBackground = true }.Start();
     }

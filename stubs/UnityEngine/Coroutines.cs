@@ -127,6 +127,7 @@ namespace UnityEngine
                     Headless.ReportException(e);
                     return;
                 }
+                if (c.m_Done) return;   // the step stopped its own coroutine (deactivated or destroyed its object)
                 if (!moved) { c.m_Stack.Pop(); continue; }
                 object y = top.Current;
                 c.m_YieldFrame = Time.frameCount;

@@ -168,6 +168,7 @@ namespace UnityEngine
             s_Objects.Clear();
             s_Behaviours.Clear();
             s_ScriptableObjects.Clear();
+            SceneLoaders.Clear();
             s_PendingDestroy.Clear();
             Scheduler.Clear();
             Lifecycle.ClearDeferred();

@@ -57,7 +57,7 @@ namespace UnityEngine
             s_Pending = new HashSet<KeyCode>();
         }
         internal static void EndFrame() { s_Down.Clear(); s_Up.Clear(); }
-        internal static void Reset() { s_Pending.Clear(); s_Down.Clear(); s_Held.Clear(); s_Up.Clear(); }
+        internal static void Reset() { s_Pending.Clear(); s_Down.Clear(); s_Held.Clear(); s_Up.Clear(); touchPressureSupported = false; }
 
         public static bool GetKeyDown(KeyCode key) => s_Down.Contains(key);
         public static bool GetKey(KeyCode key) => s_Held.Contains(key);

@@ -80,6 +80,8 @@ public class CustomizationTests : GameTest
         panel.SetActive(false);
         menu = Child(panel, "Menu").AddComponent<CustomizationMenu>();
         menu.menuScript = new GameObject("KaitoAdventure").AddComponent<KaitoAdventure>();
+        menu.menuScript.levelsCanvasGroup = new GameObject("Levels").AddComponent<CanvasGroup>();
+        menu.menuScript.levelInfoCanvasGroup = new GameObject("LevelInfo").AddComponent<CanvasGroup>();
         menu.global = global;
         menu.categoryContainer = Child(panel, "Rows");
         menu.categoryPrefab = row;

@@ -20,6 +20,7 @@ public abstract class GameTest : IDisposable
         DataFolder = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
         Headless.DataFolder = DataFolder;
         Headless.Platform = RuntimePlatform.Android;
+        Headless.Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         Headless.Reset();
         PluginStandIns.ResetAll();
         iCloudManager.Instance.Store.Clear();
@@ -45,8 +46,21 @@ public abstract class GameTest : IDisposable
         SoundCloudSelect.scc = null;
         SoundCloudCommunication.serverOverride = NoServer;
         MenuSounds.Instance = null;
+        SetStatic(typeof(ZensavikRoomAnim), "<Instance>k__BackingField", null);
         SetStatic(typeof(AssetBundleManager), "<Instance>k__BackingField", null);
         GameUtilities.planeTransform = null;
+        GameUtilities.ClearAll();
+        GameUtilities.globalSyncOffset = 0;
+        GameUtilities.pressureTouchEnabled = true;
+        GameUtilities.pressureSensitivity = .8f;
+        SpawnSystem.Instance = null;
+        ScoreDisplay.Instance = null;
+        PlayerMove.Instance = null;
+        TextureScroll.speed = .5f;
+        SetStatic(typeof(Aya.AyaYellAnimations), "<Instance>k__BackingField", null);
+        SetStatic(typeof(BearAnimator), "<Instance>k__BackingField", null);
+        SetStatic(typeof(StarLink), "r", default(Rect));
+        SetStatic(typeof(StarLink), "yFactor", 0f);
         LoadingScene.Register();
     }
 

@@ -8,7 +8,7 @@ public class LinkTests : GameTest
     public LinkTests()
     {
         // The objects these scenes hold that the links reach.
-        Headless.SceneLoaders["Menus"] = () => new GameObject("Menu").AddComponent<Menu>();
+        Headless.SceneLoaders["Menus"] = () => MenuTests.BuildMenus();
         Headless.SceneLoaders["CreatorMenus"] = () =>
         {
             GameObject lists = new GameObject("TrackLists");
@@ -44,7 +44,8 @@ public class LinkTests : GameTest
         GlobalScript.Instance.ProcessUrl("http://www.rhythmrunner.example/track?id=42");
         Headless.Run(4);
         Assert.Equal("CreatorMenus", ActiveScene);
-        Assert.Equal("42", LoadSceneHelper.Instance.GetData("TrackSearch"));
+        // The library took the link's track to show.
+        Assert.False(LoadSceneHelper.Instance.KeyExists("TrackSearch"));
 
         // Within the library the search runs at once.
         GlobalScript.Instance.ProcessUrl("lihgame://track?id=7");

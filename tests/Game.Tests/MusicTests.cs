@@ -22,6 +22,11 @@ public class MusicTests : GameTest
             library.noInternetPopUp = Hidden("NoInternet");
             library.errorPopUp = Hidden("Error");
             library.errorCodeText = new GameObject("ErrorCode").AddComponent<Text>();
+            library.trackLists = new GameObject("TrackLists").AddComponent<TrackLists>();
+            library.trackLists.ui = library;
+            library.trackLists.noInternet = Hidden("NoInternet");
+            library.trackLists.loadingGO = Hidden("ListLoading");
+            library.trackLists.dataZone = new GameObject("Rows");
             new GameObject("TrackDownload").AddComponent<TrackDownload>();
 
             GameObject panel = Hidden("SoundCloud");

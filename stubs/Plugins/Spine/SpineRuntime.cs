@@ -156,6 +156,11 @@ namespace Spine
             return entry;
         }
 
+        public void ClearTrack(int trackIndex)
+        {
+            tracks.Remove(trackIndex);
+        }
+
         public TrackEntry GetCurrent(int trackIndex)
         {
             List<TrackEntry> track;
