@@ -90,12 +90,12 @@ public class GameplayTests : GameTest
     // ---- playing ----
 
     // Boots the game, then opens the level with the keys the level menus hand on, as they do through the fade.
-    void Open(GameDifficulty difficulty = GameDifficulty.UserNormal, bool editor = false, string uid = "")
+    void Open(GameDifficulty difficulty = GameDifficulty.UserNormal, bool editor = false, string uid = "", float musicOffset = 0)
     {
         Boot();
         LoadSceneHelper.Instance.Add("sequence", "@DATA@/Levels/run.seq");
         LoadSceneHelper.Instance.Add("difficulty", difficulty);
-        LoadSceneHelper.Instance.Add("musicoffset", 0f);
+        LoadSceneHelper.Instance.Add("musicoffset", musicOffset);
         LoadSceneHelper.Instance.Add("trackauthor", "Me");
         LoadSceneHelper.Instance.Add("editor", editor);
         LoadSceneHelper.Instance.Add("uid", uid);
@@ -115,12 +115,14 @@ public class GameplayTests : GameTest
 
     static void Touch(Vector2 at, TouchPhase phase, float pressure = 1)
     {
+        Touch t = new Touch { fingerId = 1, position = at, phase = phase, pressure = pressure, maximumPossiblePressure = 6 };
         Headless.Touches.Clear();
-        Headless.Touches.Add(new Touch { fingerId = 1, position = at, phase = phase, pressure = pressure, maximumPossiblePressure = 6 });
+        Headless.Touches.Add(t);
         Headless.Frame();
         // The finger stays down, still, until it moves or lifts.
         Headless.Touches.Clear();
-        if (phase != TouchPhase.Ended) Headless.Touches.Add(new Touch { fingerId = 1, position = at, phase = TouchPhase.Stationary, pressure = pressure, maximumPossiblePressure = 6 });
+        t.phase = TouchPhase.Stationary;
+        if (phase != TouchPhase.Ended) Headless.Touches.Add(t);
     }
 
     static void Tap(Vector2 at)
@@ -144,13 +146,8 @@ public class GameplayTests : GameTest
     [Fact]
     public void UserLevelOpensFromItsKeysLoadsMusicAndKitAndStarts()
     {
-        WriteLevel(10, "Time:0 Speed:20", "Time:1000 Star:1", "Time:4000 Star:4", "Time:5000 Obstacle:{ Type:Circle Position:2 Size:1 Id:12 }", "Time:9000 End");
-        Boot();
-        LoadSceneHelper.Instance.Add("sequence", "@DATA@/Levels/run.seq");
-        LoadSceneHelper.Instance.Add("difficulty", GameDifficulty.UserNormal);
-        LoadSceneHelper.Instance.Add("musicoffset", 2f);
-        ScreenFade.Instance.FadeIn(0.5f, "Gameplay");
-        Assert.True(Headless.RunUntil(() => GameUtilities.audioObject != null && GameUtilities.audioObject.isPlaying, 10));
+        WriteLevel(10, "Time:0 Speed:20", "Time:1000 Star:1", "Time:4000 Star:4", Obstacle(5000, "Circle", 2, 12), "Time:9000 End");
+        Open(musicOffset: 2);
 
         Assert.Equal("Gameplay", ActiveScene);
         Assert.True(GameUtilities.seqLoaded && GameUtilities.trackLoaded);
@@ -203,9 +200,11 @@ public class GameplayTests : GameTest
         Until(4.15f);
         Tap(OnScreen(Star(4)));
         Assert.Equal(new[] { 1, 1, 0, 0 }, Score.scoreGrades);
+        Assert.Empty(Object.FindObjectsOfType<DustScript>());
         Until(5.4f);
         Tap(OnScreen(Star(5)));
         Assert.Equal(new[] { 1, 1, 1, 0 }, Score.scoreGrades);
+        Assert.Single(Object.FindObjectsOfType<DustScript>());
         Assert.Equal(3, Score.Combo);
         Assert.Equal("3 HITS!", engine.comboOutput.text);
         // The star at 6 s is never tapped: a miss ends the combo.
