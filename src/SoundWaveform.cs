@@ -271,7 +271,7 @@ class SoundWaveform : MonoBehaviour
 				{
 					// Triangles placed high are flipped to point down, and those placed low to
 					// point up.
-					if (zonePositionF (createdOBS.transform.localPosition.y, 0.0f) > 2.5f) 
+					if (ratioPosition (createdOBS.transform.position.y, 0.0f) > 2.5f) 
 					{
 						createdOBS.obstacleType = ObstacleType.TRIANGLE_DOWN;
 						createdOBS.eventObj.setObstacleType (ObstacleType.TRIANGLE_DOWN);
@@ -280,7 +280,7 @@ class SoundWaveform : MonoBehaviour
 				} 
 				else if (createdOBS.obstacleType == ObstacleType.TRIANGLE_DOWN) 
 				{
-					if (zonePositionF (createdOBS.transform.localPosition.y, 0.0f) < 2.5f) 
+					if (ratioPosition (createdOBS.transform.position.y, 0.0f) < 2.5f) 
 					{
 						createdOBS.obstacleType = ObstacleType.TRIANGLE_UP;
 						createdOBS.eventObj.setObstacleType (ObstacleType.TRIANGLE_UP);

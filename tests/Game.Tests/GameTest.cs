@@ -1,6 +1,8 @@
 // Shared test base: every test starts from a fresh engine, data folder, plugin stand-ins and game statics.
 using System;
 using System.IO;
+using System.Text;
+using System.IO.Compression;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -61,6 +63,7 @@ public abstract class GameTest : IDisposable
         SetStatic(typeof(BearAnimator), "<Instance>k__BackingField", null);
         SetStatic(typeof(StarLink), "r", default(Rect));
         SetStatic(typeof(StarLink), "yFactor", 0f);
+        foreach (var l in new System.Collections.IList[] { StarsCreator.timeOfStars, StarsCreator.posOfStars, StarsCreator.durationOfStars, StarsCreator.finishOfStars }) l.Clear();
         LoadingScene.Register();
     }
 
@@ -77,6 +80,33 @@ public abstract class GameTest : IDisposable
     {
         Headless.LoadScene(LoadingScene.Name);
         Headless.Run(seconds);
+    }
+
+    /// <summary>
+    /// A WAV file, 8 kHz mono 16-bit, of the given samples (a sine tone by default).
+    /// </summary>
+    protected static byte[] Wav(float seconds, Func<int, double> sample = null)
+    {
+        int n = (int)(seconds * 8000);
+        var w = new BinaryWriter(new MemoryStream());
+        w.Write(Encoding.ASCII.GetBytes("RIFF")); w.Write(36 + n * 2); w.Write(Encoding.ASCII.GetBytes("WAVEfmt "));
+        w.Write(16); w.Write((short)1); w.Write((short)1); w.Write(8000); w.Write(16000); w.Write((short)2); w.Write((short)16);
+        w.Write(Encoding.ASCII.GetBytes("data")); w.Write(n * 2);
+        for (int i = 0; i < n; i++) w.Write((short)(sample != null ? sample(i) : Math.Sin(i * 0.35) * 8000));
+        return ((MemoryStream)w.BaseStream).ToArray();
+    }
+
+    /// <summary>
+    /// An asset bundle as the engine stand-in reads it: a zip of its assets by name (text or bytes).
+    /// </summary>
+    protected static byte[] Zip(params (string name, object data)[] entries)
+    {
+        var ms = new MemoryStream();
+        using (var zip = new ZipArchive(ms, ZipArchiveMode.Create, true))
+            foreach (var (name, data) in entries)
+                using (Stream s = zip.CreateEntry(name).Open())
+                    s.Write(data as byte[] ?? Encoding.UTF8.GetBytes((string)data));
+        return ms.ToArray();
     }
 
     protected static void SetStatic(Type type, string name, object value)

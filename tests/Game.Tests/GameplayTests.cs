@@ -25,9 +25,18 @@ public class GameplayTests : GameTest
     {
         // A level imported from the device library keeps its music as a WAV, as on iOS.
         Headless.Platform = RuntimePlatform.IPhonePlayer;
-        Headless.SceneLoaders["Gameplay"] = () => Headless.BuildScene(Build);
+        UseScene(this);
+    }
+
+    // The Gameplay scene, built into the holder's fields, and the kit bundle its levels use. Other tests that load
+    // "Gameplay" take a holder made without this class's set-up, so theirs stays.
+    static void UseScene(GameplayTests holder)
+    {
+        Headless.SceneLoaders["Gameplay"] = () => Headless.BuildScene(holder.Build);
         WriteKitBundle();
     }
+
+    internal static void UseScene() => UseScene((GameplayTests)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(GameplayTests)));
 
     // ---- the level ----
 
@@ -46,19 +55,6 @@ public class GameplayTests : GameTest
 
     static string Obstacle(int time, string type, int lane, int id = 0) => "Time:" + time + " Obstacle:{ Type:" + type + " Position:" + lane + " Size:1 Id:" + id + " }";
 
-    // A sine tone, 8 kHz mono 16-bit.
-    static byte[] Wav(float seconds)
-    {
-        int n = (int)(seconds * 8000);
-        var ms = new MemoryStream();
-        var w = new BinaryWriter(ms);
-        w.Write(Encoding.ASCII.GetBytes("RIFF")); w.Write(36 + n * 2); w.Write(Encoding.ASCII.GetBytes("WAVEfmt "));
-        w.Write(16); w.Write((short)1); w.Write((short)1); w.Write(8000); w.Write(16000); w.Write((short)2); w.Write((short)16);
-        w.Write(Encoding.ASCII.GetBytes("data")); w.Write(n * 2);
-        for (int i = 0; i < n; i++) w.Write((short)(Math.Sin(i * 0.35) * 8000));
-        return ms.ToArray();
-    }
-
     // The kit bundle shipped with the game: kit 3, its road art, obstacles, props and giant.
     static void WriteKitBundle()
     {
@@ -75,16 +71,6 @@ public class GameplayTests : GameTest
         File.WriteAllBytes(Path.Combine(folder, "kit03"), Zip(("Assets/Kits/Night/_KIT.asset", kit), ("night.png", new Texture2D(2, 2).EncodeToPNG()),
             ("rock.asset", Element("CIRCLE")), ("crate.asset", Element("SQUARE")), ("bird.asset", Element("TRIANGLE_UP")),
             ("tree.asset", Element("NO_OBSTACLE")), ("whale.asset", Element("NO_OBSTACLE"))));
-    }
-
-    static byte[] Zip(params (string name, object data)[] entries)
-    {
-        var ms = new MemoryStream();
-        using (var zip = new ZipArchive(ms, ZipArchiveMode.Create, true))
-            foreach (var (name, data) in entries)
-                using (Stream s = zip.CreateEntry(name).Open())
-                    s.Write(data as byte[] ?? Encoding.UTF8.GetBytes((string)data));
-        return ms.ToArray();
     }
 
     // ---- playing ----

@@ -23,17 +23,6 @@ public class KitTests : GameTest
         File.WriteAllBytes(Path.Combine(folder, name), data);
     }
 
-    // A bundle: a zip of its assets by name.
-    static byte[] Zip(params (string name, object data)[] entries)
-    {
-        var ms = new MemoryStream();
-        using (var zip = new ZipArchive(ms, ZipArchiveMode.Create, true))
-            foreach (var (name, data) in entries)
-                using (Stream s = zip.CreateEntry(name).Open())
-                    s.Write(data as byte[] ?? Encoding.UTF8.GetBytes((string)data));
-        return ms.ToArray();
-    }
-
     // The shipped manifest bundle; "a:b" is bundle a depending on b.
     static byte[] Manifest(params string[] bundles) => Zip(("assetbundlemanifest", "{\"bundles\":{" + string.Join(",", bundles.Select(b =>
         "\"" + b.Split(':')[0] + "\":{\"hash\":\"1\",\"dependencies\":[" + string.Join(",", b.Split(':').Skip(1).Select(d => "\"" + d + "\"")) + "]}")) + "}}"));
