@@ -76,17 +76,22 @@ class CreatorLibrary : MonoBehaviour
         trackLists.StartCoroutine(trackLists.GetOneTrack(id));
     }
 
-    /// <summary>
-    /// Shows how many notifications notifications.cache holds.
-    /// </summary>
     public void RefreshNotifCount()
+    {
+        ShowNotificationCount(notificationCountText);
+    }
+
+    /// <summary>
+    /// Shows how many notifications notifications.cache holds; the text is hidden when there are none.
+    /// </summary>
+    public static void ShowNotificationCount(Text countText)
     {
         string path = Application.temporaryCachePath + "/notifications.cache";
         int count = File.Exists(path) ? JSON.Parse(File.ReadAllText(path)).Count : 0;
-        if (notificationCountText != null)
+        if (countText != null)
         {
-            notificationCountText.text = count.ToString();
-            notificationCountText.gameObject.SetActive(count > 0);
+            countText.text = count.ToString();
+            countText.gameObject.SetActive(count > 0);
         }
     }
 

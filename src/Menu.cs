@@ -1,6 +1,4 @@
 using System.Collections;
-using System.IO;
-using SimpleJSON;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -80,11 +78,6 @@ public class Menu : MonoBehaviour
             BelladexServerCommunication.BelladexServerResponse response = new BelladexServerCommunication.BelladexServerResponse();
             yield return StartCoroutine(BelladexServerCommunication.Instance.GetNotifications(uid, response));
         }
-        int count = File.Exists(path) ? JSON.Parse(File.ReadAllText(path)).Count : 0;
-        if (notificationCountText != null)
-        {
-            notificationCountText.text = count.ToString();
-            notificationCountText.gameObject.SetActive(count > 0);
-        }
+        CreatorLibrary.ShowNotificationCount(notificationCountText);
     }
 }
