@@ -25,7 +25,7 @@ public static class GameServer
             return StandInServer.Reply.Json("[" + JsonSerializer.Serialize(player) + "]");
         });
         server.Route("POST", "/lih/changeSettings.php", r => StandInServer.Reply.Text("ok"));
-        // Licence reports are kept; the licence is never granted here.
+        // Licence reports are answered and never grant the licence.
         server.Route("POST", "/lih/check.php", r => StandInServer.Reply.Text("refused"));
         // Purchase verification always refuses.
         server.Route("POST", "/lih/iapVerification.php", r => StandInServer.Reply.Text("refused"));

@@ -474,4 +474,40 @@ public class MenuTests : GameTest
         Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "Screenshot_001.png")));
         Assert.Empty(Headless.Exceptions);
     }
+
+    [Fact]
+    public void MusicSyncMarksTheBeatAtTheOffsetAndKeepsTheSetting()
+    {
+        GameUtilities.globalSyncOffset = 0.2f;
+        GameObject go = new GameObject("MusicSync");
+        go.SetActive(false);
+        MusicSync sync = go.AddComponent<MusicSync>();
+        sync.source = go.AddComponent<AudioSource>();
+        sync.source.clip = AudioClip.Create("beat", 4 * 8000, 1, 8000, false);
+        sync.timeBar = new GameObject("Bar").AddComponent<RectTransform>();
+        sync.playerSync = new GameObject("Mark").AddComponent<RectTransform>();
+        sync.beatAnim = go.AddComponent<Animator>();
+        sync.outputText = go.AddComponent<Text>();
+        sync.slider = go.AddComponent<Slider>();
+        go.SetActive(true);
+
+        Assert.Equal("0.20", sync.outputText.text);
+        Headless.Run(1.1f);
+        Assert.Equal(1.2f / 4, sync.playerSync.anchorMin.x, 3);
+        Assert.Empty(sync.beatAnim.triggerHistory);
+        Headless.Run(0.2f);
+        Assert.Equal(new[] { "Beat" }, sync.beatAnim.triggerHistory);
+
+        for (int i = 0; i < 80; i++) sync.ChangeValue(false);
+        Assert.Equal("-0.50", sync.outputText.text);
+        sync.slider.value = 0.55f;
+        sync.OnDragSlider();
+        Assert.Equal("1.00", sync.outputText.text);
+        sync.slider.value = 0.3f;
+        sync.OnDragSlider();
+        go.SetActive(false);
+        Assert.Equal(0.2f, PlayerPrefs.GetFloat("globalSyncOffset"), 3);
+        Assert.Equal(0.2f, GameUtilities.globalSyncOffset, 3);
+        Assert.Empty(Headless.Exceptions);
+    }
 }
