@@ -60,7 +60,7 @@ class CreatorUI : MonoBehaviour
 		sp.readSEQ(seq.Replace("@DATA@", Application.persistentDataPath));
 		seqHeaders = sp.getHeaderData();
 		h.Add("seb", sp.GetHeaderOrValue("seb", (string)h.GetData("seb", Path.ChangeExtension(seq, ".seb"))));
-		h.Add("mp3", sp.GetHeaderOrValue("mp3Path", "file://@DATA@/cache.mp3"));
+		h.Add("mp3", sp.GetHeaderOrValue("mp3Path", h.KeyExists("m4a") ? "file://@DATA@/cache.wav" : "file://@DATA@/cache.mp3"));
 		songTitle.text = (string)h.GetData("title", sp.GetHeaderOrValue("Title"));
 
 		WWW www = new WWW(h.GetData("mp3").ToString().Replace("@DATA@", Application.persistentDataPath));

@@ -27,11 +27,6 @@ public class LihServerCommunication : MonoBehaviour
     /// </summary>
     public static bool serverCheck = false;
 
-    /// <summary>
-    /// False once a licence check failed for this copy.
-    /// </summary>
-    public static bool licensed = true;
-
     private static LihServerCommunication instance;
 
     public static LihServerCommunication Instance
@@ -91,11 +86,10 @@ public class LihServerCommunication : MonoBehaviour
     }
 
     /// <summary>
-    /// Licence result for this copy; a failed check is reported to the server.
+    /// Licence result for this copy: a failed check is reported to the server.
     /// </summary>
     public static void Check(bool valid)
     {
-        licensed = valid;
         if (!valid)
         {
             Debug.LogWarning("Licence check failed");

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using Random = UnityEngine.Random;
 using Kits;
 
+public enum ObstacleType {NO_OBSTACLE, SQUARE, CIRCLE, TRIANGLE_UP, TRIANGLE_DOWN};
+
 /// <summary>
 /// Pre-instantiates inactive copies of prefab.
 /// </summary>

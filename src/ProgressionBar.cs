@@ -21,9 +21,8 @@ public class ProgressionBar : MonoBehaviour
     public Settings[] settings = new Settings[0];
     public Image lifeFill, progressFill;
 
-    // The level's counts (from its sequence) and the obstacles spawned so far.
+    // The level's counts, from its sequence.
     public int seqTotalDust, seqTotalStar, totalObstFront, totalObstBack, totalObstSide, totalOrbs;
-    public int obstFront, obstBack, obstSide;
 
     public float Progress { get; private set; }
     public Settings CurrentSettings { get; private set; }
@@ -32,7 +31,6 @@ public class ProgressionBar : MonoBehaviour
     {
         CurrentSettings = Array.Find(settings, s => s.difficulty == difficulty) ?? new Settings { difficulty = difficulty };
         Progress = CurrentSettings.startLife;
-        obstFront = obstBack = obstSide = 0;
     }
 
     public float DustFactor(float ratio)
@@ -58,9 +56,6 @@ public class ProgressionBar : MonoBehaviour
             case ProgressEventType.Dust: Change(s.dustGain * amount); break;
             case ProgressEventType.PowerupBonus: Change(s.bonusGain * amount); break;
             case ProgressEventType.PowerupLife: Change(1); break;
-            case ProgressEventType.ObstacleFrontSpawn: obstFront++; break;
-            case ProgressEventType.ObstacleBackSpawn: obstBack++; break;
-            case ProgressEventType.ObstacleSideSpawn: obstSide++; break;
         }
     }
 

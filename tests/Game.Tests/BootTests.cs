@@ -10,21 +10,23 @@ public class BootTests : GameTest
     [Fact]
     public void BootStartsServicesLoadsTheCloudSaveAndOpensMenus()
     {
+        using StandInServer server = new StandInServer(System.IO.Path.Combine(DataFolder, "server"));
+        LihServerCommunication.lihServerMain = server.Url + "/lih";
         Boot();
 
         Assert.Equal("Menus", ActiveScene);
         Assert.Empty(Headless.Exceptions);
         Assert.NotNull(GlobalScript.Instance);
-        // The licence stand-in answers not licensed, and the game's own reaction runs.
+        // The licence stand-in answers not licensed, and the game's own reaction reports it to the server.
         Assert.Equal(1, AN_LicenseManager.RequestCount);
-        Assert.False(LihServerCommunication.licensed);
+        Assert.Contains("POST /lih/check.php", server.Requests);
         Assert.Equal(1, FB.ActivateAppCount);
         Assert.Contains("StartSession(FLURRY_KEY_PLACEHOLDER_1,FLURRY_KEY_PLACEHOLDER_2)", Flurry.Calls);
         // First pass: the cloud save is loaded and the save timer armed at five seconds.
         Assert.Equal(5, LoadSceneScript.nextSave);
-        // Not signed in and no server: the login falls back to no account.
+        // Not signed in: the login finds no account.
         Assert.Equal("0", LoadSceneHelper.Instance.GetData("Remote_UID"));
-        Assert.Equal("false", LoadSceneHelper.Instance.GetData("Internet"));
+        Assert.Equal(true, LoadSceneHelper.Instance.GetData("Internet"));
     }
 
     [Fact]

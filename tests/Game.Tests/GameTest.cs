@@ -40,7 +40,6 @@ public abstract class GameTest : IDisposable
         SetStatic(typeof(Analytics_Flurry.MonoSingleton<Analytics_Flurry.Flurry>), "s_IsDestroyed", false);
         LoadSceneHelper.Instance.Data.Clear();
         LoadSceneScript.nextSave = 0;
-        LihServerCommunication.licensed = true;
         LihServerCommunication.lihServerMain = NoServer;
         BelladexServerCommunication.belladexServerMain = NoServer;
         SaveUtilities.canRegister = false;
