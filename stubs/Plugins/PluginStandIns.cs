@@ -21,11 +21,9 @@ public static class PluginStandIns
         AndroidMessage.Shown.Clear();
         AN_SocialSharingProxy.FileIntents.Clear();
         IOSMessage.Shown.Clear();
-        IOSNativeUtility.RatingPageRedirects.Clear();
         GameCenterManager.Player = null;
         UM_ShareUtility.Shares.Clear();
         I2.Loc.LocalizationManager.CurrentLanguageCode = "en";
-        I2.Loc.LocalizationManager.CurrentLanguage = "English";
         I2.Loc.LocalizationManager.IsRight2Left = false;
     }
 }

@@ -12,23 +12,10 @@ using System.Text.Json.Nodes;
 
 namespace UnityEngine
 {
-    public sealed class AssetBundleCreateRequest : AsyncOperation
-    {
-        public AssetBundle assetBundle { get; internal set; }
-    }
-
-    public sealed class AssetBundleRequest : AsyncOperation
-    {
-        public Object asset { get; internal set; }
-        public Object[] allAssets { get; internal set; }
-    }
-
     public sealed class AssetBundle : Object
     {
         [NonSerialized] readonly Dictionary<string, byte[]> m_Entries = new Dictionary<string, byte[]>(StringComparer.OrdinalIgnoreCase);
         [NonSerialized] readonly Dictionary<string, Object> m_Loaded = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
-
-        public bool isStreamedSceneAssetBundle => false;
 
         public static AssetBundle LoadFromMemory(byte[] binary) => LoadFromMemory(binary, 0);
         public static AssetBundle LoadFromMemory(byte[] binary, uint crc)
@@ -52,19 +39,8 @@ namespace UnityEngine
                 return null;
             }
         }
-        public static AssetBundle LoadFromFile(string path) => LoadFromFile(path, 0);
-        public static AssetBundle LoadFromFile(string path, uint crc)
-        {
-            if (!File.Exists(path)) { Debug.LogError("Unable to open archive file: " + path); return null; }
-            AssetBundle b = LoadFromMemory(File.ReadAllBytes(path));
-            if (b != null) b.name = Path.GetFileName(path);
-            return b;
-        }
-        public static AssetBundleCreateRequest LoadFromMemoryAsync(byte[] binary) { var r = new AssetBundleCreateRequest { assetBundle = LoadFromMemory(binary) }; r.Complete(); return r; }
-        public static AssetBundleCreateRequest LoadFromFileAsync(string path) { var r = new AssetBundleCreateRequest { assetBundle = LoadFromFile(path) }; r.Complete(); return r; }
 
         public string[] GetAllAssetNames() => m_Entries.Keys.Select(k => k.ToLowerInvariant()).ToArray();
-        public bool Contains(string name) => Find(name) != null;
 
         string Find(string name)
         {
@@ -74,7 +50,6 @@ namespace UnityEngine
                                                    || string.Equals(Path.GetFileName(k), name, StringComparison.OrdinalIgnoreCase));
         }
 
-        public Object LoadAsset(string name) => LoadAsset(name, typeof(Object));
         public T LoadAsset<T>(string name) where T : Object => LoadAsset(name, typeof(T)) as T;
         public Object LoadAsset(string name, Type type)
         {
@@ -86,12 +61,6 @@ namespace UnityEngine
             if (o != null) m_Loaded[key] = o;
             return o;
         }
-        public AssetBundleRequest LoadAssetAsync(string name) => LoadAssetAsync(name, typeof(Object));
-        public AssetBundleRequest LoadAssetAsync<T>(string name) => LoadAssetAsync(name, typeof(T));
-        public AssetBundleRequest LoadAssetAsync(string name, Type type) { var r = new AssetBundleRequest { asset = LoadAsset(name, type) }; r.allAssets = r.asset != null ? new[] { r.asset } : new Object[0]; r.Complete(); return r; }
-        public Object[] LoadAllAssets() => LoadAllAssets(typeof(Object));
-        public T[] LoadAllAssets<T>() where T : Object => LoadAllAssets(typeof(T)).Cast<T>().ToArray();
-        public Object[] LoadAllAssets(Type type) => m_Entries.Keys.ToList().Select(k => LoadAsset(k, type)).Where(o => o != null && type.IsInstanceOfType(o)).ToArray();
 
         public void Unload(bool unloadAllLoadedObjects)
         {
@@ -158,29 +127,7 @@ namespace UnityEngine
         }
 
         public string[] GetAllAssetBundles() => m_Bundles.Keys.ToArray();
-        public string[] GetAllAssetBundlesWithVariant() => new string[0];
         public Hash128 GetAssetBundleHash(string assetBundleName) => m_Bundles.TryGetValue(assetBundleName, out var b) ? Hash128.Parse(b.hash) : default;
         public string[] GetDirectDependencies(string assetBundleName) => m_Bundles.TryGetValue(assetBundleName, out var b) ? (string[])b.deps.Clone() : new string[0];
-        public string[] GetAllDependencies(string assetBundleName)
-        {
-            var all = new List<string>();
-            var todo = new Queue<string>(GetDirectDependencies(assetBundleName));
-            while (todo.Count > 0)
-            {
-                string d = todo.Dequeue();
-                if (all.Contains(d) || d == assetBundleName) continue;
-                all.Add(d);
-                foreach (string x in GetDirectDependencies(d)) todo.Enqueue(x);
-            }
-            return all.ToArray();
-        }
-    }
-
-    public static class Caching
-    {
-        public static bool ClearCache() => true;
-        public static bool ready => true;
-        public static bool compressionEnabled { get; set; } = true;
-        public static bool IsVersionCached(string url, int version) => false;
     }
 }

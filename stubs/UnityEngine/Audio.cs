@@ -7,11 +7,8 @@ using System.IO;
 
 namespace UnityEngine
 {
-    public enum AudioType { UNKNOWN = 0, ACC = 1, AIFF = 2, IT = 10, MOD = 12, MPEG = 13, OGGVORBIS = 14, S3M = 17, WAV = 20, XM = 21, XMA = 22, VAG = 23, AUDIOQUEUE = 24 }
-    public enum AudioDataLoadState { Unloaded = 0, Loading = 1, Loaded = 2, Failed = 3 }
-    public enum AudioClipLoadType { DecompressOnLoad = 0, CompressedInMemory = 1, Streaming = 2 }
-    public enum FFTWindow { Rectangular, Triangle, Hamming, Hanning, Blackman, BlackmanHarris }
-    public enum AudioRolloffMode { Logarithmic, Linear, Custom }
+    public enum AudioType { UNKNOWN = 0, ACC = 1, MPEG = 13, OGGVORBIS = 14, WAV = 20 }
+    public enum AudioDataLoadState { Loading = 1, Loaded = 2, Failed = 3 }
 
     public sealed class AudioClip : Object
     {
@@ -27,14 +24,6 @@ namespace UnityEngine
         public int channels => m_Channels;
         public int frequency => m_Frequency;
         public AudioDataLoadState loadState => m_State;
-        public AudioClipLoadType loadType => AudioClipLoadType.DecompressOnLoad;
-        public bool preloadAudioData => true;
-        public bool loadInBackground => false;
-        public bool ambisonic => false;
-        public bool isReadyToPlay => m_State == AudioDataLoadState.Loaded;
-
-        public bool LoadAudioData() => m_State == AudioDataLoadState.Loaded;
-        public bool UnloadAudioData() => true;
 
         public bool GetData(float[] data, int offsetSamples)
         {
@@ -44,16 +33,8 @@ namespace UnityEngine
                 data[i] = m_Data.Length == 0 ? 0 : m_Data[(start + i) % m_Data.Length];
             return true;
         }
-        public bool SetData(float[] data, int offsetSamples)
-        {
-            if (data == null || m_Data.Length == 0) return false;
-            int start = offsetSamples * m_Channels;
-            for (int i = 0; i < data.Length; i++) m_Data[(start + i) % m_Data.Length] = data[i];
-            return true;
-        }
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) => Create(name, lengthSamples, channels, frequency, stream, null, null);
-        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream, PCMReaderCallback pcmreadercallback) => Create(name, lengthSamples, channels, frequency, stream, pcmreadercallback, null);
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream, PCMReaderCallback pcmreadercallback, PCMSetPositionCallback pcmsetpositioncallback)
         {
             if (channels < 1 || frequency < 1 || lengthSamples < 0) throw new ArgumentException("Invalid AudioClip parameters");
@@ -157,14 +138,6 @@ namespace UnityEngine
                 if (m_Samples == 0) throw new InvalidDataException("no MP3 frames");
             }
         }
-
-        internal float SampleAt(float seconds, int channel)
-        {
-            if (m_Data.Length == 0) return 0;
-            int i = (int)(seconds * m_Frequency);
-            if (i < 0 || i >= m_Samples) return 0;
-            return m_Data[i * m_Channels + Math.Min(channel, m_Channels - 1)];
-        }
     }
 
     public class AudioBehaviour : Behaviour { }
@@ -177,18 +150,9 @@ namespace UnityEngine
         public float volume = 1;
         public float pitch = 1;
         public bool loop;
-        public bool mute;
         public bool playOnAwake = true;
-        public int priority = 128;
-        public float spatialBlend;
-        public float panStereo;
-        public float dopplerLevel = 1;
-        public float minDistance = 1, maxDistance = 500;
-        public AudioRolloffMode rolloffMode;
-        public bool bypassEffects, bypassListenerEffects, bypassReverbZones, ignoreListenerPause, ignoreListenerVolume;
         [NonSerialized] float m_Time;
         [NonSerialized] bool m_Playing, m_Paused;
-        [NonSerialized] float m_Delay;
 
         public bool isPlaying => m_Playing && !m_Paused;
         public float time
@@ -196,56 +160,31 @@ namespace UnityEngine
             get => m_Time;
             set => m_Time = clip != null ? Mathf.Clamp(value, 0, clip.length) : value;
         }
-        public int timeSamples
-        {
-            get => clip != null ? (int)(m_Time * clip.frequency) : 0;
-            set => time = clip != null && clip.frequency > 0 ? value / (float)clip.frequency : 0;
-        }
 
         public void Play()
         {
             if (!isActiveAndEnabled) { Debug.LogWarning("Can not play a disabled audio source"); return; }
             // A playing source restarts; a stopped one starts from 'time' (0 after Stop); a paused one goes on.
             if (m_Playing && !m_Paused) m_Time = 0;
-            m_Playing = true; m_Paused = false; m_Delay = 0;
+            m_Playing = true; m_Paused = false;
             s_Playing.Add(this);
         }
-        public void Play(ulong delay) { Play(); m_Delay = delay / 44100f; }
-        public void PlayDelayed(float delay) { Play(); m_Delay = Math.Max(0, delay); }
-        public void PlayScheduled(double dspTime) { Play(); m_Delay = (float)Math.Max(0, dspTime - AudioSettings.dspTime); }
-        public void SetScheduledStartTime(double dspTime) { m_Delay = (float)Math.Max(0, dspTime - AudioSettings.dspTime); }
-        public void SetScheduledEndTime(double dspTime) { }
         public void PlayOneShot(AudioClip c) { }
-        public void PlayOneShot(AudioClip c, float volumeScale) { }
-        public static void PlayClipAtPoint(AudioClip c, Vector3 position) { }
-        public static void PlayClipAtPoint(AudioClip c, Vector3 position, float volume) { }
         public void Stop() { m_Playing = false; m_Paused = false; m_Time = 0; s_Playing.Remove(this); }
         public void Pause() { if (m_Playing) m_Paused = true; }
         public void UnPause() { if (m_Playing) m_Paused = false; }
-
-        // Fills with the clip's samples around the play position; the spectrum stays flat.
-        public void GetOutputData(float[] samples, int channel)
-        {
-            float step = clip != null && clip.frequency > 0 ? 1f / clip.frequency : 0;
-            for (int i = 0; i < samples.Length; i++)
-                samples[i] = isPlaying && clip != null ? clip.SampleAt(m_Time - (samples.Length - i) * step, channel) * volume : 0;
-        }
-        public float[] GetOutputData(int numSamples, int channel) { var s = new float[numSamples]; GetOutputData(s, channel); return s; }
-        public void GetSpectrumData(float[] samples, int channel, FFTWindow window) { Array.Clear(samples, 0, samples.Length); }
 
         internal override void EngineEnable() { if (playOnAwake && clip != null && !m_Playing) Play(); }
         internal override void EngineDisable() { if (m_Playing) Stop(); }
 
         internal static void AdvanceAll(float dt)
         {
-            AudioSettings.s_DspTime += dt;
             if (AudioListener.pause) return;
             foreach (AudioSource s in new List<AudioSource>(s_Playing))
             {
                 if (!s || !s.isActiveAndEnabled || s.clip == null) { s.m_Playing = false; s_Playing.Remove(s); continue; }
                 if (s.m_Paused || s.clip.loadState == AudioDataLoadState.Loading) continue;   // a streamed clip starts when its data comes
                 float step = dt * s.pitch;
-                if (s.m_Delay > 0) { float d = Math.Min(s.m_Delay, dt); s.m_Delay -= d; step = (dt - d) * s.pitch; }
                 s.m_Time += step;
                 float len = s.clip.length;
                 if (s.m_Time >= len)
@@ -259,14 +198,6 @@ namespace UnityEngine
 
     public sealed class AudioListener : AudioBehaviour
     {
-        public static float volume { get; set; } = 1;
         public static bool pause { get; set; }
-    }
-
-    public sealed class AudioSettings
-    {
-        internal static double s_DspTime;
-        public static double dspTime => s_DspTime;
-        public static int outputSampleRate => 44100;
     }
 }

@@ -14,17 +14,13 @@ namespace UnityEngine
         public static string StreamingAssetsFolder = Env("UNITY_STREAMING_ASSETS_FOLDER") ?? Path.Combine(Directory.GetCurrentDirectory(), "StreamingAssets");
         public static float FrameTime = 1f / 30f;
         public static string DeviceId = "0123456789abcdef0123456789abcdef";
-        public static string DeviceModel = "Headless Device";
         public static NetworkReachability Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-        public static SystemLanguage Language = SystemLanguage.English;
-        public static string Version = "1.0";
         public static int ScreenWidth = 1280, ScreenHeight = 720;
         public static float NetworkTimeout = 30f;     // wall-clock seconds a frame waits for a pending WWW
         public static bool EchoLog = true;            // Debug.Log also goes to the console
 
         // ---- host-facing state ----
         public static readonly Dictionary<string, Action> SceneLoaders = new Dictionary<string, Action>();
-        public static readonly List<string> BuildScenes = new List<string>();           // optional build index order
         public static readonly Dictionary<string, Object> ResourceObjects = new Dictionary<string, Object>(); // Resources.Load by path, checked first
         public static readonly List<string> OpenedUrls = new List<string>();
         public static bool QuitCalled;
@@ -213,18 +209,6 @@ namespace UnityEngine
         {
             lock (Exceptions) Exceptions.Add(e);
             Debug.LogException(e);
-        }
-
-        internal static int RootIndex(Transform t)
-        {
-            int i = 0;
-            foreach (GameObject go in s_Objects)
-            {
-                if (go.m_Transform.m_Parent != null) continue;
-                if (go.m_Transform == t) return i;
-                i++;
-            }
-            return -1;
         }
 
         internal static string Ensure(string dir)

@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine: JsonUtility over System.Text.Json.
-// Unity's field rules (public or [SerializeField] fields of serializable types). Object references are written as
-// names when a resolver is given (asset bundles), otherwise as {"instanceID": n} and read back as null.
+// Unity's field rules (public or [SerializeField] fields of serializable types). Object references are read as
+// names when a resolver is given (asset bundles), otherwise as null.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -16,25 +16,6 @@ namespace UnityEngine
 {
     public static class JsonUtility
     {
-        public static string ToJson(object obj) => ToJson(obj, false);
-        public static string ToJson(object obj, bool prettyPrint)
-        {
-            if (obj == null) return string.Empty;
-            JsonNode n = Write(obj, obj.GetType(), 0);
-            return n == null ? "{}" : n.ToJsonString(new JsonSerializerOptions { WriteIndented = prettyPrint, Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping });
-        }
-
-        public static T FromJson<T>(string json) => (T)FromJson(json, typeof(T));
-        public static object FromJson(string json, Type type)
-        {
-            if (string.IsNullOrEmpty(json)) return null;
-            if (typeof(Object).IsAssignableFrom(type) && !typeof(ScriptableObject).IsAssignableFrom(type))
-                throw new ArgumentException("Cannot deserialize JSON to new instances of type '" + type.Name + ".'");
-            object target = typeof(ScriptableObject).IsAssignableFrom(type) ? ScriptableObject.CreateInstance(type) : Create(type);
-            Read(JsonNode.Parse(json), type, target, null, 0);
-            return target;
-        }
-
         public static void FromJsonOverwrite(string json, object objectToOverwrite) => FromJsonOverwrite(json, objectToOverwrite, null);
 
         internal static void FromJsonOverwrite(string json, object target, Func<string, Type, Object> resolver)
@@ -47,35 +28,6 @@ namespace UnityEngine
             t.IsValueType || t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
                 ? Activator.CreateInstance(t, true)
                 : RuntimeHelpers.GetUninitializedObject(t);
-
-        static JsonNode Write(object v, Type t, int depth)
-        {
-            if (v == null) return null;
-            switch (v)
-            {
-                case string s: return JsonValue.Create(s);
-                case bool b: return JsonValue.Create(b);
-                case float f: return JsonValue.Create(f);
-                case double d: return JsonValue.Create(d);
-                case Enum e: return JsonValue.Create(System.Convert.ToInt64(e, CultureInfo.InvariantCulture));
-                case Object o when depth > 0: return new JsonObject { ["instanceID"] = o.GetInstanceID() };
-            }
-            if (v.GetType().IsPrimitive || v is decimal) return JsonValue.Create(System.Convert.ToDecimal(v, CultureInfo.InvariantCulture));
-            if (v is IList list)
-            {
-                var arr = new JsonArray();
-                foreach (object item in list) arr.Add(Write(item, item?.GetType(), depth + 1));
-                return arr;
-            }
-            var obj = new JsonObject();
-            if (depth > 10) return obj;
-            foreach (FieldInfo f in Cloner.SerializedFields(v.GetType()))
-            {
-                if (!Cloner.IsSerializable(f.FieldType)) continue;
-                obj[f.Name] = Write(f.GetValue(v), f.FieldType, depth + 1);
-            }
-            return obj;
-        }
 
         static void Read(JsonNode node, Type type, object target, Func<string, Type, Object> resolver, int depth)
         {

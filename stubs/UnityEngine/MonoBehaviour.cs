@@ -8,11 +8,6 @@ namespace UnityEngine
 {
     public class MonoBehaviour : Behaviour
     {
-        public bool useGUILayout = true;
-        [NonSerialized] public bool runInEditMode;
-
-        public static void print(object message) => Debug.Log(message);
-
         // ---- coroutines ----
         public Coroutine StartCoroutine(IEnumerator routine)
         {
@@ -38,19 +33,13 @@ namespace UnityEngine
             if (c != null) c.m_MethodName = methodName;
             return c;
         }
-        public Coroutine StartCoroutine_Auto(IEnumerator routine) => StartCoroutine(routine);
 
-        public void StopCoroutine(IEnumerator routine) => Scheduler.Stop(this, c => c.m_Routine == routine);
-        public void StopCoroutine(Coroutine routine) => Scheduler.Stop(this, c => c == routine);
         public void StopCoroutine(string methodName) => Scheduler.Stop(this, c => c.m_MethodName == methodName);
         public void StopAllCoroutines() => Scheduler.Stop(this, c => true);
 
         // ---- invokes (scaled time) ----
         public void Invoke(string methodName, float time) => Scheduler.AddInvoke(this, methodName, time, -1);
-        public void InvokeRepeating(string methodName, float time, float repeatRate) => Scheduler.AddInvoke(this, methodName, time, repeatRate);
-        public void CancelInvoke() => Scheduler.CancelInvoke(this, null);
         public void CancelInvoke(string methodName) => Scheduler.CancelInvoke(this, methodName);
-        public bool IsInvoking() => Scheduler.IsInvoking(this, null);
         public bool IsInvoking(string methodName) => Scheduler.IsInvoking(this, methodName);
     }
 
@@ -80,7 +69,7 @@ namespace UnityEngine
 
         internal sealed class Messages
         {
-            public MethodInfo Awake, OnEnable, Start, Update, LateUpdate, FixedUpdate, OnDisable, OnDestroy, OnApplicationQuit, OnApplicationPause, OnApplicationFocus;
+            public MethodInfo Awake, OnEnable, Start, Update, LateUpdate, FixedUpdate, OnDisable, OnDestroy;
         }
         static readonly Dictionary<Type, Messages> s_Messages = new Dictionary<Type, Messages>();
         static readonly Dictionary<(Type, string, int), MethodInfo> s_Methods = new Dictionary<(Type, string, int), MethodInfo>();
@@ -92,8 +81,7 @@ namespace UnityEngine
             {
                 Awake = Find(t, "Awake", 0), OnEnable = Find(t, "OnEnable", 0), Start = Find(t, "Start", 0),
                 Update = Find(t, "Update", 0), LateUpdate = Find(t, "LateUpdate", 0), FixedUpdate = Find(t, "FixedUpdate", 0),
-                OnDisable = Find(t, "OnDisable", 0), OnDestroy = Find(t, "OnDestroy", 0), OnApplicationQuit = Find(t, "OnApplicationQuit", 0),
-                OnApplicationPause = Find(t, "OnApplicationPause", 1), OnApplicationFocus = Find(t, "OnApplicationFocus", 1),
+                OnDisable = Find(t, "OnDisable", 0), OnDestroy = Find(t, "OnDestroy", 0),
             };
             s_Messages[t] = m;
             return m;

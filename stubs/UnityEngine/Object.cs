@@ -5,24 +5,18 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    [Flags]
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
-
     public class Object
     {
         [NonSerialized] internal bool m_Destroyed;
         [NonSerialized] string m_Name;
         [NonSerialized] readonly int m_InstanceId = System.Threading.Interlocked.Increment(ref s_NextId);
         static int s_NextId;
-        [NonSerialized] public HideFlags hideFlags;
 
         public virtual string name
         {
             get { return m_Name ?? string.Empty; }
             set { m_Name = value; }
         }
-
-        public int GetInstanceID() => m_InstanceId;
 
         public override string ToString() => name + " (" + GetType().FullName + ")";
         public override int GetHashCode() => m_InstanceId;
@@ -58,7 +52,6 @@ namespace UnityEngine
             if (!obj) return;
             Lifecycle.DestroyNow(obj);
         }
-        public static void DestroyObject(Object obj, float t = 0f) => Destroy(obj, t);
 
         public static void DontDestroyOnLoad(Object target)
         {
@@ -70,15 +63,9 @@ namespace UnityEngine
 
         // ---- instantiation ----
         public static Object Instantiate(Object original) => Cloner.Clone(original, null, false, null, null);
-        public static Object Instantiate(Object original, Transform parent) => Cloner.Clone(original, parent, false, null, null);
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) => Cloner.Clone(original, parent, instantiateInWorldSpace, null, null);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Cloner.Clone(original, null, true, position, rotation);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) => Cloner.Clone(original, parent, true, position, rotation);
         public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original, null, false, null, null);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Clone(original, parent, false, null, null);
         public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Cloner.Clone(original, parent, worldPositionStays, null, null);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Cloner.Clone(original, null, true, position, rotation);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Cloner.Clone(original, parent, true, position, rotation);
 
         // ---- finding ----
         public static Object FindObjectOfType(Type type) => FindAll(type).FirstOrDefault();

@@ -7,11 +7,6 @@ using System.Text.Json.Nodes;
 
 namespace UnityEngine
 {
-    public class PlayerPrefsException : Exception
-    {
-        public PlayerPrefsException(string error) : base(error) { }
-    }
-
     public class PlayerPrefs
     {
         static readonly object s_Lock = new object();
@@ -94,7 +89,6 @@ namespace UnityEngine
         public static string GetString(string key, string defaultValue) { lock (s_Lock) return Values.TryGetValue(key, out object v) && v is string s ? s : defaultValue; }
 
         public static bool HasKey(string key) { lock (s_Lock) return Values.ContainsKey(key); }
-        public static void DeleteKey(string key) { lock (s_Lock) { if (Values.Remove(key)) s_Dirty = true; } }
         public static void DeleteAll() { lock (s_Lock) { Values.Clear(); s_Dirty = true; } }
         public static void Save() { lock (s_Lock) { if (s_Values != null) s_Dirty = true; } Flush(); }
     }

@@ -14,8 +14,6 @@ namespace UnityEngine
         public TextAsset(string text) { m_Bytes = Encoding.UTF8.GetBytes(text ?? string.Empty); }
         internal TextAsset(byte[] bytes, string name) { m_Bytes = bytes ?? new byte[0]; this.name = name; }
         public string text => Encoding.UTF8.GetString(m_Bytes).TrimStart('\uFEFF');
-        public byte[] bytes => m_Bytes;
-        public long dataSize => m_Bytes.Length;
         public override string ToString() => text;
     }
 
@@ -24,11 +22,6 @@ namespace UnityEngine
         public ScriptableObject() { }
 
         public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
-        public static ScriptableObject CreateInstance(string className)
-        {
-            Type t = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(className)).FirstOrDefault(x => x != null);
-            return t == null ? null : CreateInstance(t);
-        }
         public static ScriptableObject CreateInstance(Type type)
         {
             var so = (ScriptableObject)Activator.CreateInstance(type, true);
@@ -43,13 +36,6 @@ namespace UnityEngine
             Lifecycle.Call(so, Lifecycle.Find(so.GetType(), "Awake", 0));
             Lifecycle.Call(so, Lifecycle.Find(so.GetType(), "OnEnable", 0));
         }
-
-        public void SetDirty() { }
-    }
-
-    public sealed class ResourceRequest : AsyncOperation
-    {
-        public Object asset { get; internal set; }
     }
 
     public static class Resources
@@ -122,36 +108,7 @@ namespace UnityEngine
             return list[0];
         }
 
-        public static T[] LoadAll<T>(string path) where T : Object => LoadAll(path, typeof(T)).Cast<T>().ToArray();
-        public static Object[] LoadAll(string path) => LoadAll(path, typeof(Object));
-        public static Object[] LoadAll(string path, Type type)
-        {
-            var result = new List<Object>();
-            path = (path ?? string.Empty).Replace('\\', '/').Trim('/');
-            foreach (var kv in Headless.ResourceObjects)
-                if ((path.Length == 0 || kv.Key.StartsWith(path + "/") || kv.Key == path) && kv.Value && type.IsInstanceOfType(kv.Value)) result.Add(kv.Value);
-            string dir = Path.Combine(Headless.ResourcesFolder, path);
-            if (Directory.Exists(dir))
-                foreach (string f in Directory.GetFiles(dir).Where(f => !f.EndsWith(".meta")).OrderBy(f => f, StringComparer.Ordinal))
-                {
-                    string rel = (path.Length == 0 ? "" : path + "/") + Path.GetFileNameWithoutExtension(f);
-                    Object o = Load(rel, type);
-                    if (o != null && !result.Contains(o)) result.Add(o);
-                }
-            return result.ToArray();
-        }
-
-        public static ResourceRequest LoadAsync(string path) => LoadAsync(path, typeof(Object));
-        public static ResourceRequest LoadAsync<T>(string path) where T : Object => LoadAsync(path, typeof(T));
-        public static ResourceRequest LoadAsync(string path, Type type)
-        {
-            var r = new ResourceRequest { asset = Load(path, type) };
-            r.Complete();
-            return r;
-        }
-
         public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Complete(); return op; }
         public static void UnloadAsset(Object assetToUnload) { }
-        public static T[] FindObjectsOfTypeAll<T>() where T : Object => Object.FindAll(typeof(T)).Cast<T>().ToArray();
     }
 }

@@ -8,29 +8,16 @@ using UnityEngine.Events;
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single = 0, Additive = 1 }
+    public enum LoadSceneMode { Single = 0 }
 
     public struct Scene : IEquatable<Scene>
     {
         readonly string m_Name;
-        readonly int m_BuildIndex;
-        internal Scene(string name, int buildIndex) { m_Name = name; m_BuildIndex = buildIndex; }
+        internal Scene(string name) { m_Name = name; }
 
         public string name => m_Name ?? string.Empty;
-        public int buildIndex => m_BuildIndex;
-        public string path => "Assets/Scenes/" + name + ".unity";
-        public bool isLoaded => !string.IsNullOrEmpty(m_Name);
         public bool IsValid() => !string.IsNullOrEmpty(m_Name);
-        public int handle => name.GetHashCode();
-        public int rootCount => GetRootGameObjects().Length;
-        public GameObject[] GetRootGameObjects()
-        {
-            string n = name;
-            return Headless.s_Objects.Where(g => g.transform.parent == null && !g.m_IsAsset && (g.m_DontDestroyOnLoad ? "DontDestroyOnLoad" : SceneManager.GetActiveScene().name) == n).ToArray();
-        }
 
-        public static bool operator ==(Scene a, Scene b) => a.name == b.name;
-        public static bool operator !=(Scene a, Scene b) => a.name != b.name;
         public bool Equals(Scene o) => name == o.name;
         public override bool Equals(object o) => o is Scene s && Equals(s);
         public override int GetHashCode() => name.GetHashCode();
@@ -39,7 +26,7 @@ namespace UnityEngine.SceneManagement
 
     public static class SceneManager
     {
-        static Scene s_Active = new Scene(string.Empty, -1);
+        static Scene s_Active = new Scene(string.Empty);
         sealed class Pending { public string Name; public LoadSceneMode Mode; public AsyncOperation Op; }
         static readonly List<Pending> s_Pending = new List<Pending>();
 
@@ -47,34 +34,15 @@ namespace UnityEngine.SceneManagement
         public static event UnityAction<Scene> sceneUnloaded;
         public static event UnityAction<Scene, Scene> activeSceneChanged;
 
-        public static int sceneCount => 1;
-        public static int sceneCountInBuildSettings => Headless.BuildScenes.Count;
-        internal static bool HasPending => s_Pending.Count > 0;
-
         public static Scene GetActiveScene() => s_Active;
-        public static Scene GetSceneAt(int index) => s_Active;
-        public static Scene GetSceneByName(string name) => name == s_Active.name ? s_Active : default;
-        public static Scene GetSceneByBuildIndex(int index) => index == s_Active.buildIndex ? s_Active : default;
-        public static bool SetActiveScene(Scene scene) => scene == s_Active;
-        public static void MoveGameObjectToScene(GameObject go, Scene scene) { }
 
         public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
         public static void LoadScene(string sceneName, LoadSceneMode mode) => Queue(sceneName, mode);
-        public static void LoadScene(int sceneBuildIndex) => LoadScene(NameOf(sceneBuildIndex));
-        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) => LoadScene(NameOf(sceneBuildIndex), mode);
         public static AsyncOperation LoadSceneAsync(string sceneName) => Queue(sceneName, LoadSceneMode.Single);
-        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) => Queue(sceneName, mode);
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) => Queue(NameOf(sceneBuildIndex), LoadSceneMode.Single);
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode) => Queue(NameOf(sceneBuildIndex), mode);
-        public static AsyncOperation UnloadSceneAsync(string sceneName) { var op = new AsyncOperation(); op.Complete(); return op; }
-        public static AsyncOperation UnloadSceneAsync(Scene scene) => UnloadSceneAsync(scene.name);
-
-        static string NameOf(int index) =>
-            index >= 0 && index < Headless.BuildScenes.Count ? Headless.BuildScenes[index] : throw new ArgumentException("Scene with build index " + index + " is not in the build settings");
 
         static AsyncOperation Queue(string name, LoadSceneMode mode)
         {
-            var op = new AsyncOperation { m_Progress = 0.9f };
+            var op = new AsyncOperation();
             s_Pending.Add(new Pending { Name = name, Mode = mode, Op = op });
             return op;
         }
@@ -103,11 +71,11 @@ namespace UnityEngine.SceneManagement
                     if (!go.m_Destroyed && go.transform.parent == null && !go.m_DontDestroyOnLoad && !go.m_IsAsset)
                         Lifecycle.DestroyNow(go);
                 if (old.IsValid()) sceneUnloaded?.Invoke(old);
-                s_Active = new Scene(name, Headless.BuildScenes.IndexOf(name));
+                s_Active = new Scene(name);
                 Time.s_LevelLoadTime = Time.s_Time;
                 activeSceneChanged?.Invoke(old, s_Active);
             }
-            Scene loaded = mode == LoadSceneMode.Single ? s_Active : new Scene(name, Headless.BuildScenes.IndexOf(name));
+            Scene loaded = mode == LoadSceneMode.Single ? s_Active : new Scene(name);
             if (Headless.SceneLoaders.TryGetValue(name, out Action build) && build != null)
             {
                 try { build(); }
@@ -124,7 +92,7 @@ namespace UnityEngine.SceneManagement
         internal static void Reset()
         {
             s_Pending.Clear();
-            s_Active = new Scene(string.Empty, -1);
+            s_Active = new Scene(string.Empty);
             sceneLoaded = null;
             sceneUnloaded = null;
             activeSceneChanged = null;

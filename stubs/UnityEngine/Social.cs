@@ -18,7 +18,6 @@ namespace UnityEngine
         public static void ShowAchievementsUI() => Active.ShowAchievementsUI();
         public static void ShowLeaderboardUI() => Active.ShowLeaderboardUI();
         public static void ReportProgress(string achievementID, double progress, Action<bool> callback) => Active.ReportProgress(achievementID, progress, callback);
-        public static void ReportScore(long score, string board, Action<bool> callback) => Active.ReportScore(score, board, callback);
     }
 }
 
@@ -38,7 +37,6 @@ namespace UnityEngine.SocialPlatforms
         void ShowAchievementsUI();
         void ShowLeaderboardUI();
         void ReportProgress(string achievementID, double progress, Action<bool> callback);
-        void ReportScore(long score, string board, Action<bool> callback);
     }
 
     // The default platform: sign-in fails, reports fail, the UIs show nothing.
@@ -49,7 +47,6 @@ namespace UnityEngine.SocialPlatforms
         public virtual void ShowAchievementsUI() { }
         public virtual void ShowLeaderboardUI() { }
         public virtual void ReportProgress(string achievementID, double progress, Action<bool> callback) => callback?.Invoke(false);
-        public virtual void ReportScore(long score, string board, Action<bool> callback) => callback?.Invoke(false);
     }
 }
 
@@ -61,26 +58,16 @@ namespace UnityEngine.SocialPlatforms.Impl
         public bool authenticated { get; protected set; }
         public string id { get; protected set; } = "0";
         public string userName { get; protected set; } = "Lerpz";
-        public bool underage => false;
     }
 }
 
+// The game names these two namespaces only in using directives.
 namespace UnityEngine.SocialPlatforms.GameCenter
 {
-    public class GameCenterPlatform : Local
-    {
-        public static void ShowDefaultAchievementCompletionBanner(bool value) { }
-        public static void ResetAllAchievements(Action<bool> callback) => callback?.Invoke(false);
-    }
+    public class GameCenterPlatform : Local { }
 }
 
 namespace UnityEngine.Analytics
 {
-    public enum AnalyticsResult { Ok = 0, NotInitialized = 1, AnalyticsDisabled = 2 }
-
-    public static class Analytics
-    {
-        public static AnalyticsResult CustomEvent(string customEventName) => AnalyticsResult.Ok;
-        public static AnalyticsResult CustomEvent(string customEventName, System.Collections.Generic.IDictionary<string, object> eventData) => AnalyticsResult.Ok;
-    }
+    public static class Analytics { }
 }

@@ -9,19 +9,11 @@ namespace UnityEngine
         static int s_FrameCount;
 
         public static float time => (float)s_Time;
-        public static double timeAsDouble => s_Time;
         public static float unscaledTime => (float)s_UnscaledTime;
-        public static double unscaledTimeAsDouble => s_UnscaledTime;
         public static float realtimeSinceStartup => (float)s_UnscaledTime;
         public static float timeSinceLevelLoad => (float)(s_Time - s_LevelLoadTime);
         public static float deltaTime => s_DeltaTime >= 0 ? s_DeltaTime : Headless.FrameTime * s_TimeScale;
         public static float unscaledDeltaTime => Headless.FrameTime;
-        public static float smoothDeltaTime => deltaTime;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedUnscaledDeltaTime => fixedDeltaTime;
-        public static float fixedTime => (float)s_Time;
-        public static float maximumDeltaTime { get; set; } = 0.3333333f;
-        public static int captureFramerate { get; set; }
         public static int frameCount => s_FrameCount;
         public static float timeScale
         {
@@ -47,7 +39,6 @@ namespace UnityEngine
             s_TimeScale = 1;
             s_FrameCount = 0;
             s_DeltaTime = -1;
-            fixedDeltaTime = 0.02f;
         }
     }
 }

@@ -2,7 +2,6 @@
 // A request runs on a background task; the frame loop waits for pending requests at the start of each frame and
 // marks them done there, so a request takes one frame and the game sees it finish at a fixed point.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -29,13 +28,10 @@ namespace UnityEngine
         bool m_Done;
         byte[] m_Bytes = new byte[0];
         string m_Error;
-        Dictionary<string, string> m_Headers = new Dictionary<string, string>();
         readonly List<(AudioClip clip, AudioType type)> m_Clips = new List<(AudioClip, AudioType)>();
 
         public WWW(string url) : this(url, (byte[])null, (Dictionary<string, string>)null) { }
         public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
-        public WWW(string url, byte[] postData) : this(url, postData, (Dictionary<string, string>)null) { }
-        public WWW(string url, byte[] postData, Hashtable headers) : this(url, postData, headers?.Cast<DictionaryEntry>().ToDictionary(e => e.Key.ToString(), e => e.Value?.ToString())) { }
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
             m_Url = url ?? string.Empty;
@@ -43,10 +39,6 @@ namespace UnityEngine
             lock (s_Pending) s_Pending.Add(this);
             m_Task = Task.Run(() => Fetch(postData, hdrs));
         }
-
-        public static WWW LoadFromCacheOrDownload(string url, int version) => new WWW(url);
-        public static WWW LoadFromCacheOrDownload(string url, int version, uint crc) => new WWW(url);
-        public static WWW LoadFromCacheOrDownload(string url, Hash128 hash, uint crc = 0) => new WWW(url);
 
         async Task Fetch(byte[] postData, Dictionary<string, string> headers)
         {
@@ -77,10 +69,6 @@ namespace UnityEngine
                     using (HttpResponseMessage resp = await s_Http.SendAsync(req).ConfigureAwait(false))
                     {
                         m_Bytes = await resp.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
-                        var hd = new Dictionary<string, string>();
-                        hd["STATUS"] = "HTTP/" + resp.Version + " " + (int)resp.StatusCode + " " + resp.ReasonPhrase;
-                        foreach (var h in resp.Headers.Concat(resp.Content.Headers)) hd[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
-                        m_Headers = hd;
                         if (!resp.IsSuccessStatusCode)
                             m_Error = (int)resp.StatusCode + " " + (resp.ReasonPhrase ?? resp.StatusCode.ToString());
                     }
@@ -112,22 +100,15 @@ namespace UnityEngine
         public override bool keepWaiting => !m_Done;
         public bool isDone => m_Done;
         public float progress => m_Done ? 1f : 0f;
-        public float uploadProgress => m_Done ? 1f : 0f;
         public string url => m_Url;
         public string error => m_Done ? m_Error : null;
         public byte[] bytes => m_Done ? m_Bytes : new byte[0];
         public int bytesDownloaded => bytes.Length;
         public int size => bytes.Length;
         public string text => m_Done ? Encoding.UTF8.GetString(m_Bytes).TrimStart('\uFEFF') : string.Empty;
-        public Dictionary<string, string> responseHeaders => m_Done ? m_Headers : new Dictionary<string, string>();
 
         public Texture2D texture { get { var t = new Texture2D(2, 2); t.LoadImage(bytes); return t; } }
-        public Texture2D textureNonReadable => texture;
-        public void LoadImageIntoTexture(Texture2D tex) => tex.LoadImage(bytes);
 
-        public AudioClip audioClip => GetAudioClip(true, false, AudioType.UNKNOWN);
-        public AudioClip GetAudioClip() => GetAudioClip(true, false, AudioType.UNKNOWN);
-        public AudioClip GetAudioClip(bool threeD) => GetAudioClip(threeD, false, AudioType.UNKNOWN);
         public AudioClip GetAudioClip(bool threeD, bool stream) => GetAudioClip(threeD, stream, AudioType.UNKNOWN);
         public AudioClip GetAudioClip(bool threeD, bool stream, AudioType audioType)
         {
@@ -139,9 +120,6 @@ namespace UnityEngine
             m_Clips.Add((clip, audioType));
             return clip;
         }
-        public AudioClip GetAudioClipCompressed() => GetAudioClip();
-        public AudioClip GetAudioClipCompressed(bool threeD) => GetAudioClip(threeD);
-        public AudioClip GetAudioClipCompressed(bool threeD, AudioType audioType) => GetAudioClip(threeD, false, audioType);
 
         public AssetBundle assetBundle => m_Done && m_Error == null ? AssetBundle.LoadFromMemory(m_Bytes) : null;
 
@@ -149,8 +127,6 @@ namespace UnityEngine
 
         public static string EscapeURL(string s) => EscapeURL(s, Encoding.UTF8);
         public static string EscapeURL(string s, Encoding e) => s == null ? null : WebUtility.UrlEncode(s);
-        public static string UnEscapeURL(string s) => s == null ? null : WebUtility.UrlDecode(s);
-        public static string UnEscapeURL(string s, Encoding e) => UnEscapeURL(s);
     }
 
     public class WWWForm
@@ -161,9 +137,6 @@ namespace UnityEngine
 
         public void AddField(string fieldName, string value) => AddField(fieldName, value, Encoding.UTF8);
         public void AddField(string fieldName, string value, Encoding e) => m_Fields.Add((fieldName, e.GetBytes(value ?? string.Empty), null, "text/plain; charset=\"utf-8\""));
-        public void AddField(string fieldName, int i) => AddField(fieldName, i.ToString(System.Globalization.CultureInfo.InvariantCulture));
-        public void AddBinaryData(string fieldName, byte[] contents) => AddBinaryData(fieldName, contents, null, null);
-        public void AddBinaryData(string fieldName, byte[] contents, string fileName) => AddBinaryData(fieldName, contents, fileName, null);
         public void AddBinaryData(string fieldName, byte[] contents, string fileName, string mimeType)
         {
             m_HasFiles = true;

@@ -1,8 +1,5 @@
-// Stand-in for Android Native's AN_Locale: the device's country and language codes.
+// Stand-in for Android Native's AN_Locale: the device's country code.
 public class AN_Locale
 {
     public string CountryCode;
-    public string DisplayCountry;
-    public string LanguageCode;
-    public string DisplayLanguage;
 }

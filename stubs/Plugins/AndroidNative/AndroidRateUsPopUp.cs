@@ -8,17 +8,13 @@ public class AndroidRateUsPopUp
     public static readonly List<AndroidRateUsPopUp> Created = new List<AndroidRateUsPopUp>();
 
     public string title { get; private set; }
-    public string message { get; private set; }
     public string url { get; private set; }
-    public string yes { get; private set; }
-    public string later { get; private set; }
-    public string no { get; private set; }
 
     public event Action<AndroidDialogResult> ActionComplete = delegate { };
 
     public static AndroidRateUsPopUp Create(string title, string message, string url, string yes, string later, string no)
     {
-        var popup = new AndroidRateUsPopUp { title = title, message = message, url = url, yes = yes, later = later, no = no };
+        var popup = new AndroidRateUsPopUp { title = title, url = url };
         Created.Add(popup);
         return popup;
     }

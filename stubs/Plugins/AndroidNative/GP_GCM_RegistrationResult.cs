@@ -9,10 +9,5 @@ public class GP_GCM_RegistrationResult
 
     public bool IsSucceeded { get; private set; }
 
-    public bool IsFailed
-    {
-        get { return !IsSucceeded; }
-    }
-
     public string RegistrationDeviceId { get; private set; }
 }

@@ -1,19 +1,12 @@
-// Stand-in for Android Native's GooglePlayConnection: Connect fails (sign-in required) unless a test signs in.
+// Stand-in for Android Native's GooglePlayConnection: Connect fails (sign-in required).
 using System;
 
-/// <summary>
-/// Test hooks: <c>GooglePlayConnection.TestSignIn(playerId, name)</c> makes later Connect calls succeed as that
-/// player; <c>TestFailureCode</c> is the code a failed Connect reports; <c>TestReset()</c> clears all.
-/// </summary>
 public class GooglePlayConnection : SA_Singleton<GooglePlayConnection>
 {
     public static event Action<GooglePlayConnectionResult> ActionConnectionResultReceived = delegate { };
     public static event Action<GPConnectionState> ActionConnectionStateChanged = delegate { };
 
     private static GPConnectionState state = GPConnectionState.STATE_DISCONNECTED;
-
-    public static GooglePlayerTemplate TestPlayer;
-    public static GP_ConnectionResultCode TestFailureCode = GP_ConnectionResultCode.SIGN_IN_REQUIRED;
 
     public static GPConnectionState State
     {
@@ -32,16 +25,8 @@ public class GooglePlayConnection : SA_Singleton<GooglePlayConnection>
             return;
         }
         SetState(GPConnectionState.STATE_CONNECTING);
-        if (TestPlayer != null)
-        {
-            SetState(GPConnectionState.STATE_CONNECTED);
-            ActionConnectionResultReceived(new GooglePlayConnectionResult(GP_ConnectionResultCode.SUCCESS));
-        }
-        else
-        {
-            SetState(GPConnectionState.STATE_DISCONNECTED);
-            ActionConnectionResultReceived(new GooglePlayConnectionResult(TestFailureCode));
-        }
+        SetState(GPConnectionState.STATE_DISCONNECTED);
+        ActionConnectionResultReceived(new GooglePlayConnectionResult(GP_ConnectionResultCode.SIGN_IN_REQUIRED));
     }
 
     public void Disconnect()
@@ -55,16 +40,9 @@ public class GooglePlayConnection : SA_Singleton<GooglePlayConnection>
         ActionConnectionStateChanged(newState);
     }
 
-    public static void TestSignIn(string playerId, string name)
-    {
-        TestPlayer = new GooglePlayerTemplate(playerId, name);
-    }
-
     public static void TestReset()
     {
         state = GPConnectionState.STATE_DISCONNECTED;
-        TestPlayer = null;
-        TestFailureCode = GP_ConnectionResultCode.SIGN_IN_REQUIRED;
         ActionConnectionResultReceived = delegate { };
         ActionConnectionStateChanged = delegate { };
     }

@@ -5,10 +5,10 @@ public class GooglePlayManager : SA_Singleton<GooglePlayManager>
 {
     public static event Action<GooglePlayResult> ActionAchievementsLoaded = delegate { };
 
-    /// <summary>The connected player, or null while not connected.</summary>
+    /// <summary>The connected player: none, as Connect never succeeds.</summary>
     public GooglePlayerTemplate player
     {
-        get { return GooglePlayConnection.State == GPConnectionState.STATE_CONNECTED ? GooglePlayConnection.TestPlayer : null; }
+        get { return null; }
     }
 
     /// <summary>Answers at once: succeeds (with no achievements) only while connected.</summary>

@@ -1,12 +1,6 @@
 // Stand-in for Android Native's GooglePlayerTemplate: the connected Google Play player.
 public class GooglePlayerTemplate
 {
-    public GooglePlayerTemplate(string playerId, string name)
-    {
-        this.playerId = playerId;
-        this.name = name;
-    }
-
     public string playerId { get; private set; }
     public string name { get; private set; }
 }

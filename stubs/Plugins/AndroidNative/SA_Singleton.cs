@@ -22,9 +22,4 @@ public class SA_Singleton<T> : MonoBehaviour where T : MonoBehaviour
             return _instance;
         }
     }
-
-    public static bool HasInstance
-    {
-        get { return _instance != null; }
-    }
 }

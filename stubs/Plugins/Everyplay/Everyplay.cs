@@ -6,9 +6,8 @@ public static class Everyplay
 {
     public static event Action<bool> ReadyForRecording = delegate { };
 
-    /// <summary>Test hooks: every call as text, the metadata set, the requests made.</summary>
+    /// <summary>Test hooks: every call as text, the requests made.</summary>
     public static readonly List<string> Calls = new List<string>();
-    public static readonly Dictionary<string, object> Metadata = new Dictionary<string, object>();
     public static readonly List<string> Requests = new List<string>();
 
     public static bool IsRecordingSupported()
@@ -34,7 +33,6 @@ public static class Everyplay
     public static void SetMetadata(string key, object value)
     {
         Calls.Add("SetMetadata(" + key + ")");
-        Metadata[key] = value;
     }
 
     public static void ShowSharingModal()
@@ -60,7 +58,6 @@ public static class Everyplay
     public static void TestReset()
     {
         Calls.Clear();
-        Metadata.Clear();
         Requests.Clear();
         ReadyForRecording = delegate { };
     }

@@ -9,13 +9,11 @@ namespace Facebook.Unity
     {
         public static bool IsInitialized { get; private set; }
 
-        /// <summary>Test hooks: how many times Init and ActivateApp were called.</summary>
-        public static int InitCount;
+        /// <summary>Test hook: how many times ActivateApp was called.</summary>
         public static int ActivateAppCount;
 
         public static void Init(InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null, string authResponse = null)
         {
-            InitCount++;
             IsInitialized = true;
             if (onInitComplete != null)
             {
@@ -31,7 +29,6 @@ namespace Facebook.Unity
         public static void TestReset()
         {
             IsInitialized = false;
-            InitCount = 0;
             ActivateAppCount = 0;
         }
     }

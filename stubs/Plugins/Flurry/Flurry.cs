@@ -31,7 +31,6 @@ namespace Analytics_Flurry
         {
             Calls.Clear();
             Events.Clear();
-            FlurryIOS.CrashReportingEnabled = null;
         }
     }
 }

@@ -9,8 +9,8 @@ namespace GooglePlayGames
 {
     /// <summary>
     /// Test hooks: <c>PlayGamesPlatform.TestSignIn(id, name)</c> makes every later Authenticate succeed as that
-    /// player; <c>TestSignOut()</c> undoes it; <c>TestSavedGames</c> holds the cloud saves by name (seed or read
-    /// them); <c>TestReset()</c> clears everything.
+    /// player; <c>TestSavedGames</c> holds the cloud saves by name (seed or read them); <c>TestReset()</c> clears
+    /// everything.
     /// </summary>
     public class PlayGamesPlatform : ISocialPlatform
     {
@@ -21,12 +21,8 @@ namespace GooglePlayGames
         /// <summary>Test hook: the cloud saves' bytes by save name.</summary>
         public static readonly Dictionary<string, byte[]> TestSavedGames = new Dictionary<string, byte[]>();
 
-        /// <summary>Test hook: the metadata of the last commit of each save (description, played time, cover PNG).</summary>
-        public static readonly Dictionary<string, StandInSavedGameMetadata> TestSavedGameMetadata = new Dictionary<string, StandInSavedGameMetadata>();
-
-        /// <summary>Test hook: achievements reported (id, progress) and scores reported (board, score).</summary>
+        /// <summary>Test hook: achievements reported (id, progress).</summary>
         public static readonly List<KeyValuePair<string, double>> ReportedProgress = new List<KeyValuePair<string, double>>();
-        public static readonly List<KeyValuePair<string, long>> ReportedScores = new List<KeyValuePair<string, long>>();
 
         /// <summary>Test hook: how many times each native UI was asked for.</summary>
         public static int AchievementsUIShown;
@@ -37,7 +33,6 @@ namespace GooglePlayGames
 
         private PlayGamesPlatform(PlayGamesClientConfiguration configuration)
         {
-            Configuration = configuration;
         }
 
         public static PlayGamesPlatform Instance
@@ -52,8 +47,6 @@ namespace GooglePlayGames
             }
         }
 
-        public PlayGamesClientConfiguration Configuration { get; private set; }
-
         internal static bool IsSignedIn { get; private set; }
         internal static string AccountId { get { return armedId; } }
         internal static string AccountName { get { return armedName; } }
@@ -63,10 +56,6 @@ namespace GooglePlayGames
             if (sInstance == null)
             {
                 sInstance = new PlayGamesPlatform(configuration);
-            }
-            else
-            {
-                sInstance.Configuration = configuration;
             }
         }
 
@@ -109,18 +98,6 @@ namespace GooglePlayGames
             }
         }
 
-        public void ReportScore(long score, string board, Action<bool> callback)
-        {
-            if (IsSignedIn)
-            {
-                ReportedScores.Add(new KeyValuePair<string, long>(board, score));
-            }
-            if (callback != null)
-            {
-                callback(IsSignedIn);
-            }
-        }
-
         internal static bool TryAuthenticate()
         {
             IsSignedIn = armedId != null;
@@ -134,23 +111,15 @@ namespace GooglePlayGames
             armedName = name ?? string.Empty;
         }
 
-        /// <summary>Test hook: signs the player out; Authenticate fails again.</summary>
-        public static void TestSignOut()
+        /// <summary>Test hook: signs out and forgets the instance, the saves and the recordings.</summary>
+        public static void TestReset()
         {
             armedId = null;
             armedName = null;
             IsSignedIn = false;
-        }
-
-        /// <summary>Test hook: signs out and forgets the instance, the saves and the recordings.</summary>
-        public static void TestReset()
-        {
-            TestSignOut();
             sInstance = null;
             TestSavedGames.Clear();
-            TestSavedGameMetadata.Clear();
             ReportedProgress.Clear();
-            ReportedScores.Clear();
             AchievementsUIShown = 0;
             LeaderboardUIShown = 0;
         }

@@ -5,7 +5,6 @@ namespace I2.Loc
     {
         // Settable by tests and the Player.
         public static string CurrentLanguageCode { get; set; } = "en";
-        public static string CurrentLanguage { get; set; } = "English";
         public static bool IsRight2Left { get; set; } = false;
     }
 }

@@ -7,11 +7,10 @@ public class IOSMessage
     public static readonly List<IOSMessage> Shown = new List<IOSMessage>();
 
     public string title { get; private set; }
-    public string message { get; private set; }
 
     public static IOSMessage Create(string title, string message)
     {
-        var m = new IOSMessage { title = title, message = message };
+        var m = new IOSMessage { title = title };
         Shown.Add(m);
         UnityEngine.Debug.Log("[IOSMessage] " + title + ": " + message);
         return m;

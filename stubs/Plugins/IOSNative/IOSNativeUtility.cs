@@ -1,13 +1,7 @@
-// Stand-in for IOS Native's IOSNativeUtility: records App Store rating-page redirects.
-using System.Collections.Generic;
-
+// Stand-in for IOS Native's IOSNativeUtility: the App Store rating page (nothing opens headless).
 public class IOSNativeUtility
 {
-    /// <summary>Test hook: the app ids passed to RedirectToAppStoreRatingPage, in order.</summary>
-    public static readonly List<string> RatingPageRedirects = new List<string>();
-
     public static void RedirectToAppStoreRatingPage(string appleId)
     {
-        RatingPageRedirects.Add(appleId);
     }
 }

@@ -47,27 +47,6 @@ namespace SimpleJSON
             list.Add(aItem);
         }
 
-        public override JSONNode Remove(int aIndex)
-        {
-            if (aIndex < 0 || aIndex >= list.Count)
-            {
-                return null;
-            }
-            JSONNode removed = list[aIndex];
-            list.RemoveAt(aIndex);
-            return removed;
-        }
-
-        public override JSONNode Remove(JSONNode aNode)
-        {
-            int index = list.FindIndex(n => ReferenceEquals(n, aNode));
-            if (index >= 0)
-            {
-                list.RemoveAt(index);
-            }
-            return aNode;
-        }
-
         public override IEnumerable<JSONNode> Children
         {
             get { return list.ToArray(); }

@@ -56,48 +56,9 @@ namespace SimpleJSON
             dict[aKey ?? Guid.NewGuid().ToString()] = aItem;
         }
 
-        public override JSONNode Remove(string aKey)
-        {
-            JSONNode removed;
-            if (aKey == null || !dict.Remove(aKey, out removed))
-            {
-                return null;
-            }
-            return removed;
-        }
-
-        public override JSONNode Remove(int aIndex)
-        {
-            if (aIndex < 0 || aIndex >= dict.Count)
-            {
-                return null;
-            }
-            JSONNode removed = dict.GetAt(aIndex).Value;
-            dict.RemoveAt(aIndex);
-            return removed;
-        }
-
-        public override JSONNode Remove(JSONNode aNode)
-        {
-            for (int i = 0; i < dict.Count; i++)
-            {
-                if (ReferenceEquals(dict.GetAt(i).Value, aNode))
-                {
-                    dict.RemoveAt(i);
-                    break;
-                }
-            }
-            return aNode;
-        }
-
         public override IEnumerable<JSONNode> Children
         {
             get { return new List<JSONNode>(dict.Values); }
-        }
-
-        public override IEnumerable<string> Keys
-        {
-            get { return new List<string>(dict.Keys); }
         }
 
         internal override void WriteTo(StringBuilder sb)

@@ -1,5 +1,4 @@
 // Stand-in for SimpleJSON's JSONData: a value (string, number, boolean or null) kept as its text.
-using System.Globalization;
 using System.Text;
 
 namespace SimpleJSON
@@ -11,26 +10,6 @@ namespace SimpleJSON
         public JSONData(string aData)
         {
             value = aData;
-        }
-
-        public JSONData(int aData)
-        {
-            AsInt = aData;
-        }
-
-        public JSONData(float aData)
-        {
-            AsFloat = aData;
-        }
-
-        public JSONData(double aData)
-        {
-            AsDouble = aData;
-        }
-
-        public JSONData(bool aData)
-        {
-            AsBool = aData;
         }
 
         public override string Value

@@ -80,40 +80,15 @@ namespace SimpleJSON
             Create(aKey == null ? (JSONNode)new JSONArray() : new JSONClass()).Add(aKey, aItem);
         }
 
-        public override JSONNode Remove(string aKey)
-        {
-            return created is null ? null : created.Remove(aKey);
-        }
-
-        public override JSONNode Remove(int aIndex)
-        {
-            return created is null ? null : created.Remove(aIndex);
-        }
-
-        public override JSONNode Remove(JSONNode aNode)
-        {
-            return created is null ? aNode : created.Remove(aNode);
-        }
-
         public override IEnumerable<JSONNode> Children
         {
             get { return created is null ? new JSONNode[0] : created.Children; }
-        }
-
-        public override IEnumerable<string> Keys
-        {
-            get { return created is null ? new string[0] : created.Keys; }
         }
 
         /// <summary>A detached empty array, so that reading a missing array gives Count 0.</summary>
         public override JSONArray AsArray
         {
             get { return created is null ? new JSONArray() : created.AsArray; }
-        }
-
-        public override JSONClass AsObject
-        {
-            get { return created is null ? new JSONClass() : created.AsObject; }
         }
 
         internal override void WriteTo(StringBuilder sb)

@@ -1,5 +1,4 @@
 // Stand-in for SimpleJSON's JSONNode: the base of every node, with indexers, value conversions and null-like missing keys.
-using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
@@ -45,27 +44,7 @@ namespace SimpleJSON
             Add(null, aItem);
         }
 
-        public virtual JSONNode Remove(string aKey)
-        {
-            return null;
-        }
-
-        public virtual JSONNode Remove(int aIndex)
-        {
-            return null;
-        }
-
-        public virtual JSONNode Remove(JSONNode aNode)
-        {
-            return aNode;
-        }
-
         public virtual IEnumerable<JSONNode> Children
-        {
-            get { yield break; }
-        }
-
-        public virtual IEnumerable<string> Keys
         {
             get { yield break; }
         }
@@ -104,16 +83,6 @@ namespace SimpleJSON
             set { Value = value.ToString("R", CultureInfo.InvariantCulture); }
         }
 
-        public virtual double AsDouble
-        {
-            get
-            {
-                double d;
-                return double.TryParse(Value, NumberStyles.Float, CultureInfo.InvariantCulture, out d) ? d : 0.0;
-            }
-            set { Value = value.ToString("R", CultureInfo.InvariantCulture); }
-        }
-
         public virtual bool AsBool
         {
             get
@@ -136,11 +105,6 @@ namespace SimpleJSON
         public virtual JSONArray AsArray
         {
             get { return this as JSONArray; }
-        }
-
-        public virtual JSONClass AsObject
-        {
-            get { return this as JSONClass; }
         }
 
         /// <summary>True for a key or index that is not there (nothing assigned through it yet).</summary>

@@ -1,5 +1,4 @@
 // Stand-in for the Spine runtime's asset types and inspector attributes: plain holders, nothing is drawn.
-using System;
 using UnityEngine;
 
 public class AtlasAsset : ScriptableObject

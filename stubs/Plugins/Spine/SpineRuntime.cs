@@ -54,10 +54,7 @@ namespace Spine
     {
         public Attachment(string name)
         {
-            Name = name;
         }
-
-        public string Name { get; private set; }
     }
 
     public class RegionAttachment : Attachment
@@ -101,8 +98,6 @@ namespace Spine
     public class TrackEntry
     {
         public string animationName;
-        public bool loop;
-        public float delay;
         public Animation animation;
     }
 
@@ -118,21 +113,11 @@ namespace Spine
 
     public class EventData
     {
-        public EventData(string name)
-        {
-            Name = name;
-        }
-
         public string Name { get; private set; }
     }
 
     public class Event
     {
-        public Event(EventData data)
-        {
-            Data = data;
-        }
-
         public EventData Data { get; private set; }
     }
 
@@ -169,7 +154,7 @@ namespace Spine
 
         public TrackEntry AddAnimation(int trackIndex, string animationName, bool loop, float delay)
         {
-            TrackEntry entry = new TrackEntry { animationName = animationName, loop = loop, delay = delay, animation = new Animation(animationName) };
+            TrackEntry entry = new TrackEntry { animationName = animationName, animation = new Animation(animationName) };
             if (!tracks.ContainsKey(trackIndex)) tracks[trackIndex] = new List<TrackEntry>();
             tracks[trackIndex].Add(entry);
             return entry;

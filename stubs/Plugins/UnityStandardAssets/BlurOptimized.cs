@@ -5,8 +5,6 @@ namespace UnityStandardAssets.ImageEffects
 {
     public class BlurOptimized : MonoBehaviour
     {
-        [Range(0, 2)] public int downsample = 1;
         [Range(0f, 10f)] public float blurSize = 3f;
-        [Range(1, 4)] public int blurIterations = 2;
     }
 }

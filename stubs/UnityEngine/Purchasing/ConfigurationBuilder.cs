@@ -18,7 +18,6 @@ namespace UnityEngine.Purchasing
             return new ConfigurationBuilder();
         }
 
-        /// <summary>The products added so far, in order.</summary>
         public IReadOnlyList<ProductDefinition> products
         {
             get { return definitions; }

@@ -9,12 +9,10 @@ namespace UnityEngine.Purchasing
         {
             this.id = id;
             this.storeSpecificId = storeSpecificId;
-            this.type = type;
         }
 
         public string id { get; private set; }
         public string storeSpecificId { get; private set; }
-        public ProductType type { get; private set; }
     }
 
     public class ProductMetadata
@@ -41,7 +39,6 @@ namespace UnityEngine.Purchasing
         public bool availableToPurchase { get; internal set; }
         public bool hasReceipt { get; internal set; }
         public string receipt { get; internal set; }
-        public string transactionID { get; internal set; }
     }
 
     public class ProductCollection
@@ -51,11 +48,6 @@ namespace UnityEngine.Purchasing
         public ProductCollection(IEnumerable<Product> products)
         {
             this.products = new List<Product>(products);
-        }
-
-        public Product[] all
-        {
-            get { return products.ToArray(); }
         }
 
         /// <summary>The product with this id (or store-specific id), or null.</summary>

@@ -17,37 +17,21 @@ namespace UnityEngine.Purchasing
         /// <summary>Product ids (or store-specific ids) the test has paid for.</summary>
         public static readonly HashSet<string> Paid = new HashSet<string>();
 
-        /// <summary>Price text every product shows.</summary>
-        public static string PriceText = "$0.99";
-
         /// <summary>When set, Initialize answers OnInitializeFailed with this reason.</summary>
         public static InitializationFailureReason? FailInitialization;
 
         /// <summary>Ids of the products whose purchase was asked, in order.</summary>
         public static readonly List<string> PurchaseRequests = new List<string>();
 
-        /// <summary>The public key given through IGooglePlayConfiguration.SetPublicKey.</summary>
-        public static string PublicKey;
-
         /// <summary>Number of IAppleExtensions.RestoreTransactions calls.</summary>
         public static int RestoreRequests;
-
-        /// <summary>The listener of the last Initialize call.</summary>
-        public static IStoreListener Listener { get; private set; }
-
-        /// <summary>The controller handed to the listener by the last successful Initialize.</summary>
-        public static IStoreController Controller { get; private set; }
 
         public static void Reset()
         {
             Paid.Clear();
-            PriceText = "$0.99";
             FailInitialization = null;
             PurchaseRequests.Clear();
-            PublicKey = null;
             RestoreRequests = 0;
-            Listener = null;
-            Controller = null;
         }
 
         /// <summary>
@@ -84,7 +68,6 @@ namespace UnityEngine.Purchasing
 
         internal static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
-            Listener = listener;
             if (FailInitialization.HasValue)
             {
                 listener.OnInitializeFailed(FailInitialization.Value);
@@ -93,10 +76,9 @@ namespace UnityEngine.Purchasing
             var products = new List<Product>();
             foreach (ProductDefinition definition in builder.products)
             {
-                products.Add(new Product(definition, new ProductMetadata(PriceText)));
+                products.Add(new Product(definition, new ProductMetadata("$0.99")));
             }
             var controller = new StoreController(listener, new ProductCollection(products));
-            Controller = controller;
             listener.OnInitialized(controller, new Extensions());
         }
 
@@ -127,7 +109,6 @@ namespace UnityEngine.Purchasing
                 }
                 product.receipt = Receipt(product.definition.storeSpecificId);
                 product.hasReceipt = true;
-                product.transactionID = "standin-" + product.definition.storeSpecificId;
                 listener.ProcessPurchase(new PurchaseEventArgs(product));
             }
         }
@@ -136,7 +117,6 @@ namespace UnityEngine.Purchasing
         {
             public void SetPublicKey(string key)
             {
-                PublicKey = key;
             }
         }
 

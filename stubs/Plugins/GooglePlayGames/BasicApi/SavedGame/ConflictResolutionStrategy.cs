@@ -3,11 +3,6 @@ namespace GooglePlayGames.BasicApi.SavedGame
 {
     public enum ConflictResolutionStrategy
     {
-        UseLongestPlaytime,
-        UseOriginal,
-        UseUnmerged,
-        UseManual,
-        UseLastKnownGood,
-        UseMostRecentlySaved
+        UseOriginal = 1,
     }
 }

@@ -5,10 +5,8 @@ namespace GooglePlayGames.BasicApi.SavedGame
 {
     public interface ISavedGameMetadata
     {
-        bool IsOpen { get; }
         string Filename { get; }
         string Description { get; }
         TimeSpan TotalTimePlayed { get; }
-        DateTime LastModifiedTimestamp { get; }
     }
 }

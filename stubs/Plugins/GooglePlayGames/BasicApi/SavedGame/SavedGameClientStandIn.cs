@@ -3,25 +3,18 @@ using System;
 
 namespace GooglePlayGames.BasicApi.SavedGame
 {
-    /// <summary>The metadata of an opened or committed save.</summary>
     public sealed class StandInSavedGameMetadata : ISavedGameMetadata
     {
-        internal StandInSavedGameMetadata(string filename, string description, TimeSpan played, byte[] coverImage)
+        internal StandInSavedGameMetadata(string filename, string description, TimeSpan played)
         {
             Filename = filename;
             Description = description;
             TotalTimePlayed = played;
-            CoverImage = coverImage;
-            LastModifiedTimestamp = DateTime.Now;
         }
 
-        public bool IsOpen { get { return true; } }
         public string Filename { get; private set; }
         public string Description { get; private set; }
         public TimeSpan TotalTimePlayed { get; private set; }
-        public DateTime LastModifiedTimestamp { get; private set; }
-        /// <summary>The PNG cover image of the last commit (null if none was given).</summary>
-        public byte[] CoverImage { get; private set; }
     }
 
     /// <summary>
@@ -43,12 +36,7 @@ namespace GooglePlayGames.BasicApi.SavedGame
                 callback(SavedGameRequestStatus.BadInputError, null);
                 return;
             }
-            StandInSavedGameMetadata known;
-            if (!PlayGamesPlatform.TestSavedGameMetadata.TryGetValue(filename, out known))
-            {
-                known = new StandInSavedGameMetadata(filename, string.Empty, TimeSpan.Zero, null);
-            }
-            callback(SavedGameRequestStatus.Success, known);
+            callback(SavedGameRequestStatus.Success, new StandInSavedGameMetadata(filename, string.Empty, TimeSpan.Zero));
         }
 
         public void CommitUpdate(ISavedGameMetadata metadata, SavedGameMetadataUpdate updateForMetadata, byte[] updatedBinaryData,
@@ -67,9 +55,7 @@ namespace GooglePlayGames.BasicApi.SavedGame
             PlayGamesPlatform.TestSavedGames[metadata.Filename] = (byte[])updatedBinaryData.Clone();
             var committed = new StandInSavedGameMetadata(metadata.Filename,
                 updateForMetadata.UpdatedDescription ?? metadata.Description,
-                updateForMetadata.UpdatedPlayedTime ?? metadata.TotalTimePlayed,
-                updateForMetadata.UpdatedPngCoverImage);
-            PlayGamesPlatform.TestSavedGameMetadata[metadata.Filename] = committed;
+                updateForMetadata.UpdatedPlayedTime ?? metadata.TotalTimePlayed);
             callback(SavedGameRequestStatus.Success, committed);
         }
 

@@ -8,33 +8,15 @@ namespace GooglePlayGames.BasicApi.SavedGame
         private SavedGameMetadataUpdate(Builder builder)
         {
             UpdatedDescription = builder.description;
-            UpdatedPngCoverImage = builder.coverImage;
             UpdatedPlayedTime = builder.playedTime;
         }
 
         public string UpdatedDescription { get; private set; }
-        public byte[] UpdatedPngCoverImage { get; private set; }
         public TimeSpan? UpdatedPlayedTime { get; private set; }
-
-        public bool IsDescriptionUpdated
-        {
-            get { return UpdatedDescription != null; }
-        }
-
-        public bool IsCoverImageUpdated
-        {
-            get { return UpdatedPngCoverImage != null; }
-        }
-
-        public bool IsPlayedTimeUpdated
-        {
-            get { return UpdatedPlayedTime.HasValue; }
-        }
 
         public struct Builder
         {
             internal string description;
-            internal byte[] coverImage;
             internal TimeSpan? playedTime;
 
             public Builder WithUpdatedDescription(string description)
@@ -45,7 +27,6 @@ namespace GooglePlayGames.BasicApi.SavedGame
 
             public Builder WithUpdatedPngCoverImage(byte[] newPngCoverImage)
             {
-                coverImage = newPngCoverImage;
                 return this;
             }
 
