@@ -63,6 +63,7 @@ class ImportFrom : MonoBehaviour
         LoadSceneHelper.Instance.Remove("iTunesTrackID");
         LoadSceneHelper.Instance.Remove("difficulty");
         LoadSceneHelper.Instance.Remove("artWorkURL");
+        LoadSceneHelper.Instance.Remove("m4a");
 
         LoadSceneHelper.Instance.Remove("sequence");
 
@@ -223,6 +224,7 @@ class ImportFrom : MonoBehaviour
                 LoadSceneHelper.Instance.Remove("sequence");
 
                 LoadSceneHelper.Instance.Add("iTunes", "iTunes");
+                LoadSceneHelper.Instance.Add("m4a", "file://@DATA@/song.m4a");
 
                 LoadSceneHelper.Instance.Add("title", itunesTitle);
                 LoadSceneHelper.Instance.Add("iTunesTitle", itunesTitle);

@@ -46,6 +46,11 @@ public class Menu : MonoBehaviour
         ScreenFade.Instance.FadeIn(2, "KaitoAdventure");
     }
 
+    public void Memories()
+    {
+        ScreenFade.Instance.FadeIn(2, "Memories");
+    }
+
     // The game-service buttons: sign in, and once signed in the achievements and leaderboards.
     public void ConnectGooglePlay()
     {

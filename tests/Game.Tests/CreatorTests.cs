@@ -45,6 +45,13 @@ public class CreatorTests : GameTest
     }
 
 
+    // The Creator scene for tests of the ways into the editor, built into a holder made without this class's set-up.
+    internal static void UseScene()
+    {
+        CreatorTests holder = (CreatorTests)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(CreatorTests));
+        Headless.SceneLoaders["Creator"] = () => Headless.BuildScene(holder.Build);
+    }
+
     static double RisingTone(int i) => Math.Sin(i * 0.05) * i;
 
     static List<string> Read(string file, bool seb = false)

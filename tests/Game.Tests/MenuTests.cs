@@ -311,7 +311,8 @@ public class MenuTests : GameTest
         Boot();
         for (int level = 1; level <= 4; level++) SaveScore(level, 100);
         SaveScore(5, 4321, "a");
-        Open("Memories");
+        Menu.instance.Memories();
+        Assert.True(Headless.RunUntil(() => room != null && room.fullInit, 5));
         Assert.Equal(("KAITO_TITLE_MAP_05_ALT", "4 321"), (memoriesPanel.levelName.text, memoriesPanel.normalScore.text));
         Assert.Equal(new[] { "lay_down", "idle_down" }, Track(kaito, 0));
         Assert.Equal(0, PlayerPrefsSerializer.GetInt("pendingstory", -1));

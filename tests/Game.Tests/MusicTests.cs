@@ -251,6 +251,7 @@ public class MusicTests : GameTest
         using (StandInServer server = Catalogue())
         {
             Headless.Platform = RuntimePlatform.IPhonePlayer;
+            CreatorTests.UseScene();
             Boot();
             Headless.LoadScene("CreatorMenus");
             import.newOptionSelected(0);
@@ -267,7 +268,7 @@ public class MusicTests : GameTest
             import.gameObject.SendMessage("extractBPM", "128");
             import.gameObject.SendMessage("extractGenre", "Electronic");
             Headless.Run(0.2f);
-            File.WriteAllBytes(Application.persistentDataPath + "/cache.wav", new byte[0]);
+            File.WriteAllBytes(Application.persistentDataPath + "/cache.wav", Wav(3));
             MusicLibraryNative.LoadingDone = true;
 
             Assert.True(Headless.RunUntil(() => ActiveScene == "Creator", 5));
@@ -277,6 +278,21 @@ public class MusicTests : GameTest
             Assert.Equal("Night Runner", LoadSceneHelper.Instance.GetData("iTunesTitle"));
             Assert.Equal("Electronic", LoadSceneHelper.Instance.GetData("Genre"));
             Assert.Equal("128", LoadSceneHelper.Instance.GetData("BPM"));
+
+            // The editor opens the library song's PCM copy, and the level it saves points at it.
+            CreatorUI ui = null;
+            Assert.True(Headless.RunUntil(() => (ui = Object.FindObjectOfType<CreatorUI>()) != null && ui.finishedLoadingOfSEB, 5));
+            Assert.Equal(3f, ui.musicPlayer.clip.length, 2);
+            ui.save();
+            Assert.True(Headless.RunUntil(() => ui.saveFinished, 2));
+            var sp = new SequenceParser();
+            sp.readSEQ(((string)LoadSceneHelper.Instance.GetData("sequence")).Replace("@DATA@", Application.persistentDataPath));
+            Assert.Equal("file://@DATA@/cache.wav", sp.getHeaderData()["mp3Path"]);
+
+            // A catalogue import afterwards is not taken for a library song.
+            Headless.LoadScene("CreatorMenus");
+            import.import();
+            Assert.False(LoadSceneHelper.Instance.KeyExists("m4a"));
             Assert.Empty(Headless.Exceptions);
         }
     }
