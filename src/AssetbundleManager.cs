@@ -136,6 +136,7 @@ public class AssetBundleManager : MonoBehaviour
                     if (b.www.error != null)
                     {
                         Debug.Log(string.Format("{0} error: {1}", b.www.url, b.www.error));
+                        b.www.Dispose();
                     }
                     else
                     {
@@ -219,14 +220,20 @@ public class AssetBundleManager : MonoBehaviour
     }
     public IEnumerator LoadKit(string bundleName, string assetName, Kit k)
     {
-        if (Instance.bundleListInit)
-        {
-            yield return StartCoroutine(PopulateBundles());
-        }
-        yield return StartCoroutine(LoadBundle(bundleName, true));
-        while (!IsBundleLoaded(bundleName))
+        while (!Instance.bundleListInit)
         {
             yield return null;
+        }
+        yield return StartCoroutine(LoadBundle(bundleName, true));
+        // Only a queued download can still load it; a failed one leaves the queue without it.
+        while (!IsBundleLoaded(bundleName) && (Instance.currentRequests.Count > 0 || Instance.pendingRequests.Count > 0))
+        {
+            yield return null;
+        }
+        if (!IsBundleLoaded(bundleName))
+        {
+            Debug.LogError(string.Format("Failed to load bundle {0}", bundleName));
+            yield break;
         }
         KitAsset ka = Instance.loadedBundles[bundleName].bundle.LoadAsset<KitAsset>(assetName);
         if (ka == null)
@@ -415,13 +422,26 @@ public class AssetBundleManager : MonoBehaviour
                 }
                 ab.Unload(false);
             }
+            dl.Dispose();
             Debug.Log("Shipped Manifest");
+        }
+        if (download)
+        {
+            WWW dl = new WWW(Instance.serverUrl + "AssetBundles");
+            while (!dl.isDone) { yield return null; }
+            AssetBundle ab = dl.assetBundle;
+            if (ab != null)
+            {
+                Instance.manifest = ab.LoadAsset<AssetBundleManifest>("assetbundlemanifest");
+                ab.Unload(false);
+            }
+            dl.Dispose();
         }
 
         string[] names = manifest.GetAllAssetBundles();
         foreach(string s in names)
         {
-            string[] dep = manifest.GetDirectDependencies(s);
+            string[] dep = manifest.GetAllDependencies(s);
             if (dep.Length > 0)
             {
                 dependencies[s] = dep;

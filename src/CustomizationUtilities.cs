@@ -29,7 +29,7 @@ public class CustomizationUtilities {
 	/// </summary>
 	public static void AddCustomizationData(CustomizationData data, List<SkinCustomization.SkinPair> list)
 	{
-		if(null == data || null == list)
+		if(null == data || null == list || null == data.slot)
 		{		
 			return;
 		}

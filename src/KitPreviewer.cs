@@ -328,8 +328,8 @@ public class KitPreviewer : MonoBehaviour
 			StartCoroutine(LerpTransformPosition(roadLeftObject.transform, new Vector3(-3.75f, 0f, 67f), this.CrossfadeTextureDuration));
 			StartCoroutine(LerpTransformPosition(roadRightObject.transform, new Vector3(3.75f, 0f, 67f), this.CrossfadeTextureDuration));
 			StartCoroutine(LerpTransformPosition(borderLeftObject.transform, new Vector3(0f, 0f, 0f), this.CrossfadeTextureDuration));
-			StartCoroutine(LerpTransformPosition(borderRightObject.transform, new Vector3(5f, 0.01f, 0f), this.CrossfadeTextureDuration));
-			StartCoroutine(LerpTransformPosition(noBorderLeftObject.transform, new Vector3(0f, 0f, 0f), this.CrossfadeTextureDuration));
+			StartCoroutine(LerpTransformPosition(borderRightObject.transform, new Vector3(0f, 0f, 0f), this.CrossfadeTextureDuration));
+			StartCoroutine(LerpTransformPosition(noBorderLeftObject.transform, new Vector3(5f, 0.01f, 0f), this.CrossfadeTextureDuration));
 			StartCoroutine(LerpTransformPosition(noBorderRightObject.transform, new Vector3(-5f, 0.01f, 0f), this.CrossfadeTextureDuration));
 
 			StartCoroutine(SetCurvature(2, 0.0015f, 0, 0.002f));

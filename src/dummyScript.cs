@@ -50,6 +50,7 @@ public class dummyScript : MonoBehaviour {
 		// Expects "key:value". An integer value such as "fps:60" is stored as an int, and anything
 		// else is stored as a string. With "a:b:c" only "b" is used.
 		string[] chunks = input.text.Split (':');
+		if (chunks.Length < 2) return;
 		int i;
 		if (int.TryParse (chunks [1], out i)) {
 			PlayerPrefs.SetInt (chunks [0], i);
@@ -62,6 +63,7 @@ public class dummyScript : MonoBehaviour {
 		// Same "key:value" rule as the prefs editor: "lvl:3" adds the int 3, and "lvl:x" adds the
 		// string "x".
 		string[] chunks = input.text.Split (':');
+		if (chunks.Length < 2) return;
 		int i;
 		if (int.TryParse (chunks [1], out i)) {
 			LoadSceneHelper.Instance.Add (chunks [0], i);
@@ -73,6 +75,7 @@ public class dummyScript : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 		// Rebuilt every frame from the manager's lists, using rich-text colour tags.
+		if (AssetBundleManager.Instance == null) return;
 		t.text = LoadSceneHelper.Instance.FullInfo () +
 			"\ntarget fps:" + Application.targetFrameRate +
 			"\nvsync" + QualitySettings.vSyncCount +

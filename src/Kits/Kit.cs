@@ -59,7 +59,7 @@ public class Kit
 
     public void Load()
     {
-        metadataJson = asset.metaData;
+        metadataJson = asset != null ? asset.metaData : null;
         if (metadataJson != null)
             kitMetadata = new KitMetadata(metadataJson.text);
         else
@@ -67,7 +67,7 @@ public class Kit
     }
 
     /// <summary>
-    /// kitName, level and shortLevel are not used; asset stays null, so Load throws here.
+    /// kitName, level and shortLevel are not used; asset stays null, so the kit has no metadata.
     /// </summary>
     public Kit(string kitName, string level, string shortLevel)
     {
@@ -369,11 +369,9 @@ namespace Kits
             return new MetadataElement(node[typeToString[type]]["Elem" + index]);
         }
 
-        /// <summary>
-        /// Unlike GetMetadata, this and GetRoadCurve do not check node for null.
-        /// </summary>
         public JSONNode GetNode(KitObjectType type, string key)
         {
+            if (node == null) return null;
             return node[typeToString[type]][key];
         }
 
@@ -396,6 +394,7 @@ namespace Kits
         public float[] GetRoadCurve(bool side)
         {
             float[] curve = new float[11];
+            if (node == null) return GameUtilities.HeightToDerivative(curve);
             // true reads the "Left" curve, false "Right"; 11 heights are converted to 10 slopes.
             var n = node[typeToString[KitObjectType.Road]][side?"Left":"Right"]["Curve"].AsArray;
             for (int i = 0; i < 11; i++)

@@ -128,6 +128,16 @@ namespace UnityEngine
 
         public string[] GetAllAssetBundles() => m_Bundles.Keys.ToArray();
         public Hash128 GetAssetBundleHash(string assetBundleName) => m_Bundles.TryGetValue(assetBundleName, out var b) ? Hash128.Parse(b.hash) : default;
-        public string[] GetDirectDependencies(string assetBundleName) => m_Bundles.TryGetValue(assetBundleName, out var b) ? (string[])b.deps.Clone() : new string[0];
+        public string[] GetAllDependencies(string assetBundleName)
+        {
+            var all = new List<string>();
+            void Add(string name)
+            {
+                if (m_Bundles.TryGetValue(name, out var b))
+                    foreach (string d in b.deps.Where(d => !all.Contains(d))) { all.Add(d); Add(d); }
+            }
+            Add(assetBundleName);
+            return all.ToArray();
+        }
     }
 }

@@ -204,6 +204,41 @@ public class KitTests : GameTest
         }
     }
 
+    [Fact]
+    public void KitAskedBeforeTheListsAreReadyLoadsAndAFailedDownloadEndsTheLoad()
+    {
+        Put(Shipped, "AssetBundles", Manifest("kit01", "kit05"));
+        Put(Shipped, "kit01", KitBundle("kit01", null));
+        AssetBundleManager manager = StartManager(NoServer);
+        Assert.False(manager.bundleListInit);
+
+        Assert.Equal("kit01", LoadKit(manager, "kit01", "kit01").RoadCenter.name);
+        Kit missing = new Kit();
+        manager.StartCoroutine(manager.LoadKit("kit05", KitPath("kit05"), missing));
+        Assert.True(Headless.RunUntil(() => Headless.Logs.Any(l => l.Contains("Failed to load bundle kit05")), 2));
+        Assert.Null(missing.asset);
+        Assert.Empty(Headless.Exceptions);
+    }
+
+    [Fact]
+    public void FreshInstallTakesTheManifestFromTheServerAndLoadsIndirectDependencies()
+    {
+        using (StandInServer server = new StandInServer(Path.Combine(DataFolder, "server")))
+        {
+            string folder = Path.Combine(server.Folder, "AssetBundles");
+            Put(folder, "AssetBundles", Manifest("kit03:kit02", "kit02:kit01", "kit01"));
+            Put(folder, "kit03", KitBundle("kit03", null));
+            Put(folder, "kit02", Zip(("x.txt", "x")));
+            Put(folder, "kit01", Zip(("y.txt", "y")));
+            AssetBundleManager manager = StartManager(server.Url);
+
+            Assert.Equal("kit03", LoadKit(manager, "kit03", "kit03").RoadCenter.name);
+            Assert.Equal(new[] { "kit01", "kit02", "kit03" }, manager.loadedBundles.Keys.OrderBy(k => k));
+            Assert.Equal(new[] { "kit01", "kit02", "kit03" }, manager.localBundles.OrderBy(k => k));
+            Assert.Empty(Headless.Exceptions);
+        }
+    }
+
     // The kit previewer's scene: road strips with scrolling materials, two background layers, side road shapes.
     static KitPreviewer BuildPreviewer(KitAsset a, KitAsset b)
     {
@@ -305,6 +340,7 @@ public class KitTests : GameTest
         Headless.Run(1.2f);
 
         Assert.Null(new Kit(p.kitB).kitMetadata.node);
+        Assert.Null(new Kit("kitB", "1", "01").kitMetadata.node);
         Near((new Vector3(-3.75f, 0, 67), p.roadLeftObject.transform.localPosition), (new Vector3(1.68f, 0.75f, 15), p.roadLeftObject.transform.localScale));
         Assert.Equal((new Vector2(1, 7.5f), 0.0015f), (p.roadCenter.GetTextureScale("_MainTex"), p.roadCenter.GetFloat("_CurvatureZ")));
         Assert.Equal(new float[10], p.transformLeft.derivative);
