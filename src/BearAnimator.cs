@@ -143,7 +143,7 @@ public class BearAnimator : BaseAnimator
             yield return null;
 
         }
-        start = endPos;
+        transform.position = endPos;
     }
 
     /// <summary>

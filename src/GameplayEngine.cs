@@ -1343,14 +1343,13 @@ public class GameplayEngine : MonoBehaviour {
 				colorAnimName = currentKit.asset.colorAnimation;
 			}
 			// Animations run at 60/duration speed: a 30 s kit plays them twice as fast as a 60 s
-			// kit.
-			colorSwitch.animator.speed = 60f/duration;
+			// kit. Durations under one second are taken as 60, as for the background below.
+			colorSwitch.animator.speed = 60f/(duration < 1 ? 60 : duration);
 		} else {
 			colorAnimName = currentKit.asset.colorAnimation;
 		}
 
-		// colorAnimName is chosen above, but the plain colorAnimation is played.
-		colorSwitch.PlayAnim(currentKit.asset.colorAnimation + (alternative?"_alt":string.Empty));
+		colorSwitch.PlayAnim(colorAnimName + (alternative?"_alt":string.Empty));
 
 
 		TiltBorders(currentKit.asset.roadLeftConf.tilt, currentKit.asset.roadRightConf.tilt);
@@ -1599,6 +1598,7 @@ public class GameplayEngine : MonoBehaviour {
 	IEnumerator PlayerFall() {
 		// lastHit is set 2.5 s ahead, so the player is invulnerable through the fall and respawn.
 		lastHit = GameUtilities.GetCurrentAudioTime() + 2.5f;
+		invulnerable = true;
 		float t = Time.time + 0.3f;
 		float speed = 0;
 		// Falls under gravity for 0.3 s before the life penalty.

@@ -29,8 +29,7 @@ public class ObjectPool : MonoBehaviour
 
     public bool SpawnNew()
     {
-        // totalCount > maxSize lets the pool reach maxSize + 1 objects before refusing.
-        if (limitSize && totalCount > maxSize)
+        if (limitSize && totalCount >= maxSize)
             return false;
         var go = Instantiate(prefab);
         go.SetActive(false);

@@ -64,9 +64,9 @@ public class PlaneTransform : MonoBehaviour
         if (reverse)
             System.Array.Reverse(derivative);
 
-        // Replaces any invert/reverse result above with the shared track shape.
+        // Replaces any invert/reverse result above with a copy of the shared track shape.
         if (mainRoad)
-            derivative = GameUtilities.trackShapeDerivative;
+            derivative = (float[])GameUtilities.trackShapeDerivative.Clone();
 
         float[] heights = new float[11];
         heights[0] = 0;

@@ -294,6 +294,9 @@ public class Score {
         starScore = 0;
         dustScore = 0;
         scoreBonus = 0;
+        dustCatched = 0;
+        dustCatchedPrecise = 0;
+        DustTotal = 0;
 
         starPrecision = 0;
         starTotalPrecision = 0;

@@ -106,7 +106,7 @@ public class SoundEffects : MonoBehaviour
             // taking a source for itself.
             StopAllTag(sb.tag);
         }
-        else if (sourcesList.Any(source => source.tag == sb.tag && source.priority && source.isPlaying))
+        else if (sourcesList.Any(source => source.tag == sb.tag.ToLower() && source.priority && source.isPlaying))
         {
             return null;
         }
@@ -159,7 +159,7 @@ public class SoundEffects : MonoBehaviour
     //stop all playing sounds, with or without fade
     public void StopAll(float fadeTime = 0.2f)
     {
-        foreach (SFXSource src in sourcesList)
+        foreach (SFXSource src in sourcesList.Where(s => s.isPlaying))
         {
             StopSource(src, fadeTime);
         }

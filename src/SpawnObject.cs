@@ -287,7 +287,7 @@ public class SpawnObject : MonoBehaviour
             StartCoroutine(FadeIn(1.0f));
 
         // Objects moving at the track speed go in the moving container; others move themselves.
-        if (speed == 0 && speedFactor == 1 && adjustedSpeed != GameUtilities.GetCurrentSpeed())
+        if (speed == 0 && speedFactor == 1 && adjustedSpeed == GameUtilities.GetCurrentSpeed())
             transform.SetParent(GameUtilities.movingObstacleContainer.transform, false);
         else
         {

@@ -417,6 +417,7 @@ public class SpawnSystem : MonoBehaviour
             {
                 eventQueue = new Queue<Event>(parser.getListOfEvents());
                 debugQueue = new Queue<Event>(CloneList(list));
+                nextEventDebug = debugQueue.Peek();
             }
 
             // Wait for kit loading
@@ -506,7 +507,8 @@ public class SpawnSystem : MonoBehaviour
                 try
                 {
                     // Runs every event whose shifted time has passed this frame. If an exception
-                    // occurs during processing, the catch ends spawning for the rest of the level.
+                    // occurs during processing, the catch logs it and ends spawning for the rest of
+                    // the level.
                     while (!end && audioSource != null && (nextEvent.getTime() / 1000f) < audioTime)
                     {
                         ProcessEvent(eventQueue.Dequeue());
@@ -520,8 +522,9 @@ public class SpawnSystem : MonoBehaviour
                             end = true;
                     }
                 }
-                catch
+                catch (Exception ex)
                 {
+                    Debug.LogException(ex);
                     end = true;
                 }
             }
@@ -529,7 +532,7 @@ public class SpawnSystem : MonoBehaviour
             // Adding debug events
             if (debugEvent && debugQueue.Count > 0)
             {
-                while (nextEventDebug.getTime() / 1000f < audioSource.time)
+                while (debugQueue.Count > 0 && nextEventDebug.getTime() / 1000f < audioSource.time)
                 {
                     DebugEvent(debugQueue.Dequeue());
                     if (debugQueue.Count > 0)
@@ -1534,9 +1537,7 @@ public class SpawnSystem : MonoBehaviour
     // Add dust at selected time and position
     private void AddDust(Event e)
     {
-        // Speed is worked out from the shifted time, while GetAdjustedSpeed expects the original
-        // time, as elsewhere.
-        float adjustedSpeed = eventQueue == null ? GameUtilities.GetCurrentSpeed() : GetAdjustedSpeed(e.getTime(), speedChanges);
+        float adjustedSpeed = eventQueue == null ? GameUtilities.GetCurrentSpeed() : GetAdjustedSpeed(GetTime(e), speedChanges);
         GameObject g = Instantiate(this.dustPrefab);
         float z = e.getZone();
         Vector3 vector = GameUtilities.GetSpawnCoordinates(GetTime(e) / 1000f, z, 0f,

@@ -49,8 +49,10 @@ public class StarInfo : MonoBehaviour
             yield return null;
         }
 
-        // The loop ends before t reaches fadeDuration, so alpha is set to exactly 1 here.
+        // The loop ends before t reaches fadeDuration, so alpha and brightness are set to exactly 1
+        // here.
         canvasGroup.alpha = 1f;
+        flareScript.brightness = 1f;
         yield return null;
     }
 

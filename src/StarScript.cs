@@ -149,8 +149,9 @@ public class StarScript : MonoBehaviour {
             initialTapCheck = true;
         }
 
-        // The hold is graded automatically when its duration ends, even if it is still pressed.
-        if (!holdStarComplete && isHoldStar && GameUtilities.GetCurrentAudioTime() > (starTime + starHoldTime) / 1000f) {
+        // A pressed hold is graded automatically when its duration ends, even if it is still held;
+        // one never pressed was already reported as missed above.
+        if (!holdStarComplete && isHoldStar && tapped && GameUtilities.GetCurrentAudioTime() > (starTime + starHoldTime) / 1000f) {
             ReleaseHold();
             holdStarComplete = true;
         }

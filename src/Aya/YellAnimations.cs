@@ -209,6 +209,7 @@ namespace Aya
             switch (e.Type)
             {
                 case AyaAnimationType.Obstacle:
+                case AyaAnimationType.Dust:
                     GameUtilities.characterAnimator.WarnSide(e.Side);
                     break;
                 case AyaAnimationType.Star:   

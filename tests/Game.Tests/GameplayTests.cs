@@ -220,6 +220,39 @@ public class GameplayTests : GameTest
     }
 
     [Fact]
+    public void UnpressedHoldStarIsMissedOnceAndDustIsWarnedFromTheFront()
+    {
+        WriteLevel(10, "Time:0 Speed:20", "Time:3000 Star:5 Id:1000 Scale:5", "Time:6500 Dust:2.5", "Time:9000 End");
+        Open();
+        Until(3.6f);
+        Assert.Equal(new[] { 0, 0, 0, 1 }, Score.scoreGrades);
+        // Its hold time ends: no second grade.
+        Until(5f);
+        Assert.Equal(new[] { 0, 0, 0, 1 }, Score.scoreGrades);
+        // The companion warns of the dust ahead (the scene's character has no such animation).
+        Assert.Contains("Warning: Animation Bank not found warnfront", Headless.Logs);
+        Assert.Empty(Headless.Exceptions);
+    }
+
+    [Fact]
+    public void TrackSpeedObstaclesRideTheRoadAndDebugEventsKeepSpawning()
+    {
+        extras = spawn => spawn.debugEvent = true;
+        WriteLevel(12, "Time:0 Speed:20", Obstacle(3000, "Circle", 2), "Time:5000 Star:1", "Time:9000 End");
+        // The only kit starts with the end of the music: a zero-length first kit.
+        File.WriteAllText(Path.Combine(Levels, "run.seb"), "Header:{\n}\n" + Events("Time:9000 Kit:3"));
+        Open();
+        Assert.Equal(1f, engine.colorSwitch.animator.speed);
+        Until(1.1f);
+        Assert.Same(GameUtilities.movingObstacleContainer.transform, Object.FindObjectOfType<ObstacleScript>().transform.parent);
+        Until(4.1f);
+        Assert.NotNull(Star(5));
+        Assert.Contains(Object.FindObjectsOfType<Text>(), t => t.text.StartsWith("Event{Type: OBSTACLE"));
+        Until(9.5f);
+        Assert.Empty(Headless.Exceptions);
+    }
+
+    [Fact]
     public void ObstaclesCostLifeJumpsCountOrbsRestoreAndGameOverPlaysAgain()
     {
         WriteLevel(14, "Time:0 Speed:20", Obstacle(3000, "Circle", 3), Obstacle(4000, "Circle", 3), Obstacle(5000, "Circle", 3, 22),
@@ -249,6 +282,7 @@ public class GameplayTests : GameTest
         Assert.Equal(1, engine.retryCount);
         Assert.Equal(1f, engine.Life);
         Assert.Equal(0, Score.MaxCombo);
+        Assert.Equal(1f, Score.DustCatched);
         Assert.True(Score.ScoreValue < 10);
         Until(1.1f);
         Assert.Equal(1f, Time.timeScale);

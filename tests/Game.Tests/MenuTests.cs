@@ -427,6 +427,24 @@ public class MenuTests : GameTest
     }
 
     [Fact]
+    public void SoundEffectsKeepThePriorityLockOfATagAndStopAllSparesTheNextSound()
+    {
+        SoundEffects sfx = null;
+        SoundBank Bank(string name, string tag, bool priority) => new SoundBank { soundbankName = name, tag = tag, priority = priority, loop = true, clips = new[] { AudioClip.Create(name, 44100 * 10, 1, 44100, false) } };
+        Headless.BuildScene(() => (sfx = Make<SoundEffects>("Sfx")).soundClips = new[] { Bank("Story", "Voice", true), Bank("Hello", "Voice", false), Bank("Click", "", false) });
+        AudioSource story = sfx.PlaySound("Story");
+        Assert.Null(sfx.PlaySound("Hello"));
+
+        // The playing source fades out; a sound played meanwhile on an idle one keeps playing.
+        sfx.StopAll();
+        Headless.Frame();
+        AudioSource click = sfx.PlaySound("Click");
+        Headless.Run(.5f);
+        Assert.Equal((false, true), (story.isPlaying, click.isPlaying));
+        Assert.Empty(Headless.Exceptions);
+    }
+
+    [Fact]
     public void DeveloperToolsDoWhatTheySay()
     {
         Directory.CreateDirectory(Path.Combine(Application.dataPath, "..", "AssetBundles"));
