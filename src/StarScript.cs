@@ -150,9 +150,16 @@ public class StarScript : MonoBehaviour {
         }
 
         // A pressed hold is graded automatically when its duration ends, even if it is still held;
-        // one never pressed was already reported as missed above.
-        if (!holdStarComplete && isHoldStar && tapped && GameUtilities.GetCurrentAudioTime() > (starTime + starHoldTime) / 1000f) {
-            ReleaseHold();
+        // one never pressed was already reported as missed above and is only removed.
+        if (!holdStarComplete && isHoldStar && GameUtilities.GetCurrentAudioTime() > (starTime + starHoldTime) / 1000f) {
+            if (tapped)
+                ReleaseHold();
+            else
+            {
+                foreach (var link in links)
+                    link.Kill();
+                Destroy(gameObject);
+            }
             holdStarComplete = true;
         }
     }

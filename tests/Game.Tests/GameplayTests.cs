@@ -226,9 +226,10 @@ public class GameplayTests : GameTest
         Open();
         Until(3.6f);
         Assert.Equal(new[] { 0, 0, 0, 1 }, Score.scoreGrades);
-        // Its hold time ends: no second grade.
+        // Its hold time ends: no second grade, and it is gone.
         Until(5f);
         Assert.Equal(new[] { 0, 0, 0, 1 }, Score.scoreGrades);
+        Assert.Null(Star(3));
         // The companion warns of the dust ahead (the scene's character has no such animation).
         Assert.Contains("Warning: Animation Bank not found warnfront", Headless.Logs);
         Assert.Empty(Headless.Exceptions);
