@@ -149,9 +149,17 @@ public class StarScript : MonoBehaviour {
             initialTapCheck = true;
         }
 
-        // The hold is graded automatically when its duration ends, even if it is still pressed.
+        // A pressed hold is graded automatically when its duration ends, even if it is still held;
+        // one never pressed was already reported as missed above and is only removed.
         if (!holdStarComplete && isHoldStar && GameUtilities.GetCurrentAudioTime() > (starTime + starHoldTime) / 1000f) {
-            ReleaseHold();
+            if (tapped)
+                ReleaseHold();
+            else
+            {
+                foreach (var link in links)
+                    link.Kill();
+                Destroy(gameObject);
+            }
             holdStarComplete = true;
         }
     }
