@@ -115,10 +115,12 @@ public class LevelSaveData
 	{
 		if (uid == string.Empty) return;
 
-		// Compares with the score loaded at construction, which is not refreshed after saving. A
-		// lower score saved later in the same object's life can overwrite a higher one.
+		// Compares with the best score held, which is refreshed on each save.
 		if(score > (normal ? scoreNormal : scoreHard))
+		{
 			PlayerPrefsSerializer.SetInt(key + (normal ? "scoreNormal" : "scoreHard"), score);
+			if (normal) scoreNormal = score; else scoreHard = score;
+		}
 	}
 	
 }

@@ -319,6 +319,7 @@ internal class SequenceParser
 				{
 					if (braceOnNextLine)
 					{
+						braceOnNextLine = false;
 						if (headerBracePending)
 						{
 							headerBracePending = false;
@@ -416,13 +417,14 @@ internal class SequenceParser
 					}
 					lines[i] = lines[i].Substring(1);
 					lines[i] = skipEspaces(lines[i]);
-					if (lines[i][0] == '{')
+					if (lines[i].Length > 0 && lines[i][0] == '{')
 					{
 						inElement = true;
 					}
 					else
 					{
 						elementBracePending = true;
+						braceOnNextLine = true;
 						continue;
 					}
 				}
@@ -465,7 +467,7 @@ internal class SequenceParser
 		else if (stringIs(line, KEY_WORD_KIT.ToUpper()))
 		{
 			line = line.Substring(KEY_WORD_KIT.Length);
-			if (line[0] == ':')
+			if (line.Length > 1 && line[0] == ':')
 			{
 				int kit;
 				if (!int.TryParse(line.Substring(1), out kit))
@@ -615,9 +617,14 @@ internal class SequenceParser
 			{
 				scaleText += line[i];
 			}
-			// Only the characters up to the first space are parsed. Malformed text throws out of
-			// the whole read.
-			currentEvent.setScale(float.Parse(scaleText));
+			// Only the characters up to the first space are parsed. Text that does not parse makes
+			// the line ignored.
+			float scale;
+			if (!float.TryParse(scaleText, out scale))
+			{
+				return null;
+			}
+			currentEvent.setScale(scale);
 		}
 		// This is a separate if, not an else-if. A line handled as Scale is still tested against
 		// Type with its remaining text.
@@ -762,6 +769,7 @@ internal class SequenceParser
 				{
 					if (braceOnNextLine)
 					{
+						braceOnNextLine = false;
 						if (headerBracePending)
 						{
 							headerBracePending = false;
@@ -863,7 +871,7 @@ internal class SequenceParser
 					}
 					lines[i] = lines[i].Substring(1);
 					lines[i] = skipEspaces(lines[i]);
-					if (lines[i][0] == '{')
+					if (lines[i].Length > 0 && lines[i][0] == '{')
 					{
 						inObstacle = true;
 						sizeReaded = false;
@@ -871,6 +879,7 @@ internal class SequenceParser
 					else
 					{
 						obstacleBracePending = true;
+						braceOnNextLine = true;
 						continue;
 					}
 				}
@@ -994,6 +1003,10 @@ internal class SequenceParser
 	private void readHeaderEntry(string str)
 	{
 		str = skipEspaces(str);
+		if (str.Length == 0)
+		{
+			return;
+		}
 		string key = string.Empty;
 		int index;
 		if (str[0] != '"')
@@ -1001,7 +1014,7 @@ internal class SequenceParser
 			index = 0;
 			// An unquoted key runs up to the first ':'. A quoted key runs up to its closing quote,
 			// and the ':' must follow directly.
-			while (str[index] != ':' && index < str.Length)
+			while (index < str.Length && str[index] != ':')
 			{
 				key += str[index];
 				index++;
@@ -1012,14 +1025,14 @@ internal class SequenceParser
 		{
 			str = str.Substring(1);
 			index = 0;
-			while (str[index] != '"' && str.Length > 0)
+			while (index < str.Length && str[index] != '"')
 			{
 				key += str[index];
 				index++;
 			}
-			str = str.Substring(index + 1);
+			str = str.Substring(System.Math.Min(index + 1, str.Length));
 		}
-		if (str[0] != ':')
+		if (str.Length == 0 || str[0] != ':')
 		{
 			return;
 		}
@@ -1033,7 +1046,7 @@ internal class SequenceParser
 		str = skipEspaces(str);
 		string value = string.Empty;
 		// An unquoted value is the whole remaining line, trailing spaces included.
-		if (str[0] != '"')
+		if (str.Length == 0 || str[0] != '"')
 		{
 			index = 0;
 			for (; index < str.Length; index++)
@@ -1045,7 +1058,7 @@ internal class SequenceParser
 		{
 			str = str.Substring(1);
 			index = 0;
-			while (str[index] != '"' && str.Length > 0)
+			while (index < str.Length && str[index] != '"')
 			{
 				value += str[index];
 				index++;
@@ -1263,9 +1276,8 @@ internal class SequenceParser
 
 	/// <summary>
 	/// This returns -1 when the colon is missing, so callers that test "&gt;= 0" treat a written
-	/// negative value the same as an absent one. Only the text up to the first space is parsed.
-	/// float.Parse uses the current culture and throws on malformed text; nothing here catches that
-	/// exception.
+	/// negative value the same as an absent one. Only the text up to the first space is parsed, in
+	/// the current culture; an empty value or one that does not parse also gives -1.
 	/// </summary>
 	private static float isColonAndAttribute(string str)
 	{
@@ -1285,9 +1297,8 @@ internal class SequenceParser
 		{
 			valueText += str[i];
 		}
-		// Parsing an empty value, as in "Time:" with nothing after it, throws rather than
-		// returning -1.
-		return float.Parse(valueText);
+		float value;
+		return float.TryParse(valueText, out value) ? value : -1f;
 	}
 
 	/// <summary>
@@ -1437,7 +1448,7 @@ internal class SequenceParser
 		};
 		try
 		{
-			TextWriter textWriter = new StreamWriter(file);
+			using TextWriter textWriter = new StreamWriter(file);
 			textWriter.WriteLine(KEY_WORD_HEADER + ':' + '{');
 			foreach (KeyValuePair<string, string> headerEntry in headerData)
 			{

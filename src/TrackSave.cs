@@ -18,7 +18,7 @@ class TrackSave : MonoBehaviour
 	/// </summary>
 	public IEnumerator save()
 	{
-		while (!(ui.finishedLoadingOfSEQ && ui.finishedLoadingOfSEQ)) {
+		while (!(ui.finishedLoadingOfSEQ && ui.finishedLoadingOfSEB)) {
 			// fastLoad makes loadSEQ and loadSEB use the fast prefabs and skip star graying, so
 			// loading finishes sooner.
 			ui.fastLoad = true;
@@ -286,8 +286,8 @@ class TrackSave : MonoBehaviour
 			newSeb.obstacleType = e.getObstacleType();
 			
 			
+			yieldOneFrameOutOfTwo = !yieldOneFrameOutOfTwo;
 			if ( !ui.fastLoad  && !yieldOneFrameOutOfTwo) {
-				yieldOneFrameOutOfTwo = !yieldOneFrameOutOfTwo;
 				yield return new WaitForSeconds(0);
 			}
 			
@@ -498,8 +498,8 @@ class TrackSave : MonoBehaviour
 				if ( toLoadBeforeYeld > 10 ) {
 					toLoadBeforeYeld--;
 				} else {
+					yieldOneFrameOutOfTwo = !yieldOneFrameOutOfTwo;
 					if ( !ui.fastLoad  && !yieldOneFrameOutOfTwo ) {
-						yieldOneFrameOutOfTwo = !yieldOneFrameOutOfTwo;
 						yield return new WaitForEndOfFrame();
 					}
 				}

@@ -38,7 +38,8 @@ public class WaveformGenerator : MonoBehaviour {
         time = source.time;
         }
         
-        ViewPositionNormalized(scroll.value );
+        // Without a scrollbar the view follows the time.
+        if (scroll != null) ViewPositionNormalized(scroll.value ); else ViewPosition(time);
     }
 
 

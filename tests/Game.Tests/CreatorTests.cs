@@ -124,6 +124,12 @@ public class CreatorTests : GameTest
         Assert.Equal(4f, ui.musicPlayer.time, 3);
         Assert.Equal(0.5f, wave.progressionBar.value, 3);
         Assert.Equal(2 * world, gen.cam.transform.localPosition.x, 2);
+        // Without a scrollbar the camera follows the time.
+        gen.scroll = null;
+        gen.overrideTime = true;
+        gen.time = 6;
+        Headless.Frame();
+        Assert.Equal(3 * world, gen.cam.transform.localPosition.x, 2);
         Assert.Empty(Headless.Exceptions);
     }
 

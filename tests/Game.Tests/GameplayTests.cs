@@ -281,6 +281,10 @@ public class GameplayTests : GameTest
         LevelSaveData saved = new LevelSaveData("run1");
         Assert.Equal((score, 0), (saved.scoreHard, saved.scoreNormal));
         Assert.Equal((true, false, false, false), (saved.star1H, saved.star2H, saved.star3H, saved.star1N));
+        // A lower score saved later through the same record keeps the best.
+        saved.SaveScore(score + 2, false);
+        saved.SaveScore(score + 1, false);
+        Assert.Equal(score + 2, new LevelSaveData("run1").scoreHard);
         Assert.Equal(1, SaveUtilities.TotalPerfectStarsTapped);
         Assert.Empty(Headless.Exceptions);
     }

@@ -129,6 +129,20 @@ public class SequenceTests : GameTest
     }
 
     [Fact]
+    public void BlocksOpenedOnTheNextLineBlankHeaderLinesAndEmptyValuesAreRead()
+    {
+        var seq = new SequenceParser();
+        Assert.True(seq.ReadSeqFromMemory(Seq("Time:1000;Obstacle:;{;Type:Circle;Position:2;Size:1;Id:0;}", "Time:2000;Star:;Dust:1.5", "Time:3000;End")
+            .Replace("Header:{\n", "Header:{\n \t\n")));
+        Assert.Equal(new[] { "1000:OBSTACLE:CIRCLE", "2000:DUST:NO_OBSTACLE", "3000:END:NO_OBSTACLE" },
+            seq.getListOfEvents().Select(e => e.getTime() + ":" + e.getType() + ":" + e.getObstacleType()));
+        Assert.Equal("T", seq.GetHeaderOrValue("Title"));
+        var seb = new SequenceParser();
+        Assert.True(seb.ReadSebFromMemory("Event:{\nTime:100\nKit:2\n}\nEvent:{\nTime:200\nElement:\n{\nType:Circle\nScale:\nPosition:1\n}\n}\n"));
+        Assert.Equal(new[] { EventType.KIT, EventType.ELEMENT }, seb.getListOfEvents().Select(e => e.getType()));
+    }
+
+    [Fact]
     public void FileWithOneOrNoValidEventIsRefused()
     {
         string path = Path.Combine(Application.persistentDataPath, "one.seq");
