@@ -56,7 +56,7 @@ public class MemoriesLevelPanel : MonoBehaviour
 		// "KAITO_TITLE_MAP_05_ALT".
 		levelName.text = ScriptLocalization.GetOrTerm( "KAITO_TITLE_MAP_" + level.ToString( "D2" ) + ( alternative ? "_ALT" : string.Empty ) , string.Empty , true );
 
-		levelNumber.text = string.Format( ScriptLocalization.GetOrTerm( "KAITO_TITLE_LOAD_MAIN" ).Replace( "{٠}" , "{0}" ) , 0 );
+		levelNumber.text = string.Format( ScriptLocalization.GetOrTerm( "KAITO_TITLE_LOAD_MAIN" ).Replace( "{٠}" , "{0}" ) , level );
 
 		// Unless everything is unlocked, levels in forceBlock or past the last unlocked one show
 		// the lock text in place of the name. Scores are still filled in.

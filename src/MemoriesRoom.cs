@@ -221,7 +221,7 @@ public class MemoriesRoom : MonoBehaviour
 
 		// The Replace turns an Arabic-Indic zero placeholder in the translated text into "{0}" so
 		// string.Format can fill it.
-		ScreenFade.Instance.SetText( string.Format( ScriptLocalization.GetOrTerm( "KAITO_TITLE_LOAD_MAIN" ).Replace( "{٠}" , "{0}" ) , 0 ) , ScriptLocalization.GetOrTerm( "KAITO_TITLE_MAP_" + level.ToString( "D2" ) + "_ALT" ) );
+		ScreenFade.Instance.SetText( string.Format( ScriptLocalization.GetOrTerm( "KAITO_TITLE_LOAD_MAIN" ).Replace( "{٠}" , "{0}" ) , level ) , ScriptLocalization.GetOrTerm( "KAITO_TITLE_MAP_" + level.ToString( "D2" ) + "_ALT" ) );
 
 		// levelVisual is zero-based while levels start at 1, so level 5 needs at least 5 sprites
 		// and uses index 4. With fewer, no image is set.

@@ -59,6 +59,8 @@ class NotificationList : MonoBehaviour
                         // Unknown types are removed from the cache at load time.
                         newNotif.setInfo((string)notifs[i]["date"]);
                         newNotif.softDelete();
+                        // Its Destroy waits for the frame's end: hidden now so the check below does not count it.
+                        newNotif.gameObject.SetActive(false);
                         break;
                 }
             }
@@ -83,8 +85,9 @@ class NotificationList : MonoBehaviour
 
     public void refreshNotifications(bool forceRefresh)
     {
-        // Stops tl's running loads so they cannot add rows after the clear.
+        // Stops tl's running loads and this list's own so they cannot add rows after the clear.
         tl.StopAllCoroutines();
+        StopAllCoroutines();
         tl.emptyScrollRectData();
         StartCoroutine(getTrackListNotification(forceRefresh));
     }

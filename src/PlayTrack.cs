@@ -422,13 +422,15 @@ class Playtrack : MonoBehaviour
 
             if (www.error == null)
             {
-                avatar.sprite = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), new Vector2(0, 0));
+                Texture2D texture = www.texture;
+                avatar.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0, 0));
 
                 // copie du fichier sur le cache.
                 if (!File.Exists(Application.temporaryCachePath + "/" + seqFile + ".jpg"))
                     File.WriteAllBytes(Application.temporaryCachePath + "/" + seqFile + ".jpg", www.bytes);
             }
             else Debug.Log(title.text + " - loadArtwork failed (" + artworkURL + ") : " + www.error);
+            www.Dispose();
         }
         yield return null;
     }

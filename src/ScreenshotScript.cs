@@ -3,7 +3,7 @@ using System.IO;
 
 public class ScreenshotScript : MonoBehaviour
 {
-    private int startNumber = 0;
+    private int startNumber = 1;
 
     [Range(0, 10)]
     public int screenshotSizeFactor = 1;
@@ -14,8 +14,7 @@ public class ScreenshotScript : MonoBehaviour
 	/// </summary>
 	void Update ()
     {
-        // The loop moves the counter to the first free name, then the capture uses that number
-        // plus one.
+        // The loop moves the counter to the first free name from 1 on, and the capture uses it.
         if (Input.GetKeyDown(KeyCode.F3))
         {
             while (File.Exists(screenshotBasename + startNumber.ToString("d3") + ".png"))
@@ -23,7 +22,7 @@ public class ScreenshotScript : MonoBehaviour
                 startNumber++;
             }
             // The size factor scales the capture resolution.
-            Application.CaptureScreenshot(screenshotBasename + (++startNumber).ToString("d3") + ".png", screenshotSizeFactor);
+            Application.CaptureScreenshot(screenshotBasename + startNumber.ToString("d3") + ".png", screenshotSizeFactor);
         }
 	}
 }

@@ -21,7 +21,7 @@ public class SeqUpload : MonoBehaviour
 			form.AddBinaryData("file",levelData,fileName,"text/plain");
 			
 			WWW www = new WWW(server + "/uploads/upload.php", form);
-			// A failed upload is only logged; the second file is still sent.
+			// A failed upload is logged and shown in textObject; the second file is then not sent.
 			yield return www;
 			string result;
 			if (www.error != null)
@@ -32,9 +32,14 @@ public class SeqUpload : MonoBehaviour
 			{
 				result ="Upload OK!";
 			}
+			www.Dispose();
 
 			Debug.Log(result);
-			// The loop runs exactly twice: the first pass sends seqPath, the second sends sebPath.
+			if (textObject != null)
+				textObject.text = result;
+			if (result != "Upload OK!")
+				yield break;
+			// The loop runs twice (once if the first upload fails): the first pass sends seqPath, the second sebPath.
 			seqPath = sebPath;
 		}
 	}
@@ -59,6 +64,7 @@ public class SeqUpload : MonoBehaviour
 		{
 			result ="Upload OK!";
 		}
+		www.Dispose();
 		
 		Debug.Log(result);
 		yield return null;

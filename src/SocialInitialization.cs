@@ -445,6 +445,7 @@ internal class SocialInitialization : MonoBehaviour
 
             // Open sharing modal
             Everyplay.ShowSharingModal();
+            recording = false;
         } else {
               Everyplay.StartRecording();
               recording = true;
@@ -454,7 +455,7 @@ internal class SocialInitialization : MonoBehaviour
     // Searches the current game's videos by the metadata typed into the menu input
     public void searchEveryplay()
     {
-        var path = "/games/current/videos?client_id=YOUR_EVERYPLAY_CLIENT_ID&meta_data=" + GetComponent<Menu>().input.text + "&offset=0&limit=10&order=created_at";
+        var path = "/games/current/videos?client_id=YOUR_EVERYPLAY_CLIENT_ID&meta_data=" + WWW.EscapeURL(GetComponent<Menu>().input.text) + "&offset=0&limit=10&order=created_at";
         
         GetComponent<Menu>().outputEveryplay.text = "...";
         GetComponent<Menu>().reseults.text = "...";

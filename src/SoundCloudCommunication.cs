@@ -64,6 +64,7 @@ class SoundCloudCommunication : MonoBehaviour
   public void StopAll () {
     StopAllCoroutines ();
     if (currentDownload != null) {
+      currentDownload.Dispose ();
     }
   }
 
@@ -71,12 +72,14 @@ class SoundCloudCommunication : MonoBehaviour
   {
     if (SoundCloudCmd.ContainsKey(cmd))
     {
+      finishedCmd = false;
       // The id goes straight after the base URL. For example, "Track" with 42 gives
       // .../tracks/42.json?client_id=....
       WWW www = new WWW (At(SoundCloudCmd[cmd])+arg+ ".json?" + oAuthToken);
       yield return www;
-      // Callers poll finishedCmd, then read json; neither is cleared before a new command.
+      // Callers poll finishedCmd, then read json; finishedCmd is cleared when a new command starts.
       json = JSON.Parse(www.text);
+      www.Dispose();
       finishedCmd = true;
     }  
   }
@@ -84,9 +87,9 @@ class SoundCloudCommunication : MonoBehaviour
   //Simple synchronous query
   public JSONNode searchTracks(string queryString, int limit = 50) {
     try {
-      WebClient outConnection = new WebClient();
+      using WebClient outConnection = new WebClient();
       // Blocks the caller until the reply arrives; any network or parse failure returns null.
-      return JSON.Parse (outConnection.DownloadString (At("http://api.soundcloud.com/tracks.json?q=") + queryString + "&limit=" + limit + "&" + oAuthToken));
+      return JSON.Parse (outConnection.DownloadString (At("http://api.soundcloud.com/tracks.json?q=") + WWW.EscapeURL(queryString) + "&limit=" + limit + "&" + oAuthToken));
     } catch {
       return null;
     }
@@ -117,12 +120,14 @@ class SoundCloudCommunication : MonoBehaviour
           yield return currentDownload;
 
           if (currentDownload.error != null) {
+            currentDownload.Dispose ();
             streamedFailed = true;
           } else if (currentDownload.isDone) {
             File.WriteAllBytes (nameFile, currentDownload.bytes);
             currentDownload.Dispose ();
             streamedFinished = true;
           } else {
+            currentDownload.Dispose ();
             streamedFailed = true;
           }
         } else {

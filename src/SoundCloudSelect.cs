@@ -19,6 +19,7 @@ class SoundCloudSelect : MonoBehaviour
     public Sprite previewPlay;
     public Sprite previewPause;
     private SoundCloudSearchResult currentSCPlaying;
+    private Coroutine previewLoading;
 
     public void OnDestroy()
     {
@@ -165,11 +166,13 @@ class SoundCloudSelect : MonoBehaviour
 
     /// <summary>
     /// Tapping the row already playing stops it; tapping another switches the icons and starts its
-    /// stream.
+    /// stream. Either way a preview still loading is cancelled.
     /// </summary>
     public void preview(SoundCloudSearchResult scsr)
     {
         musicPlayer.Stop();
+        if (previewLoading != null)
+            StopCoroutine(previewLoading);
 
         if (currentSCPlaying != scsr)
         {
@@ -177,7 +180,7 @@ class SoundCloudSelect : MonoBehaviour
                 currentSCPlaying.getPreviewImage().sprite = previewPlay;
             scsr.getPreviewImage().sprite = previewPause;
             currentSCPlaying = scsr;
-            StartCoroutine(previewCoroutine(scsr));
+            previewLoading = StartCoroutine(previewCoroutine(scsr));
         }
         else
         {
@@ -198,9 +201,9 @@ class SoundCloudSelect : MonoBehaviour
             SoundCloudCommunication.streamInAudioSource(trackInfo, musicPlayer);
 
 
-            // Waits until the streamed clip starts loading before Play; tapping again meanwhile
-            // does not cancel this coroutine.
-            while ((musicPlayer.clip.loadState != AudioDataLoadState.Loading) && (musicPlayer.clip.loadState != AudioDataLoadState.Loaded))
+            // Waits until the streamed clip starts loading (or fails) before Play; tapping again
+            // meanwhile cancels this coroutine.
+            while ((musicPlayer.clip.loadState != AudioDataLoadState.Loading) && (musicPlayer.clip.loadState != AudioDataLoadState.Loaded) && (musicPlayer.clip.loadState != AudioDataLoadState.Failed))
             {
                 yield return new WaitForEndOfFrame();
             }

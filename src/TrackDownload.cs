@@ -345,6 +345,7 @@ class TrackDownload : MonoBehaviour
 
     public void matchiTunes()
     {
+        iTunesLaunched = true;
         StartCoroutine(matchiTunesCorountine());
     }
 

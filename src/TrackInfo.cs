@@ -78,6 +78,7 @@ class TrackInfo : MonoBehaviour
         sourceiTunes.gameObject.SetActive(true);
         subscribe.gameObject.SetActive(true);
         unsub.gameObject.SetActive(false);
+        show.gameObject.SetActive(true);
         // The share-link object is shown when the track cannot be shared.
         shareLink.SetActive(!p.canShare);
         authorName = p.getAuthorText().text;
@@ -172,6 +173,7 @@ class TrackInfo : MonoBehaviour
         getOnITunes.onClick.AddListener(()=>{
             ui.buyOniTunes(p);
         });
+        show.onClick.RemoveAllListeners();
         if (p.getMusicSource() == ImportMusicMethod.ITUNES)
         {
             show.onClick.RemoveAllListeners();
@@ -248,6 +250,7 @@ class TrackInfo : MonoBehaviour
     {
         StartCoroutine(ui.unfollowPlayer(authorName));
         unsub.gameObject.SetActive(false);
+        subscribe.gameObject.SetActive(true);
     }
 
     IEnumerator showOnSC(Playtrack p)

@@ -18,6 +18,12 @@ public class connectTest : MonoBehaviour {
 		GooglePlayConnection.ActionConnectionStateChanged += ActionConnectionStateChanged;
 	}
 
+	void OnDestroy()
+	{
+		GooglePlayConnection.ActionConnectionResultReceived -= ActionConnectionResultReceived;
+		GooglePlayConnection.ActionConnectionStateChanged -= ActionConnectionStateChanged;
+	}
+
 	void ActionConnectionStateChanged (GPConnectionState obj) {
 		textResult2.text = "state " + obj.ToString();
 	}

@@ -35,6 +35,7 @@ namespace UnityEngine
         }
 
         public void StopCoroutine(string methodName) => Scheduler.Stop(this, c => c.m_MethodName == methodName);
+        public void StopCoroutine(Coroutine routine) => Scheduler.Stop(this, c => c == routine);
         public void StopAllCoroutines() => Scheduler.Stop(this, c => true);
 
         // ---- invokes (scaled time) ----

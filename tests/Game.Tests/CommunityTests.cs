@@ -193,6 +193,9 @@ public class CommunityTests : GameTest, IDisposable
     [Fact]
     public void TrackDetailsShowTheTrackAndWireItsButtonsByOwnership()
     {
+        // Day Run's music comes from a source the game does not know.
+        string tracks = Path.Combine(server.Folder, "tracks.json");
+        File.WriteAllText(tracks, File.ReadAllText(tracks).Replace("\"id_origine\": 2", "\"id_origine\": 3"));
         OpenLibrary();
         Playtrack[] rows = Rows();
         rows[0].detailedInfo.onClick.Invoke();
@@ -211,6 +214,10 @@ public class CommunityTests : GameTest, IDisposable
         rows[1].detailedInfo.onClick.Invoke();
         Assert.Equal("Day Run", info.title.text);
         Assert.False(Shown(info.subscribe) || Shown(info.unsub));
+        // Its show button no longer acts on the track shown before.
+        info.show.onClick.Invoke();
+        Headless.Run(0.2f);
+        Assert.Empty(Headless.OpenedUrls);
         Headless.PressKey(KeyCode.Escape);
         Headless.Frame();
         Assert.False(info.gameObject.activeSelf);
@@ -358,6 +365,8 @@ public class CommunityTests : GameTest, IDisposable
     {
         Write("notifications.json", "{'7': [{'id_type': 1, 'values': ['aya'], 'date': 'd1'}, {'id_type': 9, 'values': [], 'date': 'd2'}, {'id_type': 7, 'values': ['aya', 'Night Run', '1'], 'date': 'd3'}]}");
         OpenLibrary();
+        // Asked again while the first load waits for the server: the rows come once.
+        notifications.refreshNotifications(true);
         notifications.refreshNotifications(true);
         Headless.Run(0.2f);
         // Newest first; the unknown type is dropped from the cache.

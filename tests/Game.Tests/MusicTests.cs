@@ -126,6 +126,9 @@ public class MusicTests : GameTest
             Assert.Contains("GET /api.soundcloud.com/tracks.json?q=night&limit=25&client_id=YOUR_SOUNDCLOUD_CLIENT_ID", server.Requests);
 
             Assert.Empty(Search("nothing like it"));
+            // The words go escaped: an ampersand stays in the query.
+            Assert.Empty(Search("night & day"));
+            Assert.Contains("GET /api.soundcloud.com/tracks.json?q=night+%26+day&limit=25&client_id=YOUR_SOUNDCLOUD_CLIENT_ID", server.Requests);
 
             // The catalogue answers an error (here a 404): the list is emptied.
             Assert.Single(Search("night"));
@@ -156,6 +159,14 @@ public class MusicTests : GameTest
             row.preview.onClick.Invoke();
             Assert.False(player.isPlaying);
             Assert.Same(select.previewPlay, row.previewImage.sprite);
+
+            // Tapped again, the track's command is pending, not finished with the last one's reply;
+            // stopped before its stream starts, nothing plays.
+            row.preview.onClick.Invoke();
+            Assert.False(SoundCloudSelect.scc.finishedCmd);
+            row.preview.onClick.Invoke();
+            Headless.Run(0.5f);
+            Assert.False(player.isPlaying);
             Assert.Empty(Headless.Exceptions);
         }
     }
