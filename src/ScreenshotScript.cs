@@ -14,7 +14,7 @@ public class ScreenshotScript : MonoBehaviour
 	/// </summary>
 	void Update ()
     {
-        // The loop moves the counter to the first free name from 1 on, and the capture uses it.
+        // The loop moves the counter to the first free name from 1 on; the capture uses it and steps past it.
         if (Input.GetKeyDown(KeyCode.F3))
         {
             while (File.Exists(screenshotBasename + startNumber.ToString("d3") + ".png"))
@@ -22,7 +22,7 @@ public class ScreenshotScript : MonoBehaviour
                 startNumber++;
             }
             // The size factor scales the capture resolution.
-            Application.CaptureScreenshot(screenshotBasename + startNumber.ToString("d3") + ".png", screenshotSizeFactor);
+            Application.CaptureScreenshot(screenshotBasename + (startNumber++).ToString("d3") + ".png", screenshotSizeFactor);
         }
 	}
 }

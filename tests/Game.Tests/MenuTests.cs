@@ -490,7 +490,10 @@ public class MenuTests : GameTest
 
         Headless.PressKey(KeyCode.F3);
         Headless.Frame();
+        Headless.PressKey(KeyCode.F3);
+        Headless.Frame();
         Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "Screenshot_001.png")));
+        Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "Screenshot_002.png")));
         Assert.Empty(Headless.Exceptions);
     }
 
