@@ -12,7 +12,7 @@ public class ElementScript : SpawnObject
         switch (type)
         {
             case PropType.PropLarge:
-                elem = id == 0 ? kit.RandomPropMedium() : kit.SpecificPropLarge(id - 1);
+                elem = id == 0 ? kit.RandomPropLarge() : kit.SpecificPropLarge(id - 1);
                 break;
             case PropType.PropMoving:
                 sideElement = true;

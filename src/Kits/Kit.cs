@@ -123,7 +123,7 @@ public class Kit
         return PropSmall.RandomElement();
     }
 
-    public KitElementAsset RandomPropMedium()
+    public KitElementAsset RandomPropLarge()
     {
         return PropLarge.RandomElement();
     }
