@@ -116,7 +116,7 @@ public class CustomizationMenu : MonoBehaviour
 		for (int i = rows.Count; i < number; i++)
 		{
 			// Instantiate the row
-			GameObject container = (GameObject) Instantiate(categoryPrefab);
+			GameObject container = Instantiate(categoryPrefab);
 			container.transform.SetParent(categoryContainer.transform, false);
 
 			CustomizationCategory row = container.GetComponent<CustomizationCategory>();

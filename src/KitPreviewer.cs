@@ -534,9 +534,9 @@ public class KitPreviewer : MonoBehaviour
 		// duration moving there with y lowered by 0.1, and the other half moving on to end.
 		if (special)
 		{
-			Vector3 temp = transformObject.localPosition;
-			temp.x = -end.x / 4f;
-			transformObject.localPosition = temp;
+			Vector3 position = transformObject.localPosition;
+			position.x = -end.x / 4f;
+			transformObject.localPosition = position;
 
 			duration /= 2f;
 			Vector3 firstEnd = end;
