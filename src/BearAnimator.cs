@@ -148,10 +148,10 @@ public class BearAnimator : BaseAnimator
 
     /// <summary>
     /// The bear approaches 80% of the way at 1.25x animation speed over time, plays the bank while
-    /// covering the rest over time2, then returns over time3 at 0.75x speed. Each phase snaps to
-    /// its end.
+    /// covering the rest over strikeTime, then returns over returnTime at 0.75x speed. Each phase snaps
+    /// to its end.
     /// </summary>
-    public IEnumerator MoveThenStrike(string bank, float time, float time2, float time3, float x, float attackRange)
+    public IEnumerator MoveThenStrike(string bank, float time, float strikeTime, float returnTime, float x, float attackRange)
     {
         var start = transform.position;
         var endPos = start;
@@ -168,7 +168,7 @@ public class BearAnimator : BaseAnimator
         skeletonAnimation.state.TimeScale = 1f;
         transform.position = mid;
         PlayBank(bank);
-        time = time2;
+        time = strikeTime;
         for (float t = 0; t < 1; t += Time.deltaTime / time)
         {
             transform.position = Vector3.Lerp(mid, endPos, t);
@@ -177,7 +177,7 @@ public class BearAnimator : BaseAnimator
         transform.position = endPos;
         // The return keeps the original x and y, not the strike x.
         start.z = initialDistance;
-        time = time3;
+        time = returnTime;
         skeletonAnimation.state.TimeScale = 0.75f;
         for (float t = 0; t < 1; t += Time.deltaTime / time)
         {

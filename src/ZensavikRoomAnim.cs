@@ -75,7 +75,7 @@ public class ZensavikRoomAnim : MonoBehaviour
 
     private void EndEvent(Spine.AnimationState state, int trackIndex)
     {
-        string animTrack = state.GetCurrent(trackIndex).animation.Name;
+        string animName = state.GetCurrent(trackIndex).animation.Name;
     }
 
     /// <summary>
@@ -83,16 +83,16 @@ public class ZensavikRoomAnim : MonoBehaviour
     /// </summary>
     private void StartEvent(Spine.AnimationState state, int trackIndex)
     {
-        string animTrack = state.GetCurrent(trackIndex).animation.Name;
+        string animName = state.GetCurrent(trackIndex).animation.Name;
 
-        if (animTrack == armUpAnimation)
+        if (animName == armUpAnimation)
         {
             armStatus = true;
 
             IdleAnimation();
         }
 
-        if (animTrack == armDownAnimation)
+        if (animName == armDownAnimation)
         {
             armStatus = false;
 
@@ -165,7 +165,7 @@ public class ZensavikRoomAnim : MonoBehaviour
         StopAllCoroutines();
 
         // Clears the blink track (2) so a blink does not play over the sleep pose.
-        skeletonAnimation.state.ClearTrack(2);
+        skeletonAnimation.state.ClearTrack((int)AnimationTrack.Blink);
 
         SetAnimation(AnimationTrack.MainAnimation, sleepAnimation, false);
     }
