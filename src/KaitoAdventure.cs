@@ -69,9 +69,9 @@ public class KaitoAdventure : MonoBehaviour
 	{
 		levelPanel.SetActive(true);
 		levelPanelScript.RetrieveLevelData(level);
-		LevelPanel p = levelPanelScript;
+		LevelPanel panel = levelPanelScript;
 		LevelSaveData data = SaveUtilities.GetSaveData((string)LoadSceneHelper.Instance.GetData("uid", string.Empty));
-		Image[] stars = { p.normalStar1, p.normalStar2, p.normalStar3, p.hardStar1, p.hardStar2, p.hardStar3 };
+		Image[] stars = { panel.normalStar1, panel.normalStar2, panel.normalStar3, panel.hardStar1, panel.hardStar2, panel.hardStar3 };
 		bool[] won = { data.star1N, data.star2N, data.star3N, data.star1H, data.star2H, data.star3H };
 		for (int i = 0; i < stars.Length; i++)
 		{

@@ -57,11 +57,11 @@ public class LevelPanel : MonoBehaviour
 				levelName.text = lockString;
 			}
 
-		int s1 = data.scoreNormal;
-		int s2 = data.scoreHard;
+		int scoreNormal = data.scoreNormal;
+		int scoreHard = data.scoreHard;
 		// Group separator is a space and no decimals, so 1234567 shows as "1 234 567".
-		normalScore.text = s1.ToString("n", new NumberFormatInfo() {NumberGroupSeparator = " ", NumberDecimalDigits = 0});
-		hardScore.text = s2.ToString("n", new NumberFormatInfo() {NumberGroupSeparator = " ", NumberDecimalDigits = 0});
+		normalScore.text = scoreNormal.ToString("n", new NumberFormatInfo() {NumberGroupSeparator = " ", NumberDecimalDigits = 0});
+		hardScore.text = scoreHard.ToString("n", new NumberFormatInfo() {NumberGroupSeparator = " ", NumberDecimalDigits = 0});
 
 		// Level 0 overrides everything above with the data, title and uid of "zensavikL5a", so the
 		// earlier lock text is lost for it.
@@ -73,11 +73,11 @@ public class LevelPanel : MonoBehaviour
 			levelName.text = ScriptLocalization.GetOrTerm("KAITO_TITLE_MAP_05_ALT", string.Empty);
 			levelNumber.text = string.Format(ScriptLocalization.GetOrTerm("KAITO_TITLE_LOAD_MAIN").Replace("{٠}", "{0}"), level);
 
-			s1 = data.scoreNormal;
-			s2 = data.scoreHard;
+			scoreNormal = data.scoreNormal;
+			scoreHard = data.scoreHard;
 
-			normalScore.text = s1.ToString("n", new NumberFormatInfo() {NumberGroupSeparator = " ", NumberDecimalDigits = 0});
-			hardScore.text = s2.ToString("n", new NumberFormatInfo() {NumberGroupSeparator = " ", NumberDecimalDigits = 0});
+			normalScore.text = scoreNormal.ToString("n", new NumberFormatInfo() {NumberGroupSeparator = " ", NumberDecimalDigits = 0});
+			hardScore.text = scoreHard.ToString("n", new NumberFormatInfo() {NumberGroupSeparator = " ", NumberDecimalDigits = 0});
 		}
 	}
 
