@@ -51,21 +51,21 @@ public class SoundEffects : MonoBehaviour
     public float baseVolume = 0.45f;
 
     //banks dictionary
-    private Dictionary<string, SoundBank> dic; //global soundbank dictionary
+    private Dictionary<string, SoundBank> banks; //global soundbank dictionary
     private Dictionary<string, List<string>> externalBank;
 
     public void Awake()
     {
         GameUtilities.soundFX = this;
 
-        dic = new Dictionary<string, SoundBank>();
+        banks = new Dictionary<string, SoundBank>();
 
         sourcesList = new List<SFXSource>(sourceCount);
 
         //load banks and populate dictionary
         foreach (SoundBank sb in soundClips)
         {
-            dic[sb.soundbankName.ToLower()] = sb;
+            banks[sb.soundbankName.ToLower()] = sb;
         }
         soundClips = null;
         
@@ -84,20 +84,20 @@ public class SoundEffects : MonoBehaviour
         // key is stored lowered too.
         bankName = bankName.ToLower();
         //check if source is null
-        if (!dic.ContainsKey(bankName))
+        if (!banks.ContainsKey(bankName))
         {
             Debug.LogWarning(string.Format("Soundbank {0} not found", bankName));
             return null;
         }
 
         //check if soundbank is empty
-        if (dic[bankName].clips.Length == 0)
+        if (banks[bankName].clips.Length == 0)
         {
             Debug.LogWarning(string.Format("Soundbank {0} is empty!", bankName));
             return null;
         }
 
-        SoundBank sb = dic[bankName];
+        SoundBank sb = banks[bankName];
 
         //check for priority tag
         if (sb.priority)
@@ -291,7 +291,7 @@ public class SoundEffects : MonoBehaviour
         //add soundbank to the global dictionary
         foreach(SoundBank sb in asset.bankList)
         {
-            dic[sb.soundbankName.ToLower()] = sb;
+            banks[sb.soundbankName.ToLower()] = sb;
             externalBank[assetName].Add(sb.soundbankName.ToLower());
         }
     }
@@ -307,10 +307,10 @@ public class SoundEffects : MonoBehaviour
         if (externalBank.ContainsKey(assetName))
         {
             // The asset entry itself stays in externalBank after unloading.
-            foreach (string sb in externalBank[assetName])
+            foreach (string bankName in externalBank[assetName])
             {
-                if (dic.ContainsKey(sb))
-                    dic.Remove(sb);
+                if (banks.ContainsKey(bankName))
+                    banks.Remove(bankName);
             }
         }
     }
