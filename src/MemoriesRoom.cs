@@ -445,11 +445,11 @@ public class MemoriesRoom : MonoBehaviour
 	public void ToggleEveryplay()
 	{
 		// The record graphics turn red while recording is on.
-		Color otherColor = everyplayRecord.isOn ? Color.red : Color.white;
+		Color recordColor = everyplayRecord.isOn ? Color.red : Color.white;
 
 		foreach( Image img in everyplayGraphics )
 		{
-			img.color = otherColor;
+			img.color = recordColor;
 		}
 	}
 

@@ -169,11 +169,11 @@ internal class SocialInitialization : MonoBehaviour
     /// "Playtracker" is both the placeholder name stored when there is no account and the default
     /// when no name is stored.
     /// </summary>
-    void GoogleCloudMessageService_ActionCMDRegistrationResult(GP_GCM_RegistrationResult obj)
+    void GoogleCloudMessageService_ActionCMDRegistrationResult(GP_GCM_RegistrationResult result)
     {
-        if (obj.IsSucceeded && obj.RegistrationDeviceId != null)
+        if (result.IsSucceeded && result.RegistrationDeviceId != null)
         {
-            LoadSceneHelper.Instance.Add("DeviceToken", obj.RegistrationDeviceId);
+            LoadSceneHelper.Instance.Add("DeviceToken", result.RegistrationDeviceId);
             if ((string)LoadSceneHelper.Instance.GetData("Remote_Name", "Playtracker") != "Playtracker")
             {
                 StartCoroutine(updateUserID());
@@ -201,9 +201,9 @@ internal class SocialInitialization : MonoBehaviour
     /// Button 0 is shown when not connected and button 1 when connected. Every state other than
     /// CONNECTED, including unknown ones, counts as not connected.
     /// </summary>
-    void ActionConnectionStateChanged(GPConnectionState obj)
+    void ActionConnectionStateChanged(GPConnectionState state)
     {
-        switch (obj)
+        switch (state)
         {
             case GPConnectionState.STATE_CONNECTED:
                 if (Menu.instance != null)
@@ -463,8 +463,8 @@ internal class SocialInitialization : MonoBehaviour
 
             
             // The result count is the number of entries in the returned JSON list.
-            List<object> data2 = EveryplayMiniJSON.Json.Deserialize(data) as List<object>;
-            GetComponent<Menu>().reseults.text = data2.Count.ToString();
+            List<object> videos = EveryplayMiniJSON.Json.Deserialize(data) as List<object>;
+            GetComponent<Menu>().reseults.text = videos.Count.ToString();
             GetComponent<Menu>().outputEveryplay.text = data;
         }, (string error) => {
 

@@ -24,8 +24,8 @@ public class connectTest : MonoBehaviour {
 		GooglePlayConnection.ActionConnectionStateChanged -= ActionConnectionStateChanged;
 	}
 
-	void ActionConnectionStateChanged (GPConnectionState obj) {
-		textResult2.text = "state " + obj.ToString();
+	void ActionConnectionStateChanged (GPConnectionState state) {
+		textResult2.text = "state " + state.ToString();
 	}
 
 	void ActionConnectionResultReceived(GooglePlayConnectionResult result) {
