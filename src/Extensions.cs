@@ -112,7 +112,7 @@ public static class Extensions
     public static IEnumerator Fade(this CanvasGroup canvasGroup, float time, bool fadeIn, bool unscaledTime = true)
     {
         float from = fadeIn ? 0 : 1;
-        float to = 1 - @from;
+        float to = 1 - from;
         // Input is disabled for the whole fade; only the end state restores it.
         canvasGroup.interactable = false;
 
@@ -124,7 +124,7 @@ public static class Extensions
         // / time division.
         while (t < time)
         {
-            canvasGroup.alpha = Mathf.Lerp(@from, to, t / time);
+            canvasGroup.alpha = Mathf.Lerp(from, to, t / time);
             yield return null;
             // Unscaled time by default, so the fade still runs while Time.timeScale is 0.
             t += unscaledTime ? Time.unscaledDeltaTime : Time.deltaTime;
@@ -147,7 +147,7 @@ public static class Extensions
     public static IEnumerator Fade(this CanvasGroup canvasGroup, float time, bool fadeIn, bool unscaledTime, bool blockRaycast)
     {
         float from = fadeIn ? 0 : 1;
-        float to = 1 - @from;
+        float to = 1 - from;
         canvasGroup.interactable = false;
 
         yield return null;
@@ -155,7 +155,7 @@ public static class Extensions
         float t = 0f;
         while (t < time)
         {
-            canvasGroup.alpha = Mathf.Lerp(@from, to, t / time);
+            canvasGroup.alpha = Mathf.Lerp(from, to, t / time);
             yield return null;
             t += unscaledTime ? Time.unscaledDeltaTime : Time.deltaTime;
         }
@@ -226,9 +226,8 @@ public static class Extensions
         // DateTime with unspecified kind; the subtraction does no time-zone conversion, so a local
         // date gives a local-based count of seconds.
         var epoch = new DateTime(1970, 1, 1);
-        var ts = date.Subtract(epoch).TotalSeconds;
         // Fractional seconds are truncated, and the int cast overflows for dates after early 2038.
-        return (int)ts;
+        return (int)date.Subtract(epoch).TotalSeconds;
     }
 
     /// <summary>
