@@ -351,14 +351,14 @@ public class GameplayEngine : MonoBehaviour {
 
 		// Background layers come in two slots, 0 and 1, that alternate between kits; both slots
 		// are blanked here so no texture from a previous scene survives.
-		List<Material> tempList = new List<Material>() { backgroundMaterial[0], bgCloseMaterial[0], bgFarMaterial[0], backgroundMaterial[1], bgCloseMaterial[1], bgFarMaterial[1] };
-		foreach(Material m in tempList) {
+		List<Material> backgroundLayers = new List<Material>() { backgroundMaterial[0], bgCloseMaterial[0], bgFarMaterial[0], backgroundMaterial[1], bgCloseMaterial[1], bgFarMaterial[1] };
+		foreach(Material m in backgroundLayers) {
 			m.SetFloat("_CrossFade", 0);
 			m.SetTexture("_MainTex", emptyTexture);
 			m.SetTexture("_SecondTex", emptyTexture);
 			m.SetColor("_Color", Color.white);
 		}
-		tempList = null;
+		backgroundLayers = null;
 
 		// DO NOT PUT ANY YIELD RETURN OF ANY KIND BEFORE THIS POINT
 		// Everything must be loaded synchronously before the loading screen is done
@@ -407,19 +407,19 @@ public class GameplayEngine : MonoBehaviour {
 
 		ritualImage.texture = emptyTexture;
 		kits = new Kit[kitCount];
-		Kit temp = null;
+		Kit loadedKit = null;
 
 		Debug.Log(string.Format("{0}: Starting kit load", Time.timeSinceLevelLoad));
 
 		for(int k = 0; k < kitCount; k++) {
-			temp = new Kit();
+			loadedKit = new Kit();
 			Debug.Log("Loading Kit" + k);
 
 			// Kits load one at a time; each Load call runs only after its bundle coroutine has
-			// finished filling temp.
-			yield return StartCoroutine(AssetBundleManager.Instance.LoadKit(kitList[k].bundleName, kitList[k].internalPath, temp));
+			// finished filling loadedKit.
+			yield return StartCoroutine(AssetBundleManager.Instance.LoadKit(kitList[k].bundleName, kitList[k].internalPath, loadedKit));
 
-			kits[k] = temp;
+			kits[k] = loadedKit;
 			kits[k].Load();
 
 			kitDisplay.QueueKit(kits[k]);
@@ -555,10 +555,10 @@ public class GameplayEngine : MonoBehaviour {
 	}
 
 	void FixPosition() { // Vieille merde qui m'empêche de dormir
-		Vector3 temp = GameUtilities.playerObject.transform.position;
+		Vector3 position = GameUtilities.playerObject.transform.position;
 		// The 0.06 lift keeps the player above the track surface.
-		temp.y = GameUtilities.GetTrackHeightAtPosition(GameUtilities.GetNormalizedPlayerTrackPosition(), false) + 0.06f;
-		GameUtilities.playerObject.transform.position = temp;
+		position.y = GameUtilities.GetTrackHeightAtPosition(GameUtilities.GetNormalizedPlayerTrackPosition(), false) + 0.06f;
+		GameUtilities.playerObject.transform.position = position;
 	}
 
 	public void PauseButton() {
@@ -646,14 +646,14 @@ public class GameplayEngine : MonoBehaviour {
 			m.SetFloat("_CrossFade", 0);
 		}
 
-		List<Material> tempList = new List<Material>() { backgroundMaterial[0], bgCloseMaterial[0], bgFarMaterial[0], backgroundMaterial[1], bgCloseMaterial[1], bgFarMaterial[1] };
-		foreach(Material m in tempList) {
+		List<Material> backgroundLayers = new List<Material>() { backgroundMaterial[0], bgCloseMaterial[0], bgFarMaterial[0], backgroundMaterial[1], bgCloseMaterial[1], bgFarMaterial[1] };
+		foreach(Material m in backgroundLayers) {
 			m.SetFloat("_CrossFade", 0);
 			m.SetTexture("_MainTex", emptyTexture);
 			m.SetTexture("_SecondTex", emptyTexture);
 			m.SetColor("_Color", Color.white);
 		}
-		tempList = null;
+		backgroundLayers = null;
 
 		ritual.SetActive(false);
 		ritualCamera.SetActive(false);
@@ -821,8 +821,8 @@ public class GameplayEngine : MonoBehaviour {
 
 	public string localLevelServer = @"http://203.0.113.3/leveldata/";
 	public void Upload(bool local) {
-		string dateServ = local ? localLevelServer : @"http://www.levels.example/leveldata/";
-		StartCoroutine(SeqUpload.UploadLevel(GameUtilities.lastSeq, GameUtilities.lastSeb, dateServ));
+		string levelServer = local ? localLevelServer : @"http://www.levels.example/leveldata/";
+		StartCoroutine(SeqUpload.UploadLevel(GameUtilities.lastSeq, GameUtilities.lastSeb, levelServer));
 	}
 
 	public float jumpHeightFactor = 1.0f;
@@ -1151,9 +1151,9 @@ public class GameplayEngine : MonoBehaviour {
 	}
 	public void GameOverContinue() {
 		GameUtilities.playerObject.SetActive(true);
-		Vector3 temp = GameUtilities.mainCamera.transform.position;
-		temp.x = 0;
-		GameUtilities.mainCamera.transform.position = temp;
+		Vector3 cameraPosition = GameUtilities.mainCamera.transform.position;
+		cameraPosition.x = 0;
+		GameUtilities.mainCamera.transform.position = cameraPosition;
 		StartCoroutine(DezoomCamera(.5f, 0, 1));
 		stopGameOverPitch = true;
 		IsFalling = false;
@@ -1217,7 +1217,7 @@ public class GameplayEngine : MonoBehaviour {
 		StartCoroutine(ZoomCamera(.5f, 0f, 0.75f));
 		stopGameOverPitch = false;
 
-		var tempTime = GameUtilities.audioObject.time;
+		var musicTime = GameUtilities.audioObject.time;
 
 		GameUtilities.audioObject.UnPause();
 
@@ -1242,7 +1242,7 @@ public class GameplayEngine : MonoBehaviour {
 		GameUtilities.audioObject.pitch = 1f;
 		// The audio time saved at the start is restored, so the slow-down does not move the music
 		// position.
-		GameUtilities.audioObject.time = tempTime;
+		GameUtilities.audioObject.time = musicTime;
 
 		GameUtilities.characterAnimator.Reset();
 	}
@@ -1356,12 +1356,12 @@ public class GameplayEngine : MonoBehaviour {
 
 		// The side curves have ten values; both arrays are copied so the lerp does not change the
 		// kit asset.
-		float[] v1 = new float[10];
-		float[] v2 = new float[10];
-		currentKit.asset.roadLeftConf.curvePresets[0].curve.CopyTo(v1, 0);
-		currentKit.asset.roadRightConf.curvePresets[0].curve.CopyTo(v2, 0);
+		float[] leftCurve = new float[10];
+		float[] rightCurve = new float[10];
+		currentKit.asset.roadLeftConf.curvePresets[0].curve.CopyTo(leftCurve, 0);
+		currentKit.asset.roadRightConf.curvePresets[0].curve.CopyTo(rightCurve, 0);
 
-		StartCoroutine(LerpTransformSides(v1, v2, CrossfadeTextureDuration));
+		StartCoroutine(LerpTransformSides(leftCurve, rightCurve, CrossfadeTextureDuration));
 
 		string backgroundAnimationName;
 		string BgCloseAnimationName;
@@ -1566,14 +1566,14 @@ public class GameplayEngine : MonoBehaviour {
 	}
 
 	IEnumerator BlinkCharacter(float duration, bool animation = true, bool front = true) {
-		float i = Time.time;
+		float startTime = Time.time;
 
 		bool step = true;
 
 		Color other = Color.Lerp(Color.white, colorSwitch.c, colorSwitch.zensavikFactor);
 
 		// Colors swap every 0.14 s of scaled time; when done the player gets its tint again.
-		while(Time.time < i + duration) {
+		while(Time.time < startTime + duration) {
 			step = !step;
 
 			foreach(Material m in PlayerMaterials) {
@@ -1854,9 +1854,9 @@ public class GameplayEngine : MonoBehaviour {
 		//Gros bidouillage pour la modif du kit 17, rien a voir avec le reste ça fait bateau hérité
 		if(special) {
 			//Snap à gauche, sort de terre
-			Vector3 temp = transformObject.localPosition;
-			temp.x = -end.x * .25f;
-			transformObject.localPosition = temp;
+			Vector3 position = transformObject.localPosition;
+			position.x = -end.x * .25f;
+			transformObject.localPosition = position;
 
 			duration = duration / 2;
 
@@ -2074,8 +2074,8 @@ public class GameplayEngine : MonoBehaviour {
 			m.SetColor("_Color", Color.white);
 		}
 
-		List<Material> tempList = new List<Material>() { backgroundMaterial[0], bgCloseMaterial[0], bgFarMaterial[0], backgroundMaterial[1], bgCloseMaterial[1], bgFarMaterial[1] };
-		foreach(Material m in tempList) {
+		List<Material> backgroundLayers = new List<Material>() { backgroundMaterial[0], bgCloseMaterial[0], bgFarMaterial[0], backgroundMaterial[1], bgCloseMaterial[1], bgFarMaterial[1] };
+		foreach(Material m in backgroundLayers) {
 			m.SetFloat("_CrossFade", 0);
 			m.SetTexture("_MainTex", emptyTexture);
 			m.SetTexture("_SecondTex", emptyTexture);
@@ -2128,16 +2128,16 @@ public class GameplayEngine : MonoBehaviour {
 	}
 
 	public void ChangeBorderPreset(int preset = 0) {
-		float[] v1 = new float[10];
-		float[] v2 = new float[10];
+		float[] leftCurve = new float[10];
+		float[] rightCurve = new float[10];
 		// A preset missing on either side falls back to preset 0.
 		if(CurrentKit.asset.roadLeftConf.curvePresets.Length <= preset || CurrentKit.asset.roadRightConf.curvePresets.Length <= preset) {
 			preset = 0;
 		}
-		CurrentKit.asset.roadLeftConf.curvePresets[preset].curve.CopyTo(v1, 0);
-		CurrentKit.asset.roadRightConf.curvePresets[preset].curve.CopyTo(v2, 0);
+		CurrentKit.asset.roadLeftConf.curvePresets[preset].curve.CopyTo(leftCurve, 0);
+		CurrentKit.asset.roadRightConf.curvePresets[preset].curve.CopyTo(rightCurve, 0);
 
-		StartCoroutine(LerpTransformSides(v1, v2, 1));
+		StartCoroutine(LerpTransformSides(leftCurve, rightCurve, 1));
 		RoadConfig roadConf = CurrentKit.asset.roadLeftConf;
 
 		// Scale presets are read only if the left road has them; the other configs must have the
