@@ -1016,7 +1016,7 @@ public class GameplayEngine : MonoBehaviour {
 			result = score.JudgeTap(tapTime * 1000, star.starTime, isTapped);
 		}
 
-		GameObject go = Instantiate(starText) as GameObject;
+		GameObject go = Instantiate(starText);
 		StarText stxt = go.GetComponent<StarText>();
 		stxt.Init(result, star);
 

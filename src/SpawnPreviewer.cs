@@ -99,7 +99,7 @@ public class SpawnPreviewer : MonoBehaviour {
             }
 
             // Instantiating the gameObject
-            GameObject obstacle = Instantiate(obstacleSmallPrefab) as GameObject;
+            GameObject obstacle = Instantiate(obstacleSmallPrefab);
 
             // The script
             ObstacleScript obsStr = obstacle.GetComponent<ObstacleScript>();
@@ -126,7 +126,7 @@ public class SpawnPreviewer : MonoBehaviour {
     /// </summary>
     private void SpawnDouble(float lane, float time, float scale, Vector3 offset, int id = 0, int size = 2) {
         // Instantiating the gameObject
-        GameObject obstacle = Instantiate(obstacleBigPrefab) as GameObject;
+        GameObject obstacle = Instantiate(obstacleBigPrefab);
 
         obstacle.transform.SetParent(GameUtilities.movingObstacleContainer.transform, false);
 
@@ -164,7 +164,7 @@ public class SpawnPreviewer : MonoBehaviour {
         // Hard Set for lanes
         lane = goingUp ? 2 : 4;
         // Instantiating the gameObject
-        GameObject obstacle = Instantiate(obstacleMovePrefab) as GameObject;
+        GameObject obstacle = Instantiate(obstacleMovePrefab);
 
         obstacle.transform.SetParent(GameUtilities.movingObstacleContainer.transform, false);
         // Starts well below view; the parent was set with worldPositionStays false, so this world
@@ -188,7 +188,7 @@ public class SpawnPreviewer : MonoBehaviour {
     }
 
     private void SpawnElement(float lane, float time, float scale, int id, Vector3 offset, ObstacleType type) {
-        GameObject element = Instantiate(elementPrefab) as GameObject;
+        GameObject element = Instantiate(elementPrefab);
 
         // Setting the script
         ElementScript eleStr = element.GetComponent<ElementScript>();
@@ -220,7 +220,7 @@ public class SpawnPreviewer : MonoBehaviour {
 
     private void SpawnGiantElement(float time, float scale, int index, Vector3 offset) {
         // Instantiating a new BigElement Gameobject
-        GameObject bigElement = Instantiate(bigElementPrefab) as GameObject;
+        GameObject bigElement = Instantiate(bigElementPrefab);
 
         // Setting the script
         ElementBigScript ebScr = bigElement.GetComponent<ElementBigScript>();

@@ -30,12 +30,12 @@ public class StarHoldContainer : MonoBehaviour {
 
         Vector2 d = starTransform.sizeDelta;
         // Star height shrinks on wider screens. At 16:9 it is 120/1.778 - 30 = 37.5.
-        d.y = 120f / ((float)UnityEngine.Screen.width / (float)UnityEngine.Screen.height) - 30;
+        d.y = 120f / ((float)UnityEngine.Screen.width / UnityEngine.Screen.height) - 30;
         starTransform.sizeDelta = d;
 
         rect.sizeDelta = new Vector2(distance, 30);
 
         // Trail length follows the link distance, scaled against a 4:3 aspect ratio.
-        particle.lengthScale = distance * -0.0755f * ((float)UnityEngine.Screen.width / (float)UnityEngine.Screen.height / 1.3333334f);
+        particle.lengthScale = distance * -0.0755f * ((float)UnityEngine.Screen.width / UnityEngine.Screen.height / 1.3333334f);
     }
 }
