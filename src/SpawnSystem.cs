@@ -1594,9 +1594,9 @@ public class SpawnSystem : MonoBehaviour
 
     private void ProcessSpecialEvents(List<Event> list)
     {
-        List<int> le = list.Where(e => e.getType() == EventType.ANIMATION).GroupBy(e => e.getAnimation()).Select(g => g.First()).ToList().ConvertAll(e => e.getAnimation() - e.getAnimation() % 2);
+        List<int> animationIds = list.Where(e => e.getType() == EventType.ANIMATION).GroupBy(e => e.getAnimation()).Select(g => g.First()).ToList().ConvertAll(e => e.getAnimation() - e.getAnimation() % 2);
 
-        if (le.Contains(320) && !this.specialPrefabs.ContainsKey(320))
+        if (animationIds.Contains(320) && !this.specialPrefabs.ContainsKey(320))
         {
             this.specialPrefabs[320] = Resources.Load<GameObject>("Prefabs/Bear");
         }
@@ -1704,23 +1704,23 @@ public class SpawnSystem : MonoBehaviour
         // Callers pass the event time as the queue time plus the offset, so subtracting the offset
         // gives the start of the window.
         eventTime -= (long)(this.eventTimeOffset * 1000);
-        float maxSpeed = GameUtilities.GetCurrentSpeed();
+        float currentSpeed = GameUtilities.GetCurrentSpeed();
 
-        float size = eventTime + this.eventTimeOffset * 1000;
+        float windowEnd = eventTime + this.eventTimeOffset * 1000;
         List<Event> nextSpeed = FindNextSpeedChanges(eventTime, l);
-        float currentSpeed = 0;
+        float averageSpeed = 0;
 
         // Walks from the latest change back to the earliest. Each change covers the span up to the
         // start of the next later change, or up to the window end for the latest one.
         for (int i = nextSpeed.Count - 1; i >= 0; i--)
         {
-            currentSpeed += ((size - nextSpeed[i].getTime()) * nextSpeed[i].getSpeed()) / (eventTimeOffset * 1000);
-            size = nextSpeed[i].getTime();
+            averageSpeed += ((windowEnd - nextSpeed[i].getTime()) * nextSpeed[i].getSpeed()) / (eventTimeOffset * 1000);
+            windowEnd = nextSpeed[i].getTime();
         }
 
-        currentSpeed += maxSpeed * ((size - eventTime) / (eventTimeOffset * 1000));
+        averageSpeed += currentSpeed * ((windowEnd - eventTime) / (eventTimeOffset * 1000));
 
-        return currentSpeed;
+        return averageSpeed;
     }
 
     private List<int> GetKitsList(List<Event> l)
@@ -1740,7 +1740,7 @@ public class SpawnSystem : MonoBehaviour
             kitsListEvents = kitsListEvents.GetRange(0, this.maxKitCount);
         }
 
-        List<Event> last = new List<Event>();
+        List<Event> prekits = new List<Event>();
         Event previous = null;
         bool reachingLastKit = false;
 
@@ -1772,7 +1772,7 @@ public class SpawnSystem : MonoBehaviour
             // Each kit is preloaded 2 s before it applies. With time 0 or a small time, the prekit
             // gets a time of zero or below and runs right away in BuildQueue.
             prekit.setTime(e.getTime() - 2000L);
-            last.Add(prekit);
+            prekits.Add(prekit);
             previous = e;
         }
 
@@ -1787,7 +1787,7 @@ public class SpawnSystem : MonoBehaviour
         // the order of those two calls matters.
         previous.setSpeed(this.musicEnd - previous.getTime() / 1000f);
 
-        l.AddRange(last);
+        l.AddRange(prekits);
 
         // First kit is initialized at spwn system
         if (kitsListEvents.Count > 0)
