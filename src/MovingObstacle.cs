@@ -81,8 +81,7 @@ public class MovingObstacle : ObstacleScript {
             {
                 // Normalized time: 0 at startTime, 0.5 at objectTime, 1 at endTime; not clamped,
                 // so x keeps moving past the hit.
-                float time = (GameUtilities.GetCurrentAudioTime() - startTime) / travelTime;
-                float t = time;
+                float t = (GameUtilities.GetCurrentAudioTime() - startTime) / travelTime;
                 float x = start + t * factor;
                 // z shrinks by 20 * speedFactor per second left to the hit, plus fixed offsets.
                 transform.position = new Vector3(GameUtilities.GetTrackPosition(x), GameUtilities.GetTrackHeightAtPosition(x/5f + adjustPosition, true), (objectTime - GameUtilities.GetCurrentAudioTime())* 20 * speedFactor + speed + elem.speedDelta) + seqOffset;

@@ -83,13 +83,13 @@ public class PlaneTransform : MonoBehaviour
             heights[i] /= 2;
         }
         Mesh m = mesh.mesh;
-        float bounds = m.bounds.center.x;
+        float boundsCenter = m.bounds.center.x;
         Vector3[] vertices = m.vertices;
         for (int i = 0; i < m.vertexCount; i++)
         {
             // Maps vertex x, relative to the bounds centre, to the nearest of 11 samples; the mesh
             // must span about -5..5 or the index leaves the array.
-            vertices[i].y = heights[(int)(vertices[i].x-bounds+5+0.5f)];
+            vertices[i].y = heights[(int)(vertices[i].x-boundsCenter+5+0.5f)];
         }
         m.vertices = vertices;
         m.RecalculateBounds();

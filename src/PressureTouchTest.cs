@@ -28,14 +28,14 @@ public class PressureTouchTest : MonoBehaviour {
 
     void Update()
     {
-        bool b = CheckForce();
+        bool force = CheckForce();
         // The text and color are updated only on transitions, not every frame.
-        if(b != isForce)
+        if(force != isForce)
         {
-            t.text = b ? okText : baseText;
-            sprite.color = b ? okColor : baseColor;
+            t.text = force ? okText : baseText;
+            sprite.color = force ? okColor : baseColor;
         }
-        isForce = b;
+        isForce = force;
     }
 
 

@@ -329,10 +329,10 @@ public class Score {
     public void JumpObstacle(float objectsize = 0.5f) {
         // Rounds size * 2 to the nearest whole number: 0.5 gives 1 and 500 points, 1.0 gives 2 and
         // 350, anything else gives 200.
-        int speed = (int)(objectsize * 2 + 0.5f);
-        if (speed == 1)
+        int halfUnits = (int)(objectsize * 2 + 0.5f);
+        if (halfUnits == 1)
             obstaclesJumpedScore += 500;
-        else if (speed == 2)
+        else if (halfUnits == 2)
             obstaclesJumpedScore += 350;
         else
             obstaclesJumpedScore += 200;

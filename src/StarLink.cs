@@ -70,10 +70,10 @@ public class StarLink : MonoBehaviour {
         if (started)
             return;
         
-        float tempCalc = goalTime + time;
+        float duration = goalTime + time;
 
         // A negative duration is clamped to 0, so the fill jumps straight to full.
-        StartCoroutine(Animate(tempCalc < 0 ? 0 : tempCalc, 0));
+        StartCoroutine(Animate(duration < 0 ? 0 : duration, 0));
     }
 
     public void Kill() {

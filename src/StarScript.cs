@@ -9,7 +9,7 @@ public class StarScript : MonoBehaviour {
     private Animator anim;
     private bool holdStateStarted;
 
-    private int isOnStar = 0;
+    private int pointersOnStar = 0;
     private int clickCount = 0;
     private bool initialTapCheck = false;
     private bool holdStarComplete = false;
@@ -53,7 +53,7 @@ public class StarScript : MonoBehaviour {
 
     private void Start() {
         totalHoldTime = 0;
-        isOnStar = 0;
+        pointersOnStar = 0;
         holdStarComplete = false;
         initialTapCheck = false;
         clickCount = 0;
@@ -113,9 +113,9 @@ public class StarScript : MonoBehaviour {
             holdStateStarted = true;
         }
 
-        // isOnStar counts pointers currently pressed on the star. Hold time only accumulates in
+        // pointersOnStar counts pointers currently pressed on the star. Hold time only accumulates in
         // the hold loop while at least one is down.
-        if (isHoldStar && holdStateStarted && isOnStar > 0 && !holdStarComplete) {
+        if (isHoldStar && holdStateStarted && pointersOnStar > 0 && !holdStarComplete) {
             starComet.enabled = true;
 
             if (starCometParticle != null && !starCometParticle.isPlaying)
@@ -255,14 +255,14 @@ public class StarScript : MonoBehaviour {
     #endregion
 
     public void OnPointerDown() {
-        isOnStar++;
+        pointersOnStar++;
         clickCount++;
         OnClick();
     }
 
     public void OnPointerUp() {
-        if (isOnStar > 0)
-            isOnStar--;
+        if (pointersOnStar > 0)
+            pointersOnStar--;
 
         clickCount--;
     }
@@ -271,7 +271,7 @@ public class StarScript : MonoBehaviour {
         // Leaving while pressed drops the on-star count, and re-entering restores it. Press and
         // release keep clickCount balanced.
         if (clickCount > 0)
-            isOnStar--;
+            pointersOnStar--;
 
         if (tapped && isHoldStar) {
             exit = true;
@@ -281,7 +281,7 @@ public class StarScript : MonoBehaviour {
 
     public void OnPointerEnter() {
         if (clickCount > 0)
-            isOnStar++;
+            pointersOnStar++;
 
         if (tapped && isHoldStar) {
             exit = false;
