@@ -62,7 +62,7 @@ class CreatorDust : MonoBehaviour
             // nextTime is written twice before moving on.
             if( oneDustOnTwo )
             {
-               Image clone = GameObject.Instantiate(prefabDustImage) as Image;
+               Image clone = GameObject.Instantiate(prefabDustImage);
                clone.transform.SetParent(uiInterface.DustZone.transform); 
                clone.gameObject.tag = "Dust";
                clone.transform.position = new Vector3(0,gameObject.transform.position.y,0);
@@ -96,7 +96,7 @@ class CreatorDust : MonoBehaviour
          dust.Add(e.getTime()/1000.0f,e.getZone());
       if (display)
       {
-         Image clone = GameObject.Instantiate (prefabDustImage) as Image;
+         Image clone = GameObject.Instantiate (prefabDustImage);
          clone.transform.SetParent (uiInterface.DustZone.transform, false);
          clone.gameObject.tag = "Dust";
          clone.transform.position = new Vector3 (0, musicScroll.zonePositionF (e.getZone (), gameObject.GetComponent<RectTransform> ().rect.height), 0);

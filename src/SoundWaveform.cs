@@ -244,22 +244,22 @@ class SoundWaveform : MonoBehaviour
 				DraggableObject createdOBS = null;
 				if (ui.isSEBMode ())
 				{
-					createdOBS = Instantiate (SEBPrefabs [ui.getGDObstacleType ()]) as DraggableObject;
+					createdOBS = Instantiate (SEBPrefabs [ui.getGDObstacleType ()]);
 				}
 				else if (ui.getGDObstacleType () == ObstacleType.SQUARE && ui.getSquareSize () > 1)
 				{
-					createdOBS = Instantiate (ui.prefabsSeqSquares[1]) as DraggableObject;
+					createdOBS = Instantiate (ui.prefabsSeqSquares[1]);
 					createdOBS.eventObj.setSize (ui.getSquareSize ());
 				}
 				else if (ui.getGDObstacleType () == ObstacleType.CIRCLE && ui.getCircleSize () > 1)
 				{
 					// Circle size 2 uses the second prefab, and any larger size uses the third.
-					createdOBS = Instantiate (ui.prefabsSeqCircles[(ui.getCircleSize () == 2) ? 1 : 2]) as DraggableObject;
+					createdOBS = Instantiate (ui.prefabsSeqCircles[(ui.getCircleSize () == 2) ? 1 : 2]);
 					createdOBS.eventObj.setSize (ui.getCircleSize ());
 				}
 				else 
 				{
-					createdOBS = Instantiate (GDPrefabs [ui.getGDObstacleType ()]) as DraggableObject;
+					createdOBS = Instantiate (GDPrefabs [ui.getGDObstacleType ()]);
 				}
 				createdOBS.transform.SetParent (ui.isSEBMode() ? ui.SEBZone.transform : ui.SEQZone.transform, false);
 				createdOBS.transform.position = coordsClick [j];

@@ -61,7 +61,7 @@ class StarsCreator : MonoBehaviour
         // The zone position is computed but the marker is placed only by time. Its y keeps the
         // prefab value.
         Vector2 pos = getPosByZone(zone);
-		StarDrag star = Instantiate(prefabStarHereImage) as StarDrag;
+		StarDrag star = Instantiate(prefabStarHereImage);
         star.transform.SetParent(starsParent.transform, false);
         star.gameObject.tag = "Star";
         star.GetComponent<RectTransform>().localPosition = new Vector3(soundwaveScript.getXPositionByTime(time), star.GetComponent<RectTransform>().localPosition.y, star.GetComponent<RectTransform>().localPosition.z);
@@ -82,7 +82,7 @@ class StarsCreator : MonoBehaviour
         posOfStars.Add(num);
 		durationOfStars.Add(0);
 		finishOfStars.Add(1);
-        StarDrag star = Instantiate(prefabStarHereImage) as StarDrag;
+        StarDrag star = Instantiate(prefabStarHereImage);
         star.transform.SetParent(starsParent.transform, false);
         star.gameObject.tag = "Star";
         star.GetComponent<RectTransform>().localPosition = new Vector3(soundwaveScript.getXPositionByTime(t), star.GetComponent<RectTransform>().localPosition.y, star.GetComponent<RectTransform>().localPosition.z);

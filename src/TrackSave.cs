@@ -275,7 +275,7 @@ class TrackSave : MonoBehaviour
 	
 			// ELEMENT events use the prefab for their shape, and other types use the custom
 			// command prefab. A shape missing from the map throws KeyNotFoundException.
-			DraggableObject newSeb = (DraggableObject) Instantiate ( e.getType()!= EventType.ELEMENT ? ui.prefabSEBCustomCommand : sebPrefabs[e.getObstacleType()] );	
+			DraggableObject newSeb = Instantiate ( e.getType()!= EventType.ELEMENT ? ui.prefabSEBCustomCommand : sebPrefabs[e.getObstacleType()] );	
 			newSeb.transform.SetParent ( ui.SEBZone.transform );
 			newSeb.setGameZone (ui.soundwaveScript);
 			newSeb.setSize (true); 
@@ -408,9 +408,9 @@ class TrackSave : MonoBehaviour
 						// The fast prefabs are chosen by shape only, while getPrefab also uses the
 						// size.
 						if (ui.fastLoad) {
-							newDO = (DraggableObject) Instantiate ( fastObstaclePrefabs[e.getObstacleType()] );
+							newDO = Instantiate ( fastObstaclePrefabs[e.getObstacleType()] );
 						} else {
-							newDO = (DraggableObject) Instantiate ( getPrefab(e));
+							newDO = Instantiate ( getPrefab(e));
 						}
 						newDO.obstacleType = e.getObstacleType();
 						if (e.getID() > 0)
@@ -440,9 +440,9 @@ class TrackSave : MonoBehaviour
 							continue;
 						}
 						if ( ui.fastLoad ) {
-							newDO = (DraggableObject) Instantiate ( ui.prefabCustomCommandFast );
+							newDO = Instantiate ( ui.prefabCustomCommandFast );
 						} else {
-							newDO = (DraggableObject) Instantiate ( ui.prefabCustomCommand );
+							newDO = Instantiate ( ui.prefabCustomCommand );
 						}
 						newDO.eventObj = new Event ( e );
 						newDO.setCustomText (newDO.eventObj);
@@ -467,9 +467,9 @@ class TrackSave : MonoBehaviour
 							break;
 						}
 						if ( ui.fastLoad ) {
-							newDO = (DraggableObject) Instantiate ( ui.prefabCustomCommandFast );
+							newDO = Instantiate ( ui.prefabCustomCommandFast );
 						} else {
-							newDO = (DraggableObject) Instantiate ( ui.prefabCustomCommand );
+							newDO = Instantiate ( ui.prefabCustomCommand );
 						}
 						newDO.eventObj = new Event ( e );
 						newDO.setCustomText (newDO.eventObj );
@@ -515,9 +515,9 @@ class TrackSave : MonoBehaviour
 
 			DraggableObject endDO = null;
 			if ( ui.fastLoad ) {
-				endDO = (DraggableObject) Instantiate ( ui.prefabCustomCommandFast );
+				endDO = Instantiate ( ui.prefabCustomCommandFast );
 			} else {
-				endDO = (DraggableObject) Instantiate ( ui.prefabCustomCommand );
+				endDO = Instantiate ( ui.prefabCustomCommand );
 			}
 			endDO.eventObj = new Event ( endEvent );
 			endDO.eventType  = EventType.END;
@@ -531,7 +531,7 @@ class TrackSave : MonoBehaviour
 		ui.finishedLoadingOfSEQ = true;
 		// In normal loading every star is tinted gray by grayCoef and keeps its alpha.
 		if ( !ui.fastLoad ) {
-			StarDrag[] theStars = FindObjectsOfType<StarDrag>() as StarDrag[];
+			StarDrag[] theStars = FindObjectsOfType<StarDrag>();
 			for ( int i = 0; i < theStars.Length; i++ ) {
 				theStars[i].GetComponent<UnityEngine.UI.Image>().color = new Color( 
 						ui.grayCoef, ui.grayCoef, ui.grayCoef, theStars[i].GetComponent<UnityEngine.UI.Image>().color.a
