@@ -137,7 +137,7 @@ internal class SequenceParser
 
 	private const string KEY_WORD_TURN_BORDER = "TurnBorder";
 
-	private const string KEY_WORD_CHECK = "Shake";
+	private const string KEY_WORD_SHAKE = "Shake";
 
 	private const char CHAR_KEY_VALUE_SEPARATION = ':';
 
@@ -1089,15 +1089,13 @@ internal class SequenceParser
 		else if (stringIs(line, KEY_WORD_EVENT_SPEED.ToUpper()))
 		{
 			line = line.Substring(KEY_WORD_EVENT_SPEED.Length);
-			float speed = isColonAndAttribute(line);
-			currentEvent.setSpeed(speed);
+			currentEvent.setSpeed(isColonAndAttribute(line));
 			currentEvent.setType(EventType.SPEED);
 		}
 		else if (stringIs(line, KEY_WORD_EVENT_ANGLE.ToUpper()))
 		{
 			line = line.Substring(KEY_WORD_EVENT_ANGLE.Length);
-			float angle = isColonAndAttribute(line);
-			currentEvent.setAngle(angle);
+			currentEvent.setAngle(isColonAndAttribute(line));
 			currentEvent.setType(EventType.ANGLE);
 		}
 		else if (stringIs(line, KEY_WORD_EVENT_END.ToUpper()))
@@ -1206,9 +1204,9 @@ internal class SequenceParser
 			}
 			currentEvent.setType(EventType.NO_BORDER);
 		}
-		else if (stringIs(line, KEY_WORD_CHECK.ToUpper()))
+		else if (stringIs(line, KEY_WORD_SHAKE.ToUpper()))
 		{
-			line = line.Substring(KEY_WORD_CHECK.Length);
+			line = line.Substring(KEY_WORD_SHAKE.Length);
 			float shake = isColonAndAttribute(line);
 			// The shake starts only when the value is exactly 1. Any other number, including 2,
 			// stops it.
@@ -1219,21 +1217,18 @@ internal class SequenceParser
 		{
 			line = line.Substring(KEY_WORD_TUTO.Length);
 			// The cast truncates toward zero, so 3.9 gives 3.
-			int tutoId = (int)isColonAndAttribute(line);
-			currentEvent.setID(tutoId);
+			currentEvent.setID((int)isColonAndAttribute(line));
 			currentEvent.setType(EventType.TUTO);
 		}
 		else if (stringIs(line, KEY_WORD_ID.ToUpper()))
 		{
 			line = line.Substring(KEY_WORD_ID.Length);
-			int id = (int)isColonAndAttribute(line);
-			currentEvent.setID(id);
+			currentEvent.setID((int)isColonAndAttribute(line));
 		}
 		else if (stringIs(line, KEY_WORD_SCALE.ToUpper()))
 		{
 			line = line.Substring(KEY_WORD_SCALE.Length);
-			int scale = (int)isColonAndAttribute(line);
-			currentEvent.setScale(scale);
+			currentEvent.setScale((int)isColonAndAttribute(line));
 		}
 		return currentEvent;
 	}
@@ -1340,7 +1335,7 @@ internal class SequenceParser
 		}
 		if (!hasVersion)
 		{
-			headerData.Add(KEY_WORD_HEADER_VERSION, "1");
+			headerData.Add(KEY_WORD_HEADER_VERSION, PARSER_VERSION);
 		}
 		// This removes invalid events from, and reorders, the live list that callers may also
 		// hold.
@@ -1493,7 +1488,7 @@ internal class SequenceParser
 					textWriter.WriteLine("\t" + KEY_WORD_OBSTACLE_POSITION + ':' + sequenceEvent.getZone());
 					break;
 				case EventType.SHAKE:
-					textWriter.WriteLine("\t" + KEY_WORD_CHECK + ':' + (sequenceEvent.isStartShake() ? "1" : "0"));
+					textWriter.WriteLine("\t" + KEY_WORD_SHAKE + ':' + (sequenceEvent.isStartShake() ? "1" : "0"));
 					textWriter.WriteLine("\t" + KEY_WORD_OBSTACLE_POSITION + ':' + sequenceEvent.getZone());
 					break;
 				case EventType.BORDER:
@@ -1615,45 +1610,45 @@ internal class SequenceParser
 		return headerData.ContainsKey(key) ? headerData[key] : defaultValue;
 	}
 
-	public void setHeaderData(Dictionary<string, string> dic)
+	public void setHeaderData(Dictionary<string, string> headers)
 	{
-		if (dic != null)
+		if (headers != null)
 		{
-			headerData = dic;
+			headerData = headers;
 		}
 	}
 
 	/// <summary>
 	/// The list is kept by reference. Later reads and writes modify the caller's list.
 	/// </summary>
-	public void setListOfEvents(List<Event> le)
+	public void setListOfEvents(List<Event> events)
 	{
-		listOfEvents = le;
+		listOfEvents = events;
 	}
 
 	public SequenceInfo GetInfo()
 	{
 		SequenceInfo sequenceInfo = new SequenceInfo();
 		// IDs below 100 count as normal difficulty and IDs of 100 or more as hard.
-		IEnumerable<Event> enumerable = listOfEvents.Where((Event e) => e.getType() == EventType.OBSTACLE && e.getID() < 100);
+		IEnumerable<Event> selected = listOfEvents.Where((Event e) => e.getType() == EventType.OBSTACLE && e.getID() < 100);
 		// Circles with IDs 11, 12, 13 or 22 are power-ups. The hard set uses the same IDs plus
 		// 100.
-		sequenceInfo.powerUp = enumerable.Where((Event e) => e.getObstacleType() == ObstacleType.CIRCLE).Count((Event e) => e.getID() == 11 || e.getID() == 12 || e.getID() == 13 || e.getID() == 22);
-		sequenceInfo.obstacleBack = enumerable.Count((Event e) => e.getObstacleType() == ObstacleType.SQUARE);
-		sequenceInfo.obstacleSide = enumerable.Count((Event e) => e.getObstacleType() == ObstacleType.TRIANGLE_DOWN || e.getObstacleType() == ObstacleType.TRIANGLE_UP);
+		sequenceInfo.powerUp = selected.Where((Event e) => e.getObstacleType() == ObstacleType.CIRCLE).Count((Event e) => e.getID() == 11 || e.getID() == 12 || e.getID() == 13 || e.getID() == 22);
+		sequenceInfo.obstacleBack = selected.Count((Event e) => e.getObstacleType() == ObstacleType.SQUARE);
+		sequenceInfo.obstacleSide = selected.Count((Event e) => e.getObstacleType() == ObstacleType.TRIANGLE_DOWN || e.getObstacleType() == ObstacleType.TRIANGLE_UP);
 		// Front obstacles are the circles that are not power-ups. For example, 5 circles of which
 		// 2 have ID 12 give 2 power-ups and 3 front obstacles.
-		sequenceInfo.obstacleFront = enumerable.Count((Event e) => e.getObstacleType() == ObstacleType.CIRCLE) - sequenceInfo.powerUp;
-		enumerable = listOfEvents.Where((Event e) => e.getType() == EventType.OBSTACLE && e.getID() > 99);
-		sequenceInfo.powerUpHard = enumerable.Where((Event e) => e.getObstacleType() == ObstacleType.CIRCLE).Count((Event e) => e.getID() == 111 || e.getID() == 112 || e.getID() == 113 || e.getID() == 122);
-		sequenceInfo.obstacleBackHard = enumerable.Count((Event e) => e.getObstacleType() == ObstacleType.SQUARE);
-		sequenceInfo.obstacleSideHard = enumerable.Count((Event e) => e.getObstacleType() == ObstacleType.TRIANGLE_DOWN || e.getObstacleType() == ObstacleType.TRIANGLE_UP);
-		sequenceInfo.obstacleFrontHard = enumerable.Count((Event e) => e.getObstacleType() == ObstacleType.CIRCLE) - sequenceInfo.powerUpHard;
+		sequenceInfo.obstacleFront = selected.Count((Event e) => e.getObstacleType() == ObstacleType.CIRCLE) - sequenceInfo.powerUp;
+		selected = listOfEvents.Where((Event e) => e.getType() == EventType.OBSTACLE && e.getID() > 99);
+		sequenceInfo.powerUpHard = selected.Where((Event e) => e.getObstacleType() == ObstacleType.CIRCLE).Count((Event e) => e.getID() == 111 || e.getID() == 112 || e.getID() == 113 || e.getID() == 122);
+		sequenceInfo.obstacleBackHard = selected.Count((Event e) => e.getObstacleType() == ObstacleType.SQUARE);
+		sequenceInfo.obstacleSideHard = selected.Count((Event e) => e.getObstacleType() == ObstacleType.TRIANGLE_DOWN || e.getObstacleType() == ObstacleType.TRIANGLE_UP);
+		sequenceInfo.obstacleFrontHard = selected.Count((Event e) => e.getObstacleType() == ObstacleType.CIRCLE) - sequenceInfo.powerUpHard;
 		sequenceInfo.totalDust = listOfEvents.Count((Event e) => e.getType() == EventType.DUST);
-		enumerable = listOfEvents.Where((Event e) => e.getType() == EventType.STAR);
-		sequenceInfo.totalStar = enumerable.Count();
+		selected = listOfEvents.Where((Event e) => e.getType() == EventType.STAR);
+		sequenceInfo.totalStar = selected.Count();
 		// A star with an ID above 0 counts as a held star.
-		sequenceInfo.totalStarHold = enumerable.Count((Event e) => e.getID() > 0);
+		sequenceInfo.totalStarHold = selected.Count((Event e) => e.getID() > 0);
 		return sequenceInfo;
 	}
 }
