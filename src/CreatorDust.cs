@@ -25,7 +25,7 @@ class CreatorDust : MonoBehaviour
    private List<float> createdDust = new List<float>();
    private bool oneDustOnTwo = true;
    private CreatorUI uiInterface;
-   private bool deletingStarMode;
+   private bool deletingDustMode;
    private Color baseColor = Color.white;
    private float goal;
 	
@@ -34,7 +34,7 @@ class CreatorDust : MonoBehaviour
       previousAddedDustTime = 0.0f;
       addingDustMode = false;
       uiInterface = GameObject.FindObjectOfType<CreatorUI>();
-      deletingStarMode = false;
+      deletingDustMode = false;
       baseColor = playBar.color;
    }
 
@@ -72,7 +72,7 @@ class CreatorDust : MonoBehaviour
             oneDustOnTwo = !oneDustOnTwo;
          }
       }
-      else if( deletingStarMode && uiInterface.isInPreview() == true )
+      else if( deletingDustMode && uiInterface.isInPreview() == true )
       {
          if( previousAddedDustTime + dustCaptationFrequencySec <= musicPlayer.time )
          {
@@ -141,10 +141,10 @@ class CreatorDust : MonoBehaviour
       }
       foreach(float d in clear)
          dust[d] = -1;
-      GameObject[] dustDia = GameObject.FindGameObjectsWithTag("Dust");
+      GameObject[] dustImages = GameObject.FindGameObjectsWithTag("Dust");
       float begX = musicScroll.getXPositionByTime(beg);
       float endX = musicScroll.getXPositionByTime(end);
-      foreach(GameObject go in dustDia)
+      foreach(GameObject go in dustImages)
       {
          // Images are matched by x position in the range, unlike the keys, so both bounds include
          // their edge.
@@ -159,7 +159,7 @@ class CreatorDust : MonoBehaviour
       if(addingDustMode)
       {
          addingDustMode = false;
-         deletingStarMode = false;
+         deletingDustMode = false;
          playBar.color = baseColor;
          // Records a copy, since createdDust is cleared when the next painting pass starts.
          uiInterface.addAction(new CreatorAction(new List<float>(createdDust)));
@@ -173,7 +173,7 @@ class CreatorDust : MonoBehaviour
          // time.
          previousAddedDustTime = musicPlayer.time-0.05f;
          addingDustMode = true;
-         deletingStarMode = false;
+         deletingDustMode = false;
          playBar.color = Color.yellow;
          createdDust.Clear();
          gameObject.GetComponent<Image>().color = Color.yellow;
@@ -184,10 +184,10 @@ class CreatorDust : MonoBehaviour
 
    public void switchDeletingDustMode()
    {
-      if(deletingStarMode)
+      if(deletingDustMode)
       {
          addingDustMode = false;
-         deletingStarMode = false;
+         deletingDustMode = false;
          playBar.color = baseColor;
          gameObject.GetComponent<Image>().color = Color.white;
          arrowUp.color = Color.white;
@@ -197,7 +197,7 @@ class CreatorDust : MonoBehaviour
       {
          previousAddedDustTime = musicPlayer.time-0.05f;
          addingDustMode = false;
-         deletingStarMode = true;
+         deletingDustMode = true;
          playBar.color = Color.red;
          gameObject.GetComponent<Image>().color = Color.red;
          arrowUp.color = Color.red;

@@ -104,9 +104,9 @@ class CreatorUI : MonoBehaviour
 		errorPopUp.SetActive(true);
 	}
 
-	public void addAction(CreatorAction a)
+	public void addAction(CreatorAction action)
 	{
-		actions.Add(a);
+		actions.Add(action);
 	}
 
 	// The undo button: takes back the last star placed, moved or deleted, or the last dust stroke.
@@ -114,11 +114,11 @@ class CreatorUI : MonoBehaviour
 	{
 		if (actions.Count == 0)
 			return;
-		CreatorAction a = actions[actions.Count - 1];
+		CreatorAction action = actions[actions.Count - 1];
 		actions.RemoveAt(actions.Count - 1);
-		if (a.isDust())
+		if (action.isDust())
 		{
-			List<float> keys = a.getListOfCreatedDust();
+			List<float> keys = action.getListOfCreatedDust();
 			if (keys.Count == 0)
 				return;
 			foreach (float t in keys)
@@ -128,22 +128,22 @@ class CreatorUI : MonoBehaviour
 				if (go.transform.localPosition.x >= from && go.transform.localPosition.x <= to)
 					DestroyImmediate(go);
 		}
-		else if (a.isStar())
+		else if (action.isStar())
 		{
-			int pos = a.getStarPos(), duration = 0, finish = 1;
-			if (a.getObject() != null)
+			int pos = action.getStarPos(), duration = 0, finish = 1;
+			if (action.getObject() != null)
 			{
-				int i = a.getStarDrag().getIndex();
+				int i = action.getStarDrag().getIndex();
 				pos = StarsCreator.posOfStars[i];
 				duration = StarsCreator.durationOfStars[i];
 				finish = StarsCreator.finishOfStars[i];
 				StarsCreator.timeOfStars[i] = -1;
 				StarsCreator.posOfStars[i] = -1;
-				DestroyImmediate(a.getObject());
+				DestroyImmediate(action.getObject());
 			}
 			// A moved or deleted star comes back at its time from before.
-			if (!a.isCreation())
-				starsGrid.addStar(a.getStarOriTime(), pos, duration, finish);
+			if (!action.isCreation())
+				starsGrid.addStar(action.getStarOriTime(), pos, duration, finish);
 		}
 	}
 }

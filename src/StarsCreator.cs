@@ -75,11 +75,11 @@ class StarsCreator : MonoBehaviour
     /// Places a star at the current playback time with duration 0 and finish 1, and records it so
     /// it can be undone.
     /// </summary>
-    public void starClick(int num)
+    public void starClick(int zone)
     {
         float t = musicPlayer.time;
         timeOfStars.Add(t);
-        posOfStars.Add(num);
+        posOfStars.Add(zone);
 		durationOfStars.Add(0);
 		finishOfStars.Add(1);
         StarDrag star = Instantiate(prefabStarHereImage);

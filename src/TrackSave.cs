@@ -85,22 +85,22 @@ class TrackSave : MonoBehaviour
 			}
 		}
 		
-		List<float>		lf = StarsCreator.getListOfStarsTime();
-		List<int>   	lp = StarsCreator.getListOfStarsPosition();
-		List<int>   	ld = StarsCreator.getListOfStarsDuration();
-		List<int>   	lfi = StarsCreator.getListOfStarsFinish();
+		List<float>		starTimes = StarsCreator.getListOfStarsTime();
+		List<int>   	starZones = StarsCreator.getListOfStarsPosition();
+		List<int>   	starDurations = StarsCreator.getListOfStarsDuration();
+		List<int>   	starFinishes = StarsCreator.getListOfStarsFinish();
 		// The four star lists are read in parallel by index. Stars with a negative time are not
 		// saved.
-		for ( int i = 0; i < lf.Count; i++ ) {
-			if (lf[i] < 0){
+		for ( int i = 0; i < starTimes.Count; i++ ) {
+			if (starTimes[i] < 0){
 				continue;
 			}
 			Event newEvent = new Event();
-			newEvent.setTime ( (long) Mathf.Round (lf[i]*1000) );
+			newEvent.setTime ( (long) Mathf.Round (starTimes[i]*1000) );
 			newEvent.setType ( EventType.STAR );
-			newEvent.setZone ( lp[i] );
-			newEvent.setID ( ld[i] );
-			newEvent.setScale( lfi[i] );
+			newEvent.setZone ( starZones[i] );
+			newEvent.setID ( starDurations[i] );
+			newEvent.setScale( starFinishes[i] );
 			if (newEvent.validate()){
 				listOfEvents.Add ( newEvent );
 			}
@@ -316,12 +316,12 @@ class TrackSave : MonoBehaviour
 
     	
 		if ( fileRead ) {
-			Dictionary< string, string> d = parser.getHeaderData();
+			Dictionary< string, string> headers = parser.getHeaderData();
 			// The eleven-value shape is used when all of Shape0 to Shape10 are present. Otherwise
 			// the single Shape index is used, and any parse error falls back to shape 1.
 			bool newShape = true;
 			for ( int i = 0; i < 11; i++ ) {
-				if ( !d.ContainsKey ("Shape"+i) ) {
+				if ( !headers.ContainsKey ("Shape"+i) ) {
 					newShape = false;
 					break;
 				}
@@ -330,15 +330,15 @@ class TrackSave : MonoBehaviour
 				float[] s = new float[11];
 				try {
 					for ( int i = 0; i < 11; i++ ) {
-						s[i] = float.Parse (d ["Shape"+i]);
+						s[i] = float.Parse (headers ["Shape"+i]);
 					}
 					ui.setRoadShape (s);
 				} catch {
 					ui.setRoadShape (1);
 				}
-			} else if ( d.ContainsKey ("Shape") ) {
+			} else if ( headers.ContainsKey ("Shape") ) {
 				try{
-					ui.setRoadShape( int.Parse ( d ["Shape"] )  );
+					ui.setRoadShape( int.Parse ( headers ["Shape"] )  );
 				} catch {
 					ui.setRoadShape (1);
 				}
@@ -348,34 +348,34 @@ class TrackSave : MonoBehaviour
 
 
 
-			if ( d.ContainsKey ("Shape") ) {
-				d.Remove ("Shape");
+			if ( headers.ContainsKey ("Shape") ) {
+				headers.Remove ("Shape");
 			}
 			// Header values are copied under the keys save reads, so load then save keeps them.
 			// Visual becomes AncientVisual and SoundCloudID becomes SC_ID.
-			if ( d.ContainsKey ("Shared") ) {
+			if ( headers.ContainsKey ("Shared") ) {
 				LoadSceneHelper.Instance.Add("Shared", "1");
 			}
-			if ( d.ContainsKey("SoundCloudID") ) {
-				LoadSceneHelper.Instance.Add ("SC_ID", d["SoundCloudID"]);
+			if ( headers.ContainsKey("SoundCloudID") ) {
+				LoadSceneHelper.Instance.Add ("SC_ID", headers["SoundCloudID"]);
 			}
-			if ( d.ContainsKey("iTunesTrackID") ) {
-				LoadSceneHelper.Instance.Add ("iTunesTrackID", d["iTunesTrackID"] );
+			if ( headers.ContainsKey("iTunesTrackID") ) {
+				LoadSceneHelper.Instance.Add ("iTunesTrackID", headers["iTunesTrackID"] );
 			}
-			if ( d.ContainsKey ("iTunesTitle") ) {
-				LoadSceneHelper.Instance.Add ("iTunesTitle", d["iTunesTitle"]);
+			if ( headers.ContainsKey ("iTunesTitle") ) {
+				LoadSceneHelper.Instance.Add ("iTunesTitle", headers["iTunesTitle"]);
 			}
-			if ( d.ContainsKey("Artist") ) {
-				LoadSceneHelper.Instance.Add("Artist", d["Artist"]);
+			if ( headers.ContainsKey("Artist") ) {
+				LoadSceneHelper.Instance.Add("Artist", headers["Artist"]);
 			} 
-			if ( d.ContainsKey("Visual") ) {
-				LoadSceneHelper.Instance.Add ("AncientVisual", d["Visual"]);
+			if ( headers.ContainsKey("Visual") ) {
+				LoadSceneHelper.Instance.Add ("AncientVisual", headers["Visual"]);
 			}
-			if ( d.ContainsKey("SCContributor") ) {
-				LoadSceneHelper.Instance.Add ("SCContributor", d["SCContributor"]);
+			if ( headers.ContainsKey("SCContributor") ) {
+				LoadSceneHelper.Instance.Add ("SCContributor", headers["SCContributor"]);
 			}
-			if ( d.ContainsKey("artWorkURL") ) {
-				LoadSceneHelper.Instance.Add ("artWorkURL", d["artWorkURL"]);
+			if ( headers.ContainsKey("artWorkURL") ) {
+				LoadSceneHelper.Instance.Add ("artWorkURL", headers["artWorkURL"]);
 			}
    			List<Event> listOfEvents = parser.getListOfEvents ();
    			
