@@ -15,8 +15,7 @@ public class LevelTrack : MonoBehaviour {
         StartCoroutine(AssetBundleManager.Instance.LoadBundle(bundleName, true));
         while (!AssetBundleManager.Instance.IsBundleLoaded(bundleName)) yield return null;
         var ab = AssetBundleManager.Instance.loadedBundles[bundleName].bundle;
-        string[] names = ab.GetAllAssetNames();
-        foreach (string s in names)
+        foreach (string s in ab.GetAllAssetNames())
         {
             // Matched by suffix; if several assets share a suffix, the last one listed wins.
             // Fields stay unchanged when none match.

@@ -30,20 +30,20 @@ public class WaveformChunk : MonoBehaviour {
         }
 
         // How long is one chunk in samples
-        int frequency = (int)(clip.frequency * chunkDuration);
+        int samplesPerChunk = (int)(clip.frequency * chunkDuration);
         int arraySize = (int)(clip.frequency * duration);
         float[] samples = new float[arraySize];
         if (channels > 1) {
             // Reading starts index full chunks in. Multichannel data is interleaved, so every
             // channels-th value belongs to the first channel.
             float[] allSamples = new float[arraySize * channels];
-            clip.GetData(allSamples, frequency * index);
+            clip.GetData(allSamples, samplesPerChunk * index);
             // Copy with a bit of a hack for multichannel
             for (int i = 0; i < arraySize; i++) {
                 samples[i] = allSamples[i * channels];
             }
         } else {
-            clip.GetData(samples, frequency * index);
+            clip.GetData(samples, samplesPerChunk * index);
         }
         // This caps a chunk at about 10000 vertices, so 441000 samples give a step of 45.
         int stepSize = Mathf.CeilToInt(samples.Length / 10000f);
@@ -52,7 +52,7 @@ public class WaveformChunk : MonoBehaviour {
         }
         // This is samples per world unit, so a full chunk spans worldSize; 441000 samples over 20
         // units gives 22050.
-        float worldStep = frequency / worldSize;
+        float worldStep = samplesPerChunk / worldSize;
        
         List<Vector3> vertices = new List<Vector3>();
         List<int> indices = new List<int>();
