@@ -52,18 +52,18 @@ class CreatorUI : MonoBehaviour
 	// A new track (no "sequence" key) gets its files named here; its music is the imported cache.
 	IEnumerator Start()
 	{
-		LoadSceneHelper h = LoadSceneHelper.Instance;
-		if (!h.KeyExists("sequence"))
-			h.Add("sequence", "@DATA@/" + DateTime.Now.Ticks + ".seq");
-		string seq = h.GetData("sequence").ToString();
+		LoadSceneHelper helper = LoadSceneHelper.Instance;
+		if (!helper.KeyExists("sequence"))
+			helper.Add("sequence", "@DATA@/" + DateTime.Now.Ticks + ".seq");
+		string seq = helper.GetData("sequence").ToString();
 		SequenceParser sp = new SequenceParser();
 		sp.readSEQ(seq.Replace("@DATA@", Application.persistentDataPath));
 		seqHeaders = sp.getHeaderData();
-		h.Add("seb", sp.GetHeaderOrValue("seb", (string)h.GetData("seb", Path.ChangeExtension(seq, ".seb"))));
-		h.Add("mp3", sp.GetHeaderOrValue("mp3Path", h.KeyExists("m4a") ? "file://@DATA@/cache.wav" : "file://@DATA@/cache.mp3"));
-		songTitle.text = (string)h.GetData("title", sp.GetHeaderOrValue("Title"));
+		helper.Add("seb", sp.GetHeaderOrValue("seb", (string)helper.GetData("seb", Path.ChangeExtension(seq, ".seb"))));
+		helper.Add("mp3", sp.GetHeaderOrValue("mp3Path", helper.KeyExists("m4a") ? "file://@DATA@/cache.wav" : "file://@DATA@/cache.mp3"));
+		songTitle.text = (string)helper.GetData("title", sp.GetHeaderOrValue("Title"));
 
-		WWW www = new WWW(h.GetData("mp3").ToString().Replace("@DATA@", Application.persistentDataPath));
+		WWW www = new WWW(helper.GetData("mp3").ToString().Replace("@DATA@", Application.persistentDataPath));
 		yield return www;
 		musicPlayer.clip = www.GetAudioClip(false, false);
 		soundwaveScript.initialize();

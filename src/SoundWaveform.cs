@@ -121,18 +121,18 @@ class SoundWaveform : MonoBehaviour
 		return -1;
 	}
 
-	public float zonePositionF(float zone, float objHeightDiv2)
+	public float zonePositionF(float zone, float objHeight)
 	{
 		// Maps a zone value to a world y. It steps by 0.2 of the real height from an origin half a
 		// height below the data centre.
-		return (data.transform.position.y - (getRealDataHeight() + objHeightDiv2) * 0.5f) + zone * (getRealDataHeight() + objHeightDiv2) * 1.0f * 0.2f;
+		return (data.transform.position.y - (getRealDataHeight() + objHeight) * 0.5f) + zone * (getRealDataHeight() + objHeight) * 1.0f * 0.2f;
 	}
 
-	public float ratioPosition(float posy, float objHeightDiv2)
+	public float ratioPosition(float posy, float objHeight)
 	{
 		// Inverse of zonePositionF: turns a world y into a fractional zone value on the same
 		// scale.
-		return (((data.transform.position.y - (getRealDataHeight() + objHeightDiv2) * 0.5f) - posy) / ((getRealDataHeight() + objHeightDiv2) * 1.0f * 0.2f)) * -1.0f;
+		return (((data.transform.position.y - (getRealDataHeight() + objHeight) * 0.5f) - posy) / ((getRealDataHeight() + objHeight) * 1.0f * 0.2f)) * -1.0f;
 	}
 
 	public bool loadingFinished()
