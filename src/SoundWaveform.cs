@@ -121,18 +121,18 @@ class SoundWaveform : MonoBehaviour
 		return -1;
 	}
 
-	public float zonePositionF(float zone, float objHeightDiv2)
+	public float zonePositionF(float zone, float objHeight)
 	{
 		// Maps a zone value to a world y. It steps by 0.2 of the real height from an origin half a
 		// height below the data centre.
-		return (data.transform.position.y - (getRealDataHeight() + objHeightDiv2) * 0.5f) + zone * (getRealDataHeight() + objHeightDiv2) * 1.0f * 0.2f;
+		return (data.transform.position.y - (getRealDataHeight() + objHeight) * 0.5f) + zone * (getRealDataHeight() + objHeight) * 1.0f * 0.2f;
 	}
 
-	public float ratioPosition(float posy, float objHeightDiv2)
+	public float ratioPosition(float posy, float objHeight)
 	{
 		// Inverse of zonePositionF: turns a world y into a fractional zone value on the same
 		// scale.
-		return (((data.transform.position.y - (getRealDataHeight() + objHeightDiv2) * 0.5f) - posy) / ((getRealDataHeight() + objHeightDiv2) * 1.0f * 0.2f)) * -1.0f;
+		return (((data.transform.position.y - (getRealDataHeight() + objHeight) * 0.5f) - posy) / ((getRealDataHeight() + objHeight) * 1.0f * 0.2f)) * -1.0f;
 	}
 
 	public bool loadingFinished()
@@ -244,22 +244,22 @@ class SoundWaveform : MonoBehaviour
 				DraggableObject createdOBS = null;
 				if (ui.isSEBMode ())
 				{
-					createdOBS = Instantiate (SEBPrefabs [ui.getGDObstacleType ()]) as DraggableObject;
+					createdOBS = Instantiate (SEBPrefabs [ui.getGDObstacleType ()]);
 				}
 				else if (ui.getGDObstacleType () == ObstacleType.SQUARE && ui.getSquareSize () > 1)
 				{
-					createdOBS = Instantiate (ui.prefabsSeqSquares[1]) as DraggableObject;
+					createdOBS = Instantiate (ui.prefabsSeqSquares[1]);
 					createdOBS.eventObj.setSize (ui.getSquareSize ());
 				}
 				else if (ui.getGDObstacleType () == ObstacleType.CIRCLE && ui.getCircleSize () > 1)
 				{
 					// Circle size 2 uses the second prefab, and any larger size uses the third.
-					createdOBS = Instantiate (ui.prefabsSeqCircles[(ui.getCircleSize () == 2) ? 1 : 2]) as DraggableObject;
+					createdOBS = Instantiate (ui.prefabsSeqCircles[(ui.getCircleSize () == 2) ? 1 : 2]);
 					createdOBS.eventObj.setSize (ui.getCircleSize ());
 				}
 				else 
 				{
-					createdOBS = Instantiate (GDPrefabs [ui.getGDObstacleType ()]) as DraggableObject;
+					createdOBS = Instantiate (GDPrefabs [ui.getGDObstacleType ()]);
 				}
 				createdOBS.transform.SetParent (ui.isSEBMode() ? ui.SEBZone.transform : ui.SEQZone.transform, false);
 				createdOBS.transform.position = coordsClick [j];
