@@ -148,12 +148,10 @@ namespace UnityEngine
                 else
                 {
                     ex = sx > 0 ? Mathf.PI / 2 : -Mathf.PI / 2;
-                    float m01 = 2 * (q.x * q.y - q.w * q.z);
                     float m00 = 1 - 2 * (q.y * q.y + q.z * q.z);
                     ey = (float)Math.Atan2(-(2 * (q.x * q.z - q.w * q.y)), m00);
                     ez = 0;
                     if (float.IsNaN(ey)) ey = 0;
-                    _ = m01;
                 }
                 return new Vector3(Wrap(ex * Mathf.Rad2Deg), Wrap(ey * Mathf.Rad2Deg), Wrap(ez * Mathf.Rad2Deg));
             }

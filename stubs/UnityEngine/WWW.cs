@@ -30,7 +30,7 @@ namespace UnityEngine
         string m_Error;
         readonly List<(AudioClip clip, AudioType type)> m_Clips = new List<(AudioClip, AudioType)>();
 
-        public WWW(string url) : this(url, (byte[])null, (Dictionary<string, string>)null) { }
+        public WWW(string url) : this(url, null, null) { }
         public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
