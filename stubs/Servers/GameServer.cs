@@ -68,24 +68,24 @@ public static class GameServer
         {
             string name = Name(server, r.Form.GetValueOrDefault("uid"));
             if (name == null || !r.Files.ContainsKey("seq") || !r.Files.ContainsKey("seb")) return StandInServer.Reply.Text("refused", 403);
-            Dictionary<string, string> h = new Dictionary<string, string>();
-            foreach (Match m in Regex.Matches(Encoding.UTF8.GetString(r.Files["seq"].data), "\"(\\w+)\":\"([^\"]*)\"")) h.TryAdd(m.Groups[1].Value, m.Groups[2].Value);
-            string H(string key) => h.GetValueOrDefault(key, "");
+            Dictionary<string, string> header = new Dictionary<string, string>();
+            foreach (Match m in Regex.Matches(Encoding.UTF8.GetString(r.Files["seq"].data), "\"(\\w+)\":\"([^\"]*)\"")) header.TryAdd(m.Groups[1].Value, m.Groups[2].Value);
+            string Header(string key) => header.GetValueOrDefault(key, "");
             JsonNode tracks = Load(server, "tracks.json", "[]");
             int id = tracks.AsArray().Select(t => (int)t["id_musicTrack"]).DefaultIfEmpty(0).Max() + 1;
-            bool store = H("SoundCloudID") == "" && H("iTunesTrackID") != "";
+            bool store = Header("SoundCloudID") == "" && Header("iTunesTrackID") != "";
             tracks.AsArray().Add(new JsonObject
             {
-                ["id_musicTrack"] = id, ["id_origine"] = store ? 2 : 1, ["musicName"] = H("Title"), ["artistName"] = H("Artist"), ["creatorName"] = name,
-                ["link"] = store ? H("iTunesTrackID") : H("SoundCloudID"), ["nbPlays"] = 0, ["bestScore"] = 0, ["bestName"] = "", ["progress"] = "new",
-                ["genre"] = H("Genre"), ["duration"] = H("Duration"), ["contributor"] = H("SCContributor"), ["artwork"] = H("artWorkURL"),
+                ["id_musicTrack"] = id, ["id_origine"] = store ? 2 : 1, ["musicName"] = Header("Title"), ["artistName"] = Header("Artist"), ["creatorName"] = name,
+                ["link"] = store ? Header("iTunesTrackID") : Header("SoundCloudID"), ["nbPlays"] = 0, ["bestScore"] = 0, ["bestName"] = "", ["progress"] = "new",
+                ["genre"] = Header("Genre"), ["duration"] = Header("Duration"), ["contributor"] = Header("SCContributor"), ["artwork"] = Header("artWorkURL"),
             });
             Directory.CreateDirectory(Path.Combine(server.Folder, "tracks"));
             File.WriteAllBytes(Path.Combine(server.Folder, "tracks", id + ".seq"), r.Files["seq"].data);
             File.WriteAllBytes(Path.Combine(server.Folder, "tracks", id + ".seb"), r.Files["seb"].data);
             Save(server, "tracks.json", tracks);
             foreach (KeyValuePair<string, JsonNode> f in Load(server, "follows.json", "{}").AsObject())
-                if (Followed(server, f.Key).Contains(name)) Notify(server, f.Key, 7, name, H("Title"), id.ToString());
+                if (Followed(server, f.Key).Contains(name)) Notify(server, f.Key, 7, name, Header("Title"), id.ToString());
             return StandInServer.Reply.Text(id.ToString());
         });
         // Follow (the followed player is notified, type 1) and unfollow; the answer is the authors now followed.
