@@ -130,7 +130,7 @@ class Playtrack : MonoBehaviour
     /// <summary>
     /// Same as InitFromJson but marked downloaded and not in the database; itunesLink is not used.
     /// </summary>
-    public void InitFromJson2(JSONNode json, int num, string itunesLink)
+    public void InitFromJsonLocal(JSONNode json, int num, string itunesLink)
     {
         ImportMusicMethod s = (ImportMusicMethod)json["id_origine"].AsInt;
 
@@ -177,7 +177,7 @@ class Playtrack : MonoBehaviour
     /// <summary>
     /// Same as InitFromJson but marked downloaded.
     /// </summary>
-    public void InitFromJson3(JSONNode json, int num)
+    public void InitFromJsonDownloaded(JSONNode json, int num)
     {
         ImportMusicMethod s = (ImportMusicMethod)json["id_origine"].AsInt;
 

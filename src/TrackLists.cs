@@ -158,8 +158,8 @@ class TrackLists : MonoBehaviour
         switch (t.initNumber)
         {
             case 1: pt.InitFromJson(json, t.count); break;
-            case 2: pt.InitFromJson2(json, t.count, t.iTuneslink); break;
-            case 3: pt.InitFromJson3(json, t.count); break;
+            case 2: pt.InitFromJsonLocal(json, t.count, t.iTuneslink); break;
+            case 3: pt.InitFromJsonDownloaded(json, t.count); break;
             default:
                 pt.setInfos(json["musicName"], json["artistName"], json["creatorName"], (string)json["id_musicTrack"] + ".seq", 0, false, true, (ImportMusicMethod)json["id_origine"].AsInt,
                     0, 0, string.Empty, true, t.iTuneslink == string.Empty ? json["link"].AsInt : 0, false, false, t.iTuneslink);
