@@ -81,7 +81,7 @@ class Playtrack : MonoBehaviour
     /// </summary>
     public void InitFromJson(JSONNode json, int num)
     {
-        ImportMusicMethod s = (ImportMusicMethod)json["id_origine"].AsInt;
+        ImportMusicMethod musicSource = (ImportMusicMethod)json["id_origine"].AsInt;
 
         setInfos(
             (string)json["musicName"],
@@ -91,15 +91,15 @@ class Playtrack : MonoBehaviour
             num,
             true,
             false,
-            s,
+            musicSource,
             json["nbPlays"].AsInt,
             json["bestScore"].AsInt,
             (string)json["bestName"],
             ((((string)LoadSceneHelper.Instance.GetData("Remote_Name", string.Empty)).CompareTo((string)json["creatorName"]) == 0)),
-            (s == ImportMusicMethod.SOUNDCLOUD) ? json["link"].AsInt : 0,
+            (musicSource == ImportMusicMethod.SOUNDCLOUD) ? json["link"].AsInt : 0,
             true,
             false,
-            (s == ImportMusicMethod.ITUNES) ? (string)json["link"] : string.Empty
+            (musicSource == ImportMusicMethod.ITUNES) ? (string)json["link"] : string.Empty
             );
 
         // "new" and positive progress light the high indicator, negative lights the low one; zero
@@ -132,7 +132,7 @@ class Playtrack : MonoBehaviour
     /// </summary>
     public void InitFromJsonLocal(JSONNode json, int num, string itunesLink)
     {
-        ImportMusicMethod s = (ImportMusicMethod)json["id_origine"].AsInt;
+        ImportMusicMethod musicSource = (ImportMusicMethod)json["id_origine"].AsInt;
 
         setInfos(
             (string)json["musicName"],
@@ -142,15 +142,15 @@ class Playtrack : MonoBehaviour
             num,
             true,
             true,
-            s,
+            musicSource,
             json["nbPlays"].AsInt,
             json["bestScore"].AsInt,
             (string)json["bestName"],
             ((((string)LoadSceneHelper.Instance.GetData("Remote_Name", string.Empty)).CompareTo((string)json["creatorName"]) == 0)),
-            (s == ImportMusicMethod.SOUNDCLOUD) ? json["link"].AsInt : 0,
+            (musicSource == ImportMusicMethod.SOUNDCLOUD) ? json["link"].AsInt : 0,
             false,
             false,
-            (s == ImportMusicMethod.ITUNES) ? (string)json["link"] : string.Empty
+            (musicSource == ImportMusicMethod.ITUNES) ? (string)json["link"] : string.Empty
             );
         string progress = (string)json["progress"];
         if (!string.IsNullOrEmpty(progress))
@@ -179,7 +179,7 @@ class Playtrack : MonoBehaviour
     /// </summary>
     public void InitFromJsonDownloaded(JSONNode json, int num)
     {
-        ImportMusicMethod s = (ImportMusicMethod)json["id_origine"].AsInt;
+        ImportMusicMethod musicSource = (ImportMusicMethod)json["id_origine"].AsInt;
 
         setInfos(
             (string)json["musicName"],
@@ -189,15 +189,15 @@ class Playtrack : MonoBehaviour
             num,
             true,
             true,
-            s,
+            musicSource,
             json["nbPlays"].AsInt,
             json["bestScore"].AsInt,
             (string)json["bestName"],
             ((((string)LoadSceneHelper.Instance.GetData("Remote_Name", string.Empty)).CompareTo((string)json["creatorName"]) == 0)),
-            (s == ImportMusicMethod.SOUNDCLOUD) ? json["link"].AsInt : 0,
+            (musicSource == ImportMusicMethod.SOUNDCLOUD) ? json["link"].AsInt : 0,
             true,
             false,
-            (s == ImportMusicMethod.ITUNES) ? (string)json["link"] : string.Empty
+            (musicSource == ImportMusicMethod.ITUNES) ? (string)json["link"] : string.Empty
             );
 
         string progress = (string)json["progress"];
@@ -226,8 +226,8 @@ class Playtrack : MonoBehaviour
     /// Central setter used by every InitFromJson variant; it may run before Start, so it calls
     /// Start itself when the UI fields are not wired yet.
     /// </summary>
-    public void setInfos(string strTitle, string strArtist, string strAuthor, string seqFilel, int num, bool shared, bool downloaded,
-        ImportMusicMethod s, int nbDown, int hs, string userhs, bool mine, int soundcloud = 0, bool inDatabase = false,
+    public void setInfos(string strTitle, string strArtist, string strAuthor, string seqFileName, int num, bool shared, bool downloaded,
+        ImportMusicMethod musicSource, int nbDown, int hs, string userhs, bool mine, int soundcloud = 0, bool inDatabase = false,
         bool syvinexTracks = false, string itunesId = "")
     {
         // Start resolves socialPanel, which the colour and iTunes listener below dereference, so
@@ -235,16 +235,16 @@ class Playtrack : MonoBehaviour
         if (title == null)
             Start();
         // Zero means the source value was absent; such rows are treated as SoundCloud.
-        if (s == 0) { s = ImportMusicMethod.SOUNDCLOUD; } // legacy code. Previous playtrack may have missed value
+        if (musicSource == 0) { musicSource = ImportMusicMethod.SOUNDCLOUD; } // legacy code. Previous playtrack may have missed value
         fullTitle = strTitle;
         title.text = strTitle;
         author.text = strAuthor;
-        seqFile =  seqFilel;
+        seqFile =  seqFileName;
         // A position of 0 shows "-" rather than a rank.
         number.text = num == 0 ? "-" : num.ToString();
         soundcloudid = soundcloud;
         inDataBase = inDatabase;
-        source = s;
+        source = musicSource;
         numberOfDownloads.text = nbDown.ToString();
         zensavikTrack = syvinexTracks;
         // A zero best score shows a bare "0" with no player name.
@@ -289,12 +289,12 @@ class Playtrack : MonoBehaviour
 
             highScore.gameObject.SetActive(shared);
 
-            SCorigin.gameObject.SetActive(s == ImportMusicMethod.SOUNDCLOUD);
+            SCorigin.gameObject.SetActive(musicSource == ImportMusicMethod.SOUNDCLOUD);
             // The iTunes origin badge appears only on iPhone, or in the Windows editor for testing
             // the same layout.
-            iTunesorigin.gameObject.SetActive(s == ImportMusicMethod.ITUNES && (Application.platform == RuntimePlatform.IPhonePlayer || Application.platform == RuntimePlatform.WindowsEditor));
+            iTunesorigin.gameObject.SetActive(musicSource == ImportMusicMethod.ITUNES && (Application.platform == RuntimePlatform.IPhonePlayer || Application.platform == RuntimePlatform.WindowsEditor));
             buyOnItunes.gameObject.SetActive(true);
-            if (s == ImportMusicMethod.ITUNES)
+            if (musicSource == ImportMusicMethod.ITUNES)
             {
                 // Listeners are cleared first because rows can be re-initialised; without this one
                 // tap would fire buyOniTunes several times.
@@ -368,15 +368,15 @@ class Playtrack : MonoBehaviour
         {
             try
             {
-                int tmp = 0;
+                int seconds = 0;
 
                 string[] buffer = duration.Split(':');
                 foreach (string bit in buffer)
                 {
-                    tmp = (tmp * 60) + int.Parse(bit);
+                    seconds = (seconds * 60) + int.Parse(bit);
                 }
 
-                this.duration = tmp;
+                this.duration = seconds;
             }
             catch
             {
@@ -597,9 +597,9 @@ class Playtrack : MonoBehaviour
         return shareButton;
     }
 
-    public void setSEQFile(string ns)
+    public void setSEQFile(string seqFileName)
     {
-        seqFile = ns;
+        seqFile = seqFileName;
     }
 
     public string getSEQFile()
