@@ -12,21 +12,21 @@ public class SoundCloudSearchResult : MonoBehaviour
     public Image previewImage;
 
     // result initialization
-    public void initialize(string id, string t, string auth, string musicLength)
+    public void initialize(string id, string trackTitle, string auth, string musicLength)
     {
         resultID = id;
-        title.text = t;
+        title.text = trackTitle;
         author.text = auth;
 
         // Process the music length
-        int timeSplitter = int.Parse(musicLength) / 1000;
+        int seconds = int.Parse(musicLength) / 1000;
         int minutes = 0;
-        while (timeSplitter >= 60)
+        while (seconds >= 60)
         {
             minutes++;
-            timeSplitter -= 60;
+            seconds -= 60;
         }
-        duration.text = minutes + ":" + (timeSplitter < 10 ? "0" + timeSplitter : timeSplitter + "");
+        duration.text = minutes + ":" + (seconds < 10 ? "0" + seconds : seconds + "");
     }
 
     public Button getMyPreviewButton()

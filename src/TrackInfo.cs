@@ -118,14 +118,14 @@ class TrackInfo : MonoBehaviour
         }
         // Splits seconds into minutes and seconds, for example 125 gives "2:05". A fractional
         // duration keeps its fraction in the seconds part.
-        float test = p.getDuration();
+        float seconds = p.getDuration();
         float minutes = 0;
-        while (test >= 60)
+        while (seconds >= 60)
         {
-            test -= 60;
+            seconds -= 60;
             minutes++;
         }
-        duration.text = minutes.ToString() + ":" + (test < 10 ? "0" + test.ToString() : test.ToString());
+        duration.text = minutes.ToString() + ":" + (seconds < 10 ? "0" + seconds.ToString() : seconds.ToString());
         show.transform.GetChild(0).GetComponent<Text>().text = I2.Loc.ScriptLocalization.Get("SOCIAL_SHOW") + " " + ((p.getMusicSource() == ImportMusicMethod.SOUNDCLOUD) ? "SoundCloud" : "iTunes");
         thumbnail.sprite = p.getThumbnail().sprite;
         gameObject.SetActive(true);
