@@ -237,8 +237,8 @@ class ImportFrom : MonoBehaviour
                 {
                     Debug.Log("Internet : API Search");
                     // Spaces become '+' in the search term, so "Daft Punk" is sent as "Daft+Punk".
-                    var cleanString     =    SoundCloudCommunication.At("https://itunes.apple.com/search?term=") + WWW.EscapeURL(itunesArtist).Replace(' ', '+') + "+" + WWW.EscapeURL(itunesTitle).Replace(' ', '+');
-                    WWW www = new WWW(cleanString + "&explicit=Yes&country=" + LoadSceneHelper.Instance.GetData("CountryCode") + "&media=music");
+                    var searchUrl     =    SoundCloudCommunication.At("https://itunes.apple.com/search?term=") + WWW.EscapeURL(itunesArtist).Replace(' ', '+') + "+" + WWW.EscapeURL(itunesTitle).Replace(' ', '+');
+                    WWW www = new WWW(searchUrl + "&explicit=Yes&country=" + LoadSceneHelper.Instance.GetData("CountryCode") + "&media=music");
                     yield return www;
 
                     var node = SimpleJSON.JSON.Parse(www.text);
@@ -246,8 +246,7 @@ class ImportFrom : MonoBehaviour
                     {
                         // ToString() on the JSON node includes surrounding quotes, so Substring(1,
                         // Length - 2) strips one character from each end: "\"123\"" becomes "123".
-                        int Lengthv = node["results"][0]["trackId"].ToString().Length;
-                        LoadSceneHelper.Instance.Add("iTunesTrackID", node["results"][0]["trackId"].ToString().Substring(1, Lengthv - 2));
+                        LoadSceneHelper.Instance.Add("iTunesTrackID", node["results"][0]["trackId"].ToString().Substring(1, node["results"][0]["trackId"].ToString().Length - 2));
                         LoadSceneHelper.Instance.Add("artWorkURL", node["results"][0]["artworkUrl100"].ToString().Substring(1, node["results"][0]["artworkUrl100"].ToString().Length - 2));
 
                     }

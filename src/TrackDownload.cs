@@ -353,8 +353,8 @@ class TrackDownload : MonoBehaviour
     {
         // Spaces become "+" before escaping, so they reach the store search as an escaped plus
         // sign.
-        string cleanString = SoundCloudCommunication.At("https://itunes.apple.com/search?term=") + WWW.EscapeURL(iTunesTrackTitle.Replace(' ', '+'));
-        WWW www = new WWW(cleanString + "&explicit=Yes&country=" + LoadSceneHelper.Instance.GetData("CountryCode", null) + "&media=music");
+        string searchUrl = SoundCloudCommunication.At("https://itunes.apple.com/search?term=") + WWW.EscapeURL(iTunesTrackTitle.Replace(' ', '+'));
+        WWW www = new WWW(searchUrl + "&explicit=Yes&country=" + LoadSceneHelper.Instance.GetData("CountryCode", null) + "&media=music");
         yield return www;
         JSONNode node = JSON.Parse(www.text);
         try
@@ -363,8 +363,8 @@ class TrackDownload : MonoBehaviour
             // first and last character before the affiliate parameter is appended.
             if (node["results"][0]["collectionViewUrl"].ToString() != string.Empty)
             {
-                string str = node["results"][0]["collectionViewUrl"].ToString().Substring(1);
-                Application.OpenURL(str.Substring(0, str.Length - 1) + "&at=AFFILIATE_TOKEN");
+                string url = node["results"][0]["collectionViewUrl"].ToString().Substring(1);
+                Application.OpenURL(url.Substring(0, url.Length - 1) + "&at=AFFILIATE_TOKEN");
             }
             else
             {
