@@ -25,20 +25,20 @@ class Notification : MonoBehaviour
     {
         trackList = list;
 
-        Dictionary<string, string> str = new Dictionary<string, string>();
+        Dictionary<string, string> messageKeys = new Dictionary<string, string>();
 
-        str.Add("0", "SOCIAL_MESSAGES_ID_01");
-        str.Add("1", "SOCIAL_MESSAGES_ID_02");
-        str.Add("2", "SOCIAL_MESSAGES_ID_03");
-        str.Add("3", "SOCIAL_MESSAGES_ID_04");
-        str.Add("4", "SOCIAL_MESSAGES_ID_05");
-        str.Add("5", "SOCIAL_MESSAGES_ID_06");
-        str.Add("6", "SOCIAL_MESSAGES_ID_07");
-        str.Add("7", "SOCIAL_MESSAGES_ID_08");
+        messageKeys.Add("0", "SOCIAL_MESSAGES_ID_01");
+        messageKeys.Add("1", "SOCIAL_MESSAGES_ID_02");
+        messageKeys.Add("2", "SOCIAL_MESSAGES_ID_03");
+        messageKeys.Add("3", "SOCIAL_MESSAGES_ID_04");
+        messageKeys.Add("4", "SOCIAL_MESSAGES_ID_05");
+        messageKeys.Add("5", "SOCIAL_MESSAGES_ID_06");
+        messageKeys.Add("6", "SOCIAL_MESSAGES_ID_07");
+        messageKeys.Add("7", "SOCIAL_MESSAGES_ID_08");
 
         // msg must be a key "0"–"7"; any other throws KeyNotFoundException. {username} and
         // {TRACKNAME} are replaced in the localized text.
-        notificationText.text = ScriptLocalization.Get(str[msg]).Replace("{username}", userFrom).Replace("{TRACKNAME}", playtrackName);
+        notificationText.text = ScriptLocalization.Get(messageKeys[msg]).Replace("{username}", userFrom).Replace("{TRACKNAME}", playtrackName);
 
         notifID = id;
         trackName = playtrackName;
