@@ -132,13 +132,13 @@ class TrackLists : MonoBehaviour
 
     // initNumber: which Playtrack.InitFromJson fills the row (1: shared, 2: on this device and shared, 3: shared and
     // downloaded), 0 for an unshared track of this device.
-    void Add(JSONNode json, int initNumber, int count)
+    void Add(JSONNode json, int initNumber, int position)
     {
         string artwork = Application.temporaryCachePath + "/" + (string)json["id_musicTrack"] + ".seq.jpg";
         TrackTemplate t = new TrackTemplate();
         t.json = json;
         t.initNumber = initNumber;
-        t.count = count;
+        t.position = position;
         t.genre = json["genre"];
         t.duration = json["duration"];
         t.contributor = json["contributor"];
@@ -157,9 +157,9 @@ class TrackLists : MonoBehaviour
         JSONNode json = t.json;
         switch (t.initNumber)
         {
-            case 1: pt.InitFromJson(json, t.count); break;
-            case 2: pt.InitFromJsonLocal(json, t.count, t.iTuneslink); break;
-            case 3: pt.InitFromJsonDownloaded(json, t.count); break;
+            case 1: pt.InitFromJson(json, t.position); break;
+            case 2: pt.InitFromJsonLocal(json, t.position, t.iTuneslink); break;
+            case 3: pt.InitFromJsonDownloaded(json, t.position); break;
             default:
                 pt.setInfos(json["musicName"], json["artistName"], json["creatorName"], (string)json["id_musicTrack"] + ".seq", 0, false, true, (ImportMusicMethod)json["id_origine"].AsInt,
                     0, 0, string.Empty, true, t.iTuneslink == string.Empty ? json["link"].AsInt : 0, false, false, t.iTuneslink);

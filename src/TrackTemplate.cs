@@ -8,7 +8,7 @@ public class TrackTemplate
 {
 	public int initNumber;
     public JSONNode json;
-	public int count;
+	public int position;
 	public string genre;
     public string duration;
     public bool isBought;
